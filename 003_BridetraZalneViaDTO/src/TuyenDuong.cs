@@ -1,0 +1,207 @@
+using Bridetra.BaseViewModel;
+using System.Data;
+
+namespace Bridetra.ZalneVia.DTO
+{
+    /// <summary>
+    /// Record for one route, with a parameterless constructor for binding and a constructor that
+    /// reads a DataRow. Every setter raises a change notice through OnPropertyChanged, even when
+    /// the value is unchanged.
+    /// </summary>
+    public class TuyenDuong : Bridetra.BaseViewModel.BaseViewModel
+    {
+        private int idKey;
+        private string id;
+        private int idKey_Company;
+        private string ma_Tuyen;
+        private string ten_Tuyen;
+        private string id_Loai1;
+        private string id_Loai2;
+        private string id_Loai3;
+        private string ghi_Chu;
+        private int createdBy;
+        private int modifiedBy;
+        private bool isActive;
+       
+        public TuyenDuong() { }
+        /// <summary>
+        /// Values pass through the property setters, so a change notice is raised for each one
+        /// while the object is built.
+        /// </summary>
+        public TuyenDuong(int idKey, string id, int idKey_Company, string ma_Tuyen, string ten_Tuyen, string id_Loai1,
+            string id_Loai2, string id_Loai3, string ghi_Chu, int createdBy, int modifiedBy, bool isActive)
+        {
+            this.IdKey = idKey;
+            this.Id = id;
+            this.IdKey_Company = idKey_Company;
+            this.Ma_Tuyen = ma_Tuyen;
+            this.Ten_Tuyen = ten_Tuyen;
+            this.Id_Loai1 = id_Loai1;
+            this.Id_Loai2 = id_Loai2;
+            this.Id_Loai3 = id_Loai3;
+            this.Ghi_Chu = ghi_Chu;
+            this.CreatedBy = createdBy;
+            this.ModifiedBy = modifiedBy;
+            this.IsActive = isActive;
+
+        }
+        public TuyenDuong(DataRow row)
+        {
+            // Integer and boolean columns are unboxed with direct casts, so a DBNull or a
+            // differently typed column (for example a bigint read as long) throws
+            // InvalidCastException.
+            this.IdKey = (int)row["idKey"];
+            // String columns go through ToString, so a DBNull becomes an empty string rather than
+            // null.
+            this.Id = row["id"].ToString();
+            this.IdKey_Company = (int)row["idKey_Company"];
+            this.Ma_Tuyen = row["Ma_Tuyen"].ToString();
+            this.Ten_Tuyen = row["Ten_Tuyen"].ToString();
+            this.Id_Loai1 = row["Id_Loai1"].ToString();
+            this.Id_Loai2 = row["Id_Loai2"].ToString();
+            this.Id_Loai3 = row["Id_Loai3"].ToString();
+            this.Ghi_Chu = row["ghi_Chu"].ToString();
+            this.CreatedBy = (int)row["createdBy"];
+            // A DBNull in modifiedBy turns into an empty string here, so the cast is skipped and
+            // ModifiedBy stays 0.
+            if (string.IsNullOrEmpty(row["modifiedBy"].ToString()) == false)
+            {
+                this.ModifiedBy = (int)row["modifiedBy"];
+            }
+
+            this.IsActive = (bool)row["isActive"];
+        }
+        
+
+        public int IdKey
+        {
+            get { return idKey; }
+            set
+            {
+                // The notice name must match the property name exactly, or bound controls will not
+                // refresh.
+                idKey = value;
+                OnPropertyChanged("IdKey");
+            }
+        }
+
+        public string Id
+        {
+            get { return id; }
+            set
+            {
+                id = value;
+                OnPropertyChanged("Id");
+            }
+        }
+
+        public int IdKey_Company
+        {
+            get { return idKey_Company; }
+            set
+            {
+                idKey_Company = value;
+                OnPropertyChanged("IdKey_Company");
+            }
+        }
+
+        public string Ma_Tuyen
+        {
+            get { return ma_Tuyen; }
+            set
+            {
+                ma_Tuyen = value;
+                OnPropertyChanged("Ma_Tuyen");
+            }
+        }
+
+        public string Ten_Tuyen
+        {
+            get { return ten_Tuyen; }
+            set
+            {
+                ten_Tuyen = value;
+                OnPropertyChanged("Ten_Tuyen");
+            }
+        }
+
+        public string Id_Loai1
+        {
+            get { return id_Loai1; }
+            set
+            {
+                id_Loai1 = value;
+                OnPropertyChanged("Id_Loai1");
+            }
+        }
+
+        public string Id_Loai2
+        {
+            get { return id_Loai2; }
+            set
+            {
+                id_Loai2 = value;
+                OnPropertyChanged("Id_Loai2");
+            }
+        }
+
+        public string Id_Loai3
+        {
+            get { return id_Loai3; }
+            set
+            {
+                id_Loai3 = value;
+                OnPropertyChanged("Id_Loai3");
+            }
+        }
+
+        public string Ghi_Chu
+        {
+            get { return ghi_Chu; }
+            set
+            {
+                ghi_Chu = value;
+                OnPropertyChanged("Ghi_Chu");
+            }
+        }
+
+        public int CreatedBy
+        {
+            get { return createdBy; }
+            set
+            {
+                createdBy = value;
+                OnPropertyChanged("CreatedBy");
+            }
+        }
+
+        public int ModifiedBy
+        {
+            get { return modifiedBy; }
+            set
+            {
+                modifiedBy = value;
+                OnPropertyChanged("ModifiedBy");
+            }
+        }
+
+        public bool IsActive
+        {
+            get { return isActive; }
+            set
+            {
+                isActive = value;
+                OnPropertyChanged("IsActive");
+            }
+        }
+
+        /// <summary>
+        /// The route code is what lists and combo boxes show when they have no display member set.
+        /// </summary>
+        public override string ToString()
+        {
+            return Ma_Tuyen;
+        }
+
+    }
+}

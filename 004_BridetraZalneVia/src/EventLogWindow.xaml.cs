@@ -1,0 +1,31 @@
+using Bridetra.BaseViewModel;
+using Bridetra.ZalneVia.ViewModel;
+using Bridetra.Resource.PublicVariable;
+using System.Runtime.CompilerServices;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace Bridetra.ZalneVia
+{
+    /// <summary>
+    /// Interaction logic for EventLogWindow.xaml
+    /// </summary>
+    public partial class EventLogWindow : Window
+    {
+        public EventLogViewModel Viewmodel { get; set; }
+
+        /// <summary>
+        /// Each opening builds its own view model, so no state carries over from an earlier event
+        /// log window.
+        /// </summary>
+        public EventLogWindow()
+        {
+            InitializeComponent();
+
+            this.DataContext = Viewmodel = new EventLogViewModel();
+            // Caps the height at the maximized primary-screen height, so a long log scrolls within
+            // the screen.
+            this.MaxHeight = System.Windows.SystemParameters.MaximizedPrimaryScreenHeight;
+        }
+    }
+}
