@@ -6,10 +6,13 @@ using System.Windows.Data;
 using System.Collections.ObjectModel;
 using System.Windows;
 using Bridetra.DrareTia.Model;
+using Bridetra.ZalneVia.Model;
+using TienTe = Bridetra.ZalneVia.DTO.TienTe;
+using DoiTuong = Bridetra.ZalneVia.DTO.DoiTuong;
 using Bridetra.DrareTia.UserControlDrareTia;
 using Bridetra.DrareTia.ViewModel;
 using Bridetra.Lib;
-using Bridetra.Resource.PublicVariable;
+using static Bridetra.Resource.PublicVariable;
 
 namespace Bridetra.DrareTia
 {

@@ -1,6 +1,6 @@
 using Bridetra.BaseViewModel;
 using Bridetra.DrareTia.ViewModel;
-using Bridetra.Resource.PublicVariable;
+using static Bridetra.Resource.PublicVariable;
 using System.Windows;
 
 namespace Bridetra.DrareTia

@@ -4,7 +4,7 @@ using Bridetra.DrareTia.UserControlDrareTia;
 using Bridetra.Controls;
 using System.Windows.Controls;
 using Bridetra.DrareTia.DTO;
-using Bridetra.Resource.PublicVariable;
+using static Bridetra.Resource.PublicVariable;
 
 namespace Bridetra.DrareTia
 {

@@ -3,7 +3,7 @@ using Bridetra.Controls;
 using Bridetra.DrareTia.DTO;
 using Bridetra.DrareTia.UserControlDrareTia;
 using Bridetra.DrareTia.ViewModel;
-using Bridetra.Resource.PublicVariable;
+using static Bridetra.Resource.PublicVariable;
 
 namespace Bridetra.DrareTia
 {

@@ -1,6 +1,6 @@
 using Bridetra.BaseViewModel;
 using Bridetra.ZalneVia.ViewModel;
-using Bridetra.Resource.PublicVariable;
+using static Bridetra.Resource.PublicVariable;
 using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Controls;

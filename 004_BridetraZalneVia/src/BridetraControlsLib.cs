@@ -199,13 +199,13 @@ namespace Bridetra.ZalneVia
                 {
                     ctr.ItemsSource = oList as System.Collections.ObjectModel.ObservableCollection<Bridetra.ZalneVia.DTO.NhanVien>;
                 }
-                else if (oList is System.Collections.ObjectModel.ObservableCollection<Bridetra.ZalneVia.DTO.MergerList>)
+                else if (oList is System.Collections.ObjectModel.ObservableCollection<Bridetra.Resource.MergerList>)
                 {
-                    ctr.ItemsSource = oList as System.Collections.ObjectModel.ObservableCollection<Bridetra.ZalneVia.DTO.MergerList>;
+                    ctr.ItemsSource = oList as System.Collections.ObjectModel.ObservableCollection<Bridetra.Resource.MergerList>;
                 }
-                else if (oList is System.Collections.ObjectModel.ObservableCollection<Bridetra.ZalneVia.DTO.FieldFilter>)
+                else if (oList is System.Collections.ObjectModel.ObservableCollection<Bridetra.Resource.FieldFilter>)
                 {
-                    ctr.ItemsSource = oList as System.Collections.ObjectModel.ObservableCollection<Bridetra.ZalneVia.DTO.FieldFilter>;
+                    ctr.ItemsSource = oList as System.Collections.ObjectModel.ObservableCollection<Bridetra.Resource.FieldFilter>;
                 }
 
             }

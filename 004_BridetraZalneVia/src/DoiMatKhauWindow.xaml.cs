@@ -1,7 +1,7 @@
 using Bridetra.BaseViewModel;
 using Bridetra.ZalneVia.ViewModel;
 using Bridetra.DrareTia.DTO;
-using Bridetra.Resource.PublicVariable;
+using static Bridetra.Resource.PublicVariable;
 using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Controls;

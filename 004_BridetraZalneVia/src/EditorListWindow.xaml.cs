@@ -1,5 +1,5 @@
 using Bridetra.BaseViewModel;
-using Bridetra.Resource.PublicVariable;
+using static Bridetra.Resource.PublicVariable;
 using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Controls;

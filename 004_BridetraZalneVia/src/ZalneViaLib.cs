@@ -8,7 +8,6 @@ using System.Windows.Navigation;
 using Bridetra.Lib;
 using Bridetra.Controls;
 using Bridetra.Resource;
-using Bridetra.Resource.Form;
 using Bridetra.BridetraSolution;
 using System.Globalization;
 using Bridetra.DrareTia.Model;

@@ -6,7 +6,6 @@ using System.Data;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using static Bridetra.DrareTia.DTO.Enumerates;
 using System.Drawing.Printing;
 using CrystalDecisions.Shared;
 

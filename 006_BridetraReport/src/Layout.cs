@@ -3,7 +3,7 @@ using Bridetra.DrareTia.DTO;
 using Bridetra.Lib;
 using Bridetra.Report.ViewModel;
 using Bridetra.Resource;
-using Bridetra.Resource.PublicVariable;
+using static Bridetra.Resource.PublicVariable;
 using Microsoft.Win32;
 using System.Windows;
 using System.Windows.Controls;

@@ -1,4 +1,5 @@
 using Bridetra.BaseViewModel;
+using Bridetra.Login.ViewModel;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -21,6 +22,7 @@ namespace Bridetra.Login
         {
             InitializeComponent();
             this.MaxHeight = System.Windows.SystemParameters.MaximizedPrimaryScreenHeight;
+            this.DataContext = this.Viewmodel = new SelectProductsViewModel();
 
             this.bShowSelect = _bShowSelect;
         }

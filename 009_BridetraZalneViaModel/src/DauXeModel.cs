@@ -143,9 +143,8 @@ namespace Bridetra.ZalneVia.Model
 
             try
             {
-                // The WHERE clause matches Id only, with no company filter. ModifiedBy comes from
-                // GetParameters, which always sends -1, so an update through this path resets it
-                // to -1 rather than recording the user.
+                // The WHERE clause matches Id only, with no company filter. ModifiedBy takes
+                // @CreatedBy, the current user (GetParameters sends -1 as @ModifiedBy for a new row).
                 string query = @"UPDATE [dbo].[Gdm_Dau_Xe] 
                                     SET Bien_So = @Bien_So,
                                         Ten_Xe = @Ten_Xe,
@@ -156,7 +155,7 @@ namespace Bridetra.ZalneVia.Model
                                         Id_Loai2 = @Id_Loai2,
                                         Id_Loai3 = @Id_Loai3,
                                         Ghi_Chu = @Ghi_Chu,
-                                        ModifiedBy = @ModifiedBy
+                                        ModifiedBy = @CreatedBy
                                         WHERE Id = @Id ";
 
                 // Extra parameters such as @CreatedBy, @IdKey_Company and @IsActive are passed but

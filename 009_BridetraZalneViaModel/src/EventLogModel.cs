@@ -1,4 +1,4 @@
-using Bridetra.ZalneVia.DTO;
+using Bridetra.DrareTia.DTO;
 
 using Bridetra.Resource;
 using System;

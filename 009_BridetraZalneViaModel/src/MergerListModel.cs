@@ -69,15 +69,14 @@ namespace Bridetra.ZalneVia.Model
             }
             else if (_ListName == BridetraEnumListName.TuyenDuong)
             {
-                // This table name is spelled without an underscore between Tuyen and Duong.
-                _Table_Name = "Gdm_TuyenDuong";
-                _Field_Code = "Ma_Tuyen";
+                _Table_Name = "Gdm_Tuyen_Duong";
+                _Field_Code = "Id";
                 _Field_Name = "Ten_Tuyen";
             }
             else if (_ListName == BridetraEnumListName.NhanVien)
             {
                 _Table_Name = "Gdm_Nhan_Vien";
-                _Field_Code = "Ma_Nhan_Vien";
+                _Field_Code = "Id";
                 _Field_Name = "Ten_Nhan_Vien";
             }
             else if (_ListName == BridetraEnumListName.DoiTuong)
@@ -85,6 +84,18 @@ namespace Bridetra.ZalneVia.Model
                 _Table_Name = "Gdm_Doi_Tuong";
                 _Field_Code = "Id";
                 _Field_Name = "Ten_Doi_Tuong";
+            }
+            else if (_ListName == BridetraEnumListName.XeGiaoHang)
+            {
+                _Table_Name = "Gdm_Dau_Xe";
+                _Field_Code = "Id";
+                _Field_Name = "Bien_So";
+            }
+            else if (_ListName == BridetraEnumListName.CongViec)
+            {
+                _Table_Name = "Gdm_Dau_Viec";
+                _Field_Code = "Id";
+                _Field_Name = "Ten_Dau_Viec";
             }
 
 
@@ -105,9 +116,8 @@ namespace Bridetra.ZalneVia.Model
         }
 
         /// <summary>
-        /// Maps each list to its master table and key column. The mapping differs from
-        /// GetListModel: DoiTuong merges on Ma_Doi_Tuong rather than Id, and vehicles and tasks
-        /// appear only here.
+        /// Maps each list to its master table and key column, the same as GetListModel: the lists
+        /// pass a row's Id as the old value, except currencies, which pass Ma_Tien_Te.
         /// </summary>
         public void AcceptMerger(BridetraEnumListName _ListName, string oldValue, string newValue)
         {
@@ -141,17 +151,17 @@ namespace Bridetra.ZalneVia.Model
             else if (_ListName == BridetraEnumListName.NhanVien)
             {
                 _Master_Table = "Gdm_Nhan_Vien";
-                _Master_Field = "Ma_Nhan_Vien";
+                _Master_Field = "Id";
             }
             else if (_ListName == BridetraEnumListName.DoiTuong)
             {
                 _Master_Table = "Gdm_Doi_Tuong";
-                _Master_Field = "Ma_Doi_Tuong";
+                _Master_Field = "Id";
             }
             else if (_ListName == BridetraEnumListName.XeGiaoHang)
             {
                 _Master_Table = "Gdm_Dau_Xe";
-                _Master_Field = "Bien_So";
+                _Master_Field = "Id";
             }
             else if (_ListName == BridetraEnumListName.CongViec)
             {
@@ -160,9 +170,8 @@ namespace Bridetra.ZalneVia.Model
             }
             else if (_ListName == BridetraEnumListName.TuyenDuong)
             {
-                // Here the table name has an underscore, unlike the one in GetListModel.
                 _Master_Table = "Gdm_Tuyen_Duong";
-                _Master_Field = "Ma_Tuyen";
+                _Master_Field = "Id";
             }
 
 

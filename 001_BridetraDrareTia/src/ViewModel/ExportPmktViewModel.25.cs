@@ -1,6 +1,8 @@
 using Bridetra.BaseViewModel;
 using Bridetra.DrareTia.DTO;
 using Bridetra.DrareTia.Model;
+using Bridetra.ZalneVia.Model;
+using PhanLoai = Bridetra.ZalneVia.DTO.PhanLoai;
 using Bridetra.Lib;
 using Bridetra.Resource;
 using System;

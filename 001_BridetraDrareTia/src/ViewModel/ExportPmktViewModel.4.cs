@@ -6,9 +6,6 @@ using Bridetra.DrareTia.DTO;
 using Bridetra.DrareTia.DTO.InvoiceVat;
 using Bridetra.DrareTia.Model.Data;
 using Bridetra.Resource;
-using Bridetra.Resource.ControlDialog.DialogYesNoModal;
-using Bridetra.Resource.ControlDialog.DialogYesNoModal.Model;
-using Bridetra.Resource.ControlInput.NumericUpDown;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using OpenPop.Mime;
@@ -19,7 +16,6 @@ using System.Linq;
 using System.Net.Http;
 using System.Web;
 using System.Windows;
-using static Bridetra.Resource.ControlPopup.PopupViewModel;
 
 namespace Bridetra.DrareTia.ViewModel
 {

@@ -5,8 +5,6 @@ using Bridetra.DrareTia.DTO;
 using Bridetra.DrareTia.Model;
 using Bridetra.Lib;
 using Bridetra.Report;
-using Bridetra.Resource.Themes.Buttons;
-using Bridetra.Resource.Utilities;
 using Microsoft.Win32;
 using Select.HtmlToPdf;
 using System;

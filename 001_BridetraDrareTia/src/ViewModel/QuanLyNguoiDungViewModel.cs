@@ -1,5 +1,7 @@
 using Bridetra.BaseViewModel;
 using Bridetra.DrareTia.Model;
+using Bridetra.ZalneVia.Model;
+using Role = Bridetra.ZalneVia.DTO.Role;
 using Bridetra.Lib;
 using Bridetra.Resource;
 using System;

@@ -2,6 +2,8 @@ using ClosedXML.Excel;
 using Bridetra.BaseViewModel;
 using Bridetra.DrareTia.DTO;
 using Bridetra.DrareTia.Model;
+using Bridetra.ZalneVia.Model;
+using PhanLoai = Bridetra.ZalneVia.DTO.PhanLoai;
 using Bridetra.DrareTia.UserControlDrareTia;
 using Bridetra.Lib;
 using Bridetra.Resource;

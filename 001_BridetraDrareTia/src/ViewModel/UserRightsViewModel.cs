@@ -1,6 +1,8 @@
 using Bridetra.BaseViewModel;
 using Bridetra.DrareTia.DTO;
 using Bridetra.DrareTia.Model;
+using Bridetra.ZalneVia.Model;
+using UserRights = Bridetra.ZalneVia.DTO.UserRights;
 using Bridetra.Lib;
 using System;
 using System.Collections.ObjectModel;

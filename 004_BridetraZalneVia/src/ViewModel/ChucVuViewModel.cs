@@ -2,7 +2,6 @@ using Bridetra.ZalneVia.DTO;
 using Bridetra.ZalneVia.Model;
 using Bridetra.Lib;
 using Bridetra.Resource;
-using MaterialDesignThemes.Wpf;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -4,7 +4,6 @@ using Bridetra.ZalneVia.Model;
 using Bridetra.ZalneVia.UserControlZalneVia;
 using Bridetra.Lib;
 using Bridetra.Resource;
-using MaterialDesignThemes.Wpf;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -12,7 +12,6 @@ using Bridetra.ZalneVia.DTO;
 using Bridetra.ZalneVia.Model;
 using Bridetra.Lib;
 using Bridetra.Resource;
-using MaterialDesignThemes.Wpf;
 
 namespace Bridetra.ZalneVia.ViewModel
 {

@@ -1,6 +1,7 @@
 using Bridetra.BaseViewModel;
 using Bridetra.DrareTia.DTO;
 using Bridetra.DrareTia.Model;
+using ReportGroup = Bridetra.ZalneVia.DTO.ReportGroup;
 using Bridetra.Lib;
 using Bridetra.Resource;
 using System;

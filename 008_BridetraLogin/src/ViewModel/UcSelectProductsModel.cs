@@ -129,8 +129,8 @@ namespace Bridetra.Login.ViewModel
                 (p) => { return true; },
                 (p) =>
                 {
-                    // The sender is the card control, not this view model. With no subscriber the
-                    // click does nothing.
+                    // The sender is the card control, not this view model. SelectProductsViewModel
+                    // subscribes and opens the card's product.
                     AccessProductEvent?.Invoke(p, new EventArgs());
                 }
             );
@@ -146,9 +146,9 @@ namespace Bridetra.Login.ViewModel
                         MessageBox.Show("Hiện video này không tồn tại!", BridetraLibrary.GetStringFromCurrentResource("MSG_Title_Notification"), MessageBoxButton.OK, MessageBoxImage.Warning);
                         return;
                     }
-                    // On .NET Framework, Process.Start uses the shell by default, so a URL opens
-                    // in its registered handler.
-                    System.Diagnostics.Process.Start(ItemSanPhamCur.Link_Video);
+                    // The shell opens the URL in its registered handler (on .NET, Process.Start
+                    // uses the shell only when asked).
+                    System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(ItemSanPhamCur.Link_Video) { UseShellExecute = true });
                 }
             );
 

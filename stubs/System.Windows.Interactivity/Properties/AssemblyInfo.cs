@@ -1,0 +1,6 @@
+// Stand-in for System.Windows.Interactivity (Blend SDK): the XAML namespace the code's XAML uses
+// (xmlns:i="http://schemas.microsoft.com/expression/2010/interactivity") maps to this assembly.
+using System.Windows.Markup;
+
+[assembly: XmlnsDefinition("http://schemas.microsoft.com/expression/2010/interactivity", "System.Windows.Interactivity")]
+[assembly: XmlnsPrefix("http://schemas.microsoft.com/expression/2010/interactivity", "i")]

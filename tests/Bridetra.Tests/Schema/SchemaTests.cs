@@ -1,0 +1,332 @@
+using Microsoft.SqlServer.TransactSql.ScriptDom;
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Text;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace Bridetra.Tests.Schema
+{
+    /// <summary>
+    /// Holds db/Bridetra.sql against the SQL written in the C# sources of the repository: every
+    /// table and view the code names, the columns it inserts and updates, every procedure it calls
+    /// with the parameters it passes, and the columns its DataRow readers take from a procedure or
+    /// a SELECT.
+    /// </summary>
+    public class SchemaTests
+    {
+        static readonly Lazy<Script> Db = new Lazy<Script>(() => new Script(Path.Combine(RepoRoot(), "db", "Bridetra.sql")));
+        static readonly Lazy<List<CodeFile>> Code = new Lazy<List<CodeFile>>(() => CodeFile.LoadAll(RepoRoot()));
+
+        const string Name = @"(?:\[?dbo\]?\s*\.\s*)?\[?([A-Za-z_]\w*)\]?";
+        static readonly Regex TableRef = new Regex(@"\b(?:FROM|JOIN|INTO|UPDATE|INSERT)\s+" + Name);
+        static readonly Regex InsertColumns = new Regex(@"\bINSERT\s+(?:INTO\s+)?" + Name + @"\s*\(([^)]*)\)");
+        static readonly Regex UpdateColumns = new Regex(@"\bUPDATE\s+" + Name + @"\s+SET\s+(.{1,3000}?)\bWHERE\b", RegexOptions.Singleline);
+        static readonly Regex ExecCall = new Regex(@"\bEXEC(?:UTE)?\s+" + Name + @"(.*)", RegexOptions.Singleline);
+        static readonly Regex Timestamp = new Regex(@"GetTimestamp\(\s*""(\w+)""\s*,\s*""(\w+)""");
+        static readonly string[] Keywords = { "INTO", "SELECT", "SET", "TOP", "WHERE", "VALUES" };
+
+        [Fact]
+        public void Script_parses_without_errors()
+        {
+            Assert.Empty(Db.Value.Errors.Select(e => $"line {e.Line}: {e.Message}"));
+        }
+
+        [Fact]
+        public void Every_table_and_column_the_code_names_exists()
+        {
+            var missing = new List<string>();
+            foreach (CodeFile file in Code.Value)
+            {
+                foreach (var literal in file.Literals)
+                    foreach (Match m in TableRef.Matches(literal.Value))
+                        if (!Keywords.Contains(m.Groups[1].Value) && !Db.Value.Tables.ContainsKey(m.Groups[1].Value))
+                            missing.Add($"{file.Path}: table {m.Groups[1].Value}");
+
+                foreach (Match m in InsertColumns.Matches(file.Joined))
+                    foreach (string column in m.Groups[2].Value.Split(','))
+                        CheckColumn(file, m.Groups[1].Value, column.Trim().Trim('[', ']'), missing);
+                foreach (Match m in UpdateColumns.Matches(file.Joined))
+                    foreach (Match set in Regex.Matches(m.Groups[2].Value, @"(?:^|,)\s*\[?(\w+)\]?\s*="))
+                        CheckColumn(file, m.Groups[1].Value, set.Groups[1].Value, missing);
+                foreach (Match m in Timestamp.Matches(file.Text))
+                {
+                    CheckColumn(file, m.Groups[1].Value, "Timestamp", missing);
+                    CheckColumn(file, m.Groups[1].Value, m.Groups[2].Value, missing);
+                }
+            }
+            NoneMissing(missing);
+        }
+
+        [Fact]
+        public void Every_procedure_the_code_calls_exists_with_its_parameters()
+        {
+            var missing = new List<string>();
+            foreach (CodeFile file in Code.Value)
+                foreach (var literal in file.Literals)
+                {
+                    Match m = ExecCall.Match(literal.Value);
+                    if (!m.Success)
+                        continue;
+                    string proc = m.Groups[1].Value;
+                    if (!Db.Value.Procedures.TryGetValue(proc, out var parameters))
+                    {
+                        missing.Add($"{file.Path}: procedure {proc}");
+                        continue;
+                    }
+                    var passed = Regex.Matches(m.Groups[2].Value, @"(@\w+)\s*=").Select(a => a.Groups[1].Value).ToList();
+                    missing.AddRange(passed.Where(p => !parameters.ContainsKey(p)).Select(p => $"{file.Path}: {proc} has no parameter {p}"));
+                    missing.AddRange(parameters.Where(p => !p.Value && !passed.Contains(p.Key, StringComparer.OrdinalIgnoreCase))
+                                               .Select(p => $"{file.Path}: {proc} needs {p.Key}, which the call does not pass"));
+                }
+            NoneMissing(missing);
+        }
+
+        /// <summary>
+        /// Follows each SQL text that returns rows (an EXEC or a SELECT) to the first DataRow reader
+        /// the code builds after it, before the next such text, and checks every column that
+        /// reader takes: against the result columns of the procedure, or against the tables and
+        /// aliases the SELECT names.
+        /// </summary>
+        [Fact]
+        public void Every_column_a_reader_takes_is_returned()
+        {
+            var readers = Readers();
+            var missing = new List<string>();
+            foreach (CodeFile file in Code.Value)
+            {
+                var sources = file.Literals.Where(l => Regex.IsMatch(l.Value, @"\b(EXEC|SELECT)\b")).ToList();
+                for (int i = 0; i < sources.Count; i++)
+                {
+                    int end = i + 1 < sources.Count ? sources[i + 1].Position : file.Text.Length;
+                    Match reader = Regex.Matches(file.Text.Substring(sources[i].Position, end - sources[i].Position), @"\bnew\s+(\w+)\s*\(\s*\w+\s*\)")
+                                        .FirstOrDefault(r => readers.ContainsKey(r.Groups[1].Value));
+                    if (reader == null)
+                        continue;
+
+                    HashSet<string> returned;
+                    Match exec = ExecCall.Match(sources[i].Value);
+                    if (exec.Success)
+                    {
+                        if (!Db.Value.Outputs.TryGetValue(exec.Groups[1].Value, out returned))
+                            continue;
+                    }
+                    else
+                    {
+                        returned = Db.Value.ReturnedBy(sources[i].Value);
+                    }
+                    var candidates = readers[reader.Groups[1].Value];
+                    if (!candidates.Any(columns => columns.All(returned.Contains)))
+                        missing.Add($"{file.Path}: {reader.Groups[1].Value} reads {string.Join(", ", candidates.First().Where(c => !returned.Contains(c)))} not returned by \"{sources[i].Value.Trim()}\"");
+                }
+            }
+            NoneMissing(missing);
+        }
+
+        static void NoneMissing(List<string> missing)
+        {
+            Assert.True(missing.Count == 0, string.Join(Environment.NewLine, missing.Distinct()));
+        }
+
+        static void CheckColumn(CodeFile file, string table, string column, List<string> missing)
+        {
+            if (!Db.Value.Tables.TryGetValue(table, out var columns))
+                missing.Add($"{file.Path}: table {table}");
+            else if (!columns.Contains(column))
+                missing.Add($"{file.Path}: column {table}.{column}");
+        }
+
+        /// <summary>Class name -> the columns each DataRow constructor of that name reads.</summary>
+        static Dictionary<string, List<HashSet<string>>> Readers()
+        {
+            var readers = new Dictionary<string, List<HashSet<string>>>();
+            foreach (CodeFile file in Code.Value)
+                foreach (Match m in Regex.Matches(file.Text, @"public\s+(\w+)\s*\(\s*(?:System\.Data\.)?DataRow\s+(\w+)\s*\)"))
+                {
+                    int open = file.Text.IndexOf('{', m.Index + m.Length), close = open, depth = 0;
+                    do { depth += file.Text[close] == '{' ? 1 : file.Text[close] == '}' ? -1 : 0; close++; } while (depth > 0);
+                    var columns = Regex.Matches(file.Text.Substring(open, close - open), @"\b" + m.Groups[2].Value + @"\s*\[\s*""(\w+)""\s*\]")
+                                       .Select(c => c.Groups[1].Value);
+                    if (!readers.TryGetValue(m.Groups[1].Value, out var list))
+                        readers[m.Groups[1].Value] = list = new List<HashSet<string>>();
+                    list.Add(new HashSet<string>(columns, StringComparer.OrdinalIgnoreCase));
+                }
+            return readers;
+        }
+
+        static string RepoRoot([CallerFilePath] string sourceFile = "")
+        {
+            foreach (string start in new[] { AppContext.BaseDirectory, sourceFile })
+                for (var dir = new DirectoryInfo(start); dir != null; dir = dir.Parent)
+                    if (File.Exists(Path.Combine(dir.FullName, "Bridetra.sln")))
+                        return dir.FullName;
+            throw new DirectoryNotFoundException("Bridetra.sln not found above " + sourceFile);
+        }
+
+        /// <summary>The tables, views and procedures db/Bridetra.sql creates.</summary>
+        sealed class Script : TSqlFragmentVisitor
+        {
+            public readonly IList<ParseError> Errors;
+            /// <summary>Tables and views with their columns.</summary>
+            public readonly Dictionary<string, HashSet<string>> Tables = new Dictionary<string, HashSet<string>>(StringComparer.OrdinalIgnoreCase);
+            /// <summary>Procedures: parameter name -> whether it has a default.</summary>
+            public readonly Dictionary<string, Dictionary<string, bool>> Procedures = new Dictionary<string, Dictionary<string, bool>>(StringComparer.OrdinalIgnoreCase);
+            /// <summary>Procedures: the names of the columns their SELECTs return.</summary>
+            public readonly Dictionary<string, HashSet<string>> Outputs = new Dictionary<string, HashSet<string>>(StringComparer.OrdinalIgnoreCase);
+            readonly List<CreateViewStatement> views = new List<CreateViewStatement>();
+            readonly List<CreateProcedureStatement> procedures = new List<CreateProcedureStatement>();
+
+            public Script(string path)
+            {
+                using (var reader = new StreamReader(path))
+                    new TSql160Parser(true).Parse(reader, out Errors).Accept(this);
+                foreach (var view in views)
+                    Tables[view.SchemaObjectName.BaseIdentifier.Value] = ReturnedColumns(view.SelectStatement);
+                foreach (var proc in procedures)
+                {
+                    string name = proc.ProcedureReference.Name.BaseIdentifier.Value;
+                    Procedures[name] = proc.Parameters.ToDictionary(p => p.VariableName.Value, p => p.Value != null, StringComparer.OrdinalIgnoreCase);
+                    Outputs[name] = ReturnedColumns(proc.StatementList);
+                }
+            }
+
+            /// <summary>
+            /// The columns a SELECT written in the code returns; when the text does not parse on its
+            /// own (a WHERE added elsewhere), every column of the tables it names and its aliases.
+            /// </summary>
+            public HashSet<string> ReturnedBy(string sql)
+            {
+                sql = Regex.Replace(sql, @"\{\d+\}", "0");
+                TSqlFragment fragment = new TSql160Parser(true).Parse(new StringReader(sql), out IList<ParseError> errors);
+                if (errors.Count == 0)
+                    return ReturnedColumns(fragment);
+                var names = new HashSet<string>(Regex.Matches(sql, @"\bAS\s+\[?(\w+)", RegexOptions.IgnoreCase).Select(a => a.Groups[1].Value), StringComparer.OrdinalIgnoreCase);
+                foreach (Match t in TableRef.Matches(sql))
+                    if (Tables.TryGetValue(t.Groups[1].Value, out var columns))
+                        names.UnionWith(columns);
+                return names;
+            }
+
+            public override void ExplicitVisit(CreateTableStatement node)
+            {
+                Tables[node.SchemaObjectName.BaseIdentifier.Value] = new HashSet<string>(node.Definition.ColumnDefinitions.Select(c => c.ColumnIdentifier.Value), StringComparer.OrdinalIgnoreCase);
+            }
+
+            public override void ExplicitVisit(CreateViewStatement node) => views.Add(node);
+            public override void ExplicitVisit(CreateProcedureStatement node) => procedures.Add(node);
+
+            /// <summary>The column names and aliases of every SELECT list in the fragment; a * stands for the columns of the tables it reads.</summary>
+            HashSet<string> ReturnedColumns(TSqlFragment fragment)
+            {
+                var names = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+                var queries = new Collector<QuerySpecification>();
+                fragment.Accept(queries);
+                foreach (QuerySpecification query in queries.Found)
+                    foreach (SelectElement element in query.SelectElements)
+                    {
+                        if (element is SelectScalarExpression scalar)
+                        {
+                            if (scalar.ColumnName != null)
+                                names.Add(scalar.ColumnName.Value);
+                            else if (scalar.Expression is ColumnReferenceExpression column && column.MultiPartIdentifier != null)
+                                names.Add(column.MultiPartIdentifier.Identifiers.Last().Value);
+                        }
+                        else if (element is SelectStarExpression && query.FromClause != null)
+                        {
+                            var tables = new Collector<NamedTableReference>();
+                            query.FromClause.Accept(tables);
+                            foreach (var table in tables.Found)
+                                if (Tables.TryGetValue(table.SchemaObject.BaseIdentifier.Value, out var columns))
+                                    names.UnionWith(columns);
+                        }
+                    }
+                return names;
+            }
+        }
+
+        sealed class Collector<T> : TSqlFragmentVisitor where T : TSqlFragment
+        {
+            public readonly List<T> Found = new List<T>();
+            public override void Visit(TSqlFragment node)
+            {
+                if (node is T found)
+                    Found.Add(found);
+            }
+        }
+
+        /// <summary>A C# source file and its string literals (interpolation holes read as {0}).</summary>
+        sealed class CodeFile
+        {
+            public string Path, Text, Joined;
+            public List<(int Position, string Value)> Literals = new List<(int, string)>();
+
+            public static List<CodeFile> LoadAll(string root)
+            {
+                return Directory.GetFiles(root, "*.cs", SearchOption.AllDirectories)
+                    .Select(p => System.IO.Path.GetRelativePath(root, p).Replace('\\', '/'))
+                    .Where(p => !p.StartsWith("tests/") && !p.Split('/').Any(d => d == "bin" || d == "obj"))
+                    .Select(p => new CodeFile(p, File.ReadAllText(System.IO.Path.Combine(root, p))))
+                    .ToList();
+            }
+
+            CodeFile(string path, string text)
+            {
+                Path = path;
+                Text = text;
+                int end = 0;
+                for (int i = 0; i < text.Length; i++)
+                {
+                    if (text[i] == '/' && i + 1 < text.Length && (text[i + 1] == '/' || text[i + 1] == '*'))
+                        i = text[i + 1] == '/' ? EndOf(text.IndexOf('\n', i)) : EndOf(text.IndexOf("*/", i + 2)) + 1;
+                    else if (text[i] == '\'')
+                        i = EndOf(text.IndexOf('\'', i + (text[i + 1] == '\\' ? 3 : 2)));
+                    else if (text[i] == '"')
+                    {
+                        int start = i;
+                        string value = ReadString(ref i);
+                        // Literals joined by + make one SQL text.
+                        if (Literals.Count > 0 && Regex.IsMatch(text.Substring(end, start - end), @"^""?\s*\+\s*[@$]*$"))
+                            Literals[Literals.Count - 1] = (Literals[Literals.Count - 1].Position, Literals[Literals.Count - 1].Value + value);
+                        else
+                            Literals.Add((start, value));
+                        end = i;
+                    }
+                }
+                Joined = string.Join(" ", Literals.Select(l => l.Value));
+            }
+
+            int EndOf(int index) => index < 0 ? Text.Length : index;
+
+            /// <summary>Reads the literal whose opening quote is at i and leaves i on its closing quote.</summary>
+            string ReadString(ref int i)
+            {
+                string prefix = Text.Substring(Math.Max(0, i - 2), Math.Min(2, i));
+                bool verbatim = prefix.EndsWith("@") || prefix == "@$", interpolated = prefix.EndsWith("$") || prefix == "$@";
+                var value = new StringBuilder();
+                for (i++; i < Text.Length; i++)
+                {
+                    char c = Text[i];
+                    if (c == '"' && verbatim && i + 1 < Text.Length && Text[i + 1] == '"') { value.Append('"'); i++; }
+                    else if (c == '"') break;
+                    else if (c == '\\' && !verbatim) { value.Append(Text[i + 1]); i++; }
+                    else if (c == '{' && interpolated && Text[i + 1] == '{') { value.Append('{'); i++; }
+                    else if (c == '{' && interpolated)
+                    {
+                        for (int depth = 0; i < Text.Length; i++)
+                        {
+                            if (Text[i] == '"') ReadString(ref i);
+                            else if (Text[i] == '{') depth++;
+                            else if (Text[i] == '}' && --depth == 0) break;
+                        }
+                        value.Append("{0}");
+                    }
+                    else value.Append(c);
+                }
+                return value.ToString();
+            }
+        }
+    }
+}
