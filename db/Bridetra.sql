@@ -624,6 +624,198 @@ CREATE TABLE dbo.Ght_Faq (
 GO
 
 /* ============================================================================================
+   5. Report catalogue (006)
+   ============================================================================================ */
+
+CREATE TABLE dbo.Ght_ReportGroup (
+    IdKey                   int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    Stt_Nhom                int NOT NULL UNIQUE,   -- the group number (0-9) a report list opens with
+    Ten_Nhom                nvarchar(255) NOT NULL,
+    Ten_Nhom_Ngan           nvarchar(100) NULL,
+    Ten_Nhom_English        nvarchar(255) NULL,
+    Ten_Nhom_Ngan_English   nvarchar(100) NULL,
+    Ten_Nhom_French         nvarchar(255) NULL,
+    Ten_Nhom_Ngan_French    nvarchar(100) NULL,
+    Ten_Nhom_Thailand       nvarchar(255) NULL,
+    Ten_Nhom_Ngan_Thailand  nvarchar(100) NULL,
+    Ten_Nhom_Chinese        nvarchar(255) NULL,
+    Ten_Nhom_Ngan_Chinese   nvarchar(100) NULL,
+    Ghi_Chu                 nvarchar(max) NULL,
+    CreatedBy               int NOT NULL DEFAULT -1,
+    ModifiedBy              int NULL,
+    IsActive                bit NOT NULL DEFAULT 1
+);
+GO
+
+-- Str_Key selects the report's query (Rep_BaoCaoDanhMuc_Vm); Str_Key = PubSeparatorReportName
+-- is a separator line.
+CREATE TABLE dbo.Ght_Report (
+    IdKey     int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    Stt_Nhom  int NOT NULL,                -- Ght_ReportGroup.Stt_Nhom
+    Str_Key   nvarchar(100) NOT NULL,
+    Ten_Bc    nvarchar(255) NOT NULL,
+    Tieu_De   nvarchar(255) NULL,
+    IsActive  bit NOT NULL DEFAULT 1
+);
+GO
+
+-- Signers and favourite flag of a report, per company.
+CREATE TABLE dbo.Ght_ReportByCom (
+    IdKey          int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    IdKey_Report   int NOT NULL,           -- Ght_Report.IdKey
+    IdKey_Company  int NOT NULL,
+    Chuc_Danh1     nvarchar(255) NULL,
+    Ten_Nguoi_Ky1  nvarchar(255) NULL,
+    Chuc_Danh2     nvarchar(255) NULL,
+    Ten_Nguoi_Ky2  nvarchar(255) NULL,
+    Chuc_Danh3     nvarchar(255) NULL,
+    Ten_Nguoi_Ky3  nvarchar(255) NULL,
+    IsFavorite     bit NOT NULL DEFAULT 0,
+    CreatedBy      int NOT NULL,
+    ModifiedBy     int NULL,
+    UNIQUE (IdKey_Report, IdKey_Company)
+);
+GO
+
+/* ============================================================================================
+   6. Invoice product (DrareTia)
+   ============================================================================================ */
+
+-- A received mail and its invoice attachments.
+CREATE TABLE dbo.Email (
+    IdKey          int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    Id_Email       nvarchar(255) NOT NULL UNIQUE,
+    IdKey_Company  int NOT NULL,
+    DateReceived   datetime NOT NULL,
+    Subject        nvarchar(1000) NULL,
+    From_Email     nvarchar(255) NULL,
+    IsActive       bit NOT NULL DEFAULT 1,
+    IsChecked      bit NOT NULL DEFAULT 0,
+    IsCheck_Nmua   bit NOT NULL DEFAULT 0,
+    IsDownload     bit NOT NULL DEFAULT 0,
+    IsDuplicate    bit NOT NULL DEFAULT 0,
+    IsIdentify     bit NOT NULL DEFAULT 0,
+    IsToInvoice    bit NOT NULL DEFAULT 0,
+    IsManual       bit NOT NULL DEFAULT 0,
+    XmlFileName    nvarchar(500) NULL,
+    PdfFileName    nvarchar(500) NULL,
+    XmlFileBase64  nvarchar(max) NULL,
+    PdfFileBase64  nvarchar(max) NULL
+);
+GO
+
+-- An invoice kept from the tax portal, identified by seller tax code, series and number; Json
+-- holds the whole invoice.
+CREATE TABLE dbo.Invoice (
+    IdKey          int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    IdKey_Company  int NOT NULL,
+    Id_Email       nvarchar(255) NULL,     -- Email.Id_Email
+    Loai_Hoa_Don   int NOT NULL DEFAULT 0,
+    Nguon_Hoa_Don  int NOT NULL DEFAULT 0,
+    Mst_Nban       nvarchar(20)  NOT NULL,
+    Mau_So         nvarchar(20)  NULL,
+    So_Seri        nvarchar(20)  NOT NULL,
+    So_Hoa_Don     nvarchar(50)  NOT NULL,
+    Ngay_Hoa_Don   datetime NOT NULL,
+    Json           nvarchar(max) NULL,
+    CreatedBy      int NOT NULL,
+    CreatedAt      datetime NOT NULL DEFAULT GETDATE(),
+    UNIQUE (IdKey_Company, Mst_Nban, So_Seri, So_Hoa_Don)
+);
+GO
+
+-- Invoices of foreign suppliers (LOAI_THUE_NHA_THAU: 1 Facebook, 2 TikTok) as JSON.
+CREATE TABLE dbo.InvoiceNTNNJson (
+    IdKey          int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    IdKey_Company  int NOT NULL,
+    Loai_Hd        nvarchar(10) NOT NULL,
+    So_Hoa_Don     nvarchar(50) NOT NULL,
+    Ngay_Hoa_Don   datetime NOT NULL,
+    Json           nvarchar(max) NULL,
+    IsActive       bit NOT NULL DEFAULT 1,
+    CreatedAt      datetime NOT NULL DEFAULT GETDATE()
+);
+GO
+
+-- Sign-in profiles of the ad platforms (Type_Nick: BridetraEnumNickType).
+CREATE TABLE dbo.Nick (
+    Id             nvarchar(50)  NOT NULL PRIMARY KEY,
+    Id_Account     nvarchar(50)  NULL,
+    IdKey_Company  int NOT NULL,
+    Key_Nick       nvarchar(255) NULL,
+    UserName       nvarchar(255) NULL,
+    Password       nvarchar(255) NULL,
+    Profile        nvarchar(500) NULL,
+    Ten_Hien_Thi   nvarchar(255) NULL,
+    Type_Nick      int NOT NULL DEFAULT 0,
+    Ten_Loai       nvarchar(100) NULL,
+    IsActive       bit NOT NULL DEFAULT 1,
+    Ghi_Chu        nvarchar(max) NULL,
+    CreatedBy      int NOT NULL,
+    ModifiedBy     int NULL
+);
+GO
+
+-- Ad accounts seen under a nick, with the billing company read from the platform.
+CREATE TABLE dbo.AccountAds (
+    Key_Nick     nvarchar(255) NOT NULL,
+    Id_Acc_Ads   nvarchar(100) NOT NULL,
+    Ten_Cong_Ty  nvarchar(255) NULL,
+    Dc_Cong_Ty   nvarchar(500) NULL,
+    Ma_So_Thue   nvarchar(20)  NULL,
+    THHDVu       nvarchar(500) NULL,
+    PRIMARY KEY (Key_Nick, Id_Acc_Ads)
+);
+GO
+
+-- AI (Gemini) accounts of a user.
+CREATE TABLE dbo.AccountAi (
+    Id             nvarchar(50)  NOT NULL PRIMARY KEY,
+    Id_Acc         nvarchar(50)  NOT NULL,   -- Ght_Account.Id
+    Ten_Tai_Khoan  nvarchar(255) NULL,
+    Trang_Thai     nvarchar(100) NULL,
+    Email          nvarchar(255) NULL,
+    Phan_Loai      int NOT NULL DEFAULT 0,
+    IsActive       bit NOT NULL DEFAULT 1,
+    Ghi_Chu        nvarchar(max) NULL
+);
+GO
+
+-- Taxpayers looked up on the tax-code site.
+CREATE TABLE dbo.TaxCus (
+    IdKey          int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    Id             nvarchar(50)  NOT NULL UNIQUE,
+    Ten_Doi_Tuong  nvarchar(500) NULL,
+    Dia_Chi        nvarchar(500) NULL,
+    Dien_Thoai     nvarchar(50)  NULL,
+    Email          nvarchar(255) NULL,
+    Ma_So_Thue     nvarchar(20)  NOT NULL UNIQUE,
+    Ghi_Chu        nvarchar(max) NULL,
+    CreatedBy      int NOT NULL,
+    ModifiedBy     int NULL,
+    IsActive       bit NOT NULL DEFAULT 1,
+    Ccuc_Qly       nvarchar(255) NULL,
+    Ngay_Ktra      datetime NOT NULL DEFAULT GETDATE(),
+    Tinh_Trang     nvarchar(255) NULL
+);
+GO
+
+-- Businesses the tax authority lists as having left their address (reference data).
+CREATE TABLE dbo.EscapeCompany (
+    IdKey             int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    Ma_Cqt            nvarchar(20)  NULL,
+    Ten_Cqt           nvarchar(255) NULL,
+    Ma_So_Thue        nvarchar(20)  NOT NULL,
+    Ten_Doanh_Nghiep  nvarchar(500) NULL,
+    Van_Ban           nvarchar(500) NULL,
+    Ghi_Chu           nvarchar(max) NULL,
+    CreatedBy         int NOT NULL DEFAULT -1,
+    ModifiedBy        int NULL,
+    IsActive          bit NOT NULL DEFAULT 1
+);
+GO
+
+/* ============================================================================================
    9. Stored procedures (ZalneVia lists)
    The list procedures return the company's rows, or the one row whose Id is @Id (an empty @Id
    matches nothing).
@@ -1131,7 +1323,7 @@ INSERT dbo.Gdm_Phan_Loai (Ma_Nhom_Phan_Loai, Id, Ten_Loai, Stt_Sap_Xep, IsTimerO
     (N'LOAI_XE', N'7', N'Xe 7 chỗ', 2, 0),
     (N'LOAI_XE', N'16', N'Xe 16 chỗ', 3, 0),
     (N'LOAI_XE', N'29', N'Xe 29 chỗ', 4, 0),
-    (N'LOAI_XE', N'45', N'Xe 45 chỗ', 5, 0),
+    (N'LOAI_XE', N'45', N'Xe 45 chỗ', 5),
     (N'LOAI_XENHA_CTV', N'1', N'Xe công ty', 1, 0),
     (N'LOAI_XENHA_CTV', N'2', N'Xe cộng tác viên', 2, 0),
     (N'PHANLOAI_FORMATNUMBER', N'{0:#,##0}', N'1,234', 1, 0),
@@ -1164,6 +1356,45 @@ INSERT dbo.Gtm_VariableList (Id, Id_Parent, Key_Command, ObjValue, Key_Order, Ti
     (N'104', N'1', N'PubStrFormatExchangeRate', N'{0:#,##0}', 4, N'Tỷ giá', 0, 0, NULL, NULL, N'Ten_Loai', N'PHANLOAI_FORMATNUMBER', N'ComboBox', N'SelectedExchangeRate'),
     (N'105', N'1', N'PubStrNumberFormatVnd', N'{0:N0}', 5, N'Hiển thị số (VND)', 0, 0, NULL, NULL, N'Ten_Loai', N'PHANLOAI_FORMATNUMBER', N'ComboBox', N'SelectedNumToStrVnd'),
     (N'106', N'1', N'PubStrNumberFormatOther', N'{0:N2}', 6, N'Hiển thị số (ngoại tệ)', 0, 0, NULL, NULL, N'Ten_Loai', N'PHANLOAI_FORMATNUMBER', N'ComboBox', N'SelectedNumToStrOther');
+
+-- Program-wide settings (IsSystem = 1), read at start-up: colours of the panels, grids and mail
+-- states, and the addresses the notices open (this machine until set on installation).
+INSERT dbo.Gtm_VariableList (Id, Id_Parent, Key_Command, ObjValue, Key_Order, Title, IsParent, IsSystem, ObjType) VALUES
+    (N'90', N'-1', N'', NULL, 90, N'Hệ thống', 1, 1, NULL),
+    (N'901', N'90', N'PubColorGridSelectedRow', N'#FFCCE8FF', 1, N'Màu dòng được chọn', 0, 1, N'ColorPicker'),
+    (N'902', N'90', N'PubColorPanelGroupEnable', N'#FF1E3A5F', 2, N'Màu nhóm chức năng', 0, 1, N'ColorPicker'),
+    (N'903', N'90', N'PubColorPanelItemEnable', N'#FF000000', 3, N'Màu chức năng', 0, 1, N'ColorPicker'),
+    (N'904', N'90', N'PubColorPanelDisable', N'#FF9E9E9E', 4, N'Màu chức năng bị khóa', 0, 1, N'ColorPicker'),
+    (N'905', N'90', N'PubBackColorEmailValid', N'#FFFFFFFF', 5, N'Nền: email hợp lệ', 0, 1, N'ColorPicker'),
+    (N'906', N'90', N'PubForeColorEmailValid', N'#FF000000', 6, N'Chữ: email hợp lệ', 0, 1, N'ColorPicker'),
+    (N'907', N'90', N'PubBackColorNotXmlFile', N'#FFFFF3E0', 7, N'Nền: không có tệp XML', 0, 1, N'ColorPicker'),
+    (N'908', N'90', N'PubForeColorNotXmlFile', N'#FFE65100', 8, N'Chữ: không có tệp XML', 0, 1, N'ColorPicker'),
+    (N'909', N'90', N'PubBackColorEmailNotIdentity', N'#FFFFEBEE', 9, N'Nền: email chưa xác định', 0, 1, N'ColorPicker'),
+    (N'910', N'90', N'PubForeColorEmailNotIdentity', N'#FFC62828', 10, N'Chữ: email chưa xác định', 0, 1, N'ColorPicker'),
+    (N'911', N'90', N'PubBackColorInvoiceNotValid', N'#FFFCE4EC', 11, N'Nền: hóa đơn không hợp lệ', 0, 1, N'ColorPicker'),
+    (N'912', N'90', N'PubForeColorInvoiceNotValid', N'#FFAD1457', 12, N'Chữ: hóa đơn không hợp lệ', 0, 1, N'ColorPicker'),
+    (N'913', N'90', N'PubBackColorEmailNotSearch', N'#FFF5F5F5', 13, N'Nền: email chưa tra cứu', 0, 1, N'ColorPicker'),
+    (N'914', N'90', N'PubForeColorEmailNotSearch', N'#FF757575', 14, N'Chữ: email chưa tra cứu', 0, 1, N'ColorPicker'),
+    (N'921', N'90', N'PubConstLinkUpgrade', N'http://localhost/', 21, N'Trang nâng cấp', 0, 1, N'TextBox'),
+    (N'922', N'90', N'PubConstLinkSupport', N'http://localhost/', 22, N'Trang hỗ trợ', 0, 1, N'TextBox'),
+    (N'923', N'90', N'PubConstLinkZalo', N'http://localhost/', 23, N'Trang Zalo', 0, 1, N'TextBox'),
+    (N'924', N'90', N'PubConstDataPolicy', N'http://localhost/', 24, N'Chính sách dữ liệu', 0, 1, N'TextBox'),
+    (N'925', N'90', N'PubConstLinkTermsPartner', N'http://localhost/', 25, N'Điều khoản đối tác', 0, 1, N'TextBox'),
+    (N'926', N'90', N'PubConstLinkServer', N'http://localhost/', 26, N'Máy chủ hóa đơn', 0, 1, N'TextBox');
+
+-- The products offered after log-in. Both keep their data in this database; the connection
+-- values are those of DataProvider's built-in string (set the password on installation).
+INSERT dbo.Ght_SanPham (Id, Ten_San_Pham, Mo_Ta, Image_Cover, Link_Video, ServerName, DbName, [User], [Password], InSecurity, Stt_Sap_Xep) VALUES
+    (N'DRARETIA', N'Bridetra DrareTia', N'Quản lý hóa đơn điện tử: tải, kiểm tra và kết xuất hóa đơn.', N'cover_draretia.png', N'', N'(local)\BRIDETRA', N'ZalneVia', N'zalnevia', N'<password>', N'false', 1),
+    (N'ZALNEVIA', N'Bridetra ZalneVia', N'Quản lý khách hàng và tour.', N'cover_zalnevia.png', N'', N'(local)\BRIDETRA', N'ZalneVia', N'zalnevia', N'<password>', N'false', 2);
+
+-- Report groups and the catalogue reports of this suite's lists.
+INSERT dbo.Ght_ReportGroup (Stt_Nhom, Ten_Nhom, Ten_Nhom_Ngan, Ten_Nhom_English, Ten_Nhom_Ngan_English) VALUES
+    (0, N'Báo cáo danh mục', N'Danh mục', N'Catalogue reports', N'Catalogues');
+INSERT dbo.Ght_Report (Stt_Nhom, Str_Key, Ten_Bc, Tieu_De) VALUES
+    (0, N'rep_DanhMucDoiTuong', N'Danh mục khách hàng', N'DANH MỤC KHÁCH HÀNG'),
+    (0, N'rep_DanhMucNguonKhach', N'Danh mục nguồn khách', N'DANH MỤC NGUỒN KHÁCH'),
+    (0, N'rep_DanhMucTienTe', N'Danh mục tiền tệ', N'DANH MỤC TIỀN TỆ');
 
 -- Menus and side panel of the ZalneVia main window. Key_Command names a command of
 -- MainCrmViewModel. Business functions are not in the Starter plan and are disabled when the
@@ -1200,8 +1431,10 @@ INSERT dbo.Ght_Menu (IdKey, Id, Id_Parent_Menu, Id_Parent_Panel, Key_Command, Ti
     (74, N'XAC_THUC_TAI_KHOAN', N'MNU_TROGIUP', N'', N'VerifyAccountCommand', N'Xác thực tài khoản', 1, 0, 0, 0, 0, 0, 1, 1, 1, 1, 0, 0, 74),
     (75, N'NANG_CAP', N'MNU_TROGIUP', N'', N'UpgradeCommand', N'Nâng cấp', 1, 0, 0, 0, 0, 0, 1, 1, 1, 1, 0, 0, 75),
     (76, N'DOI_TAC_BAN_HANG', N'MNU_TROGIUP', N'', N'EarningDetailCommand', N'Đối tác bán hàng', 1, 0, 0, 0, 0, 0, 1, 1, 1, 1, 0, 0, 76),
-    (77, N'HUONG_DAN', N'MNU_TROGIUP', N'', N'HuongDanSuDungCommand', N'Hướng dẫn sử dụng', 1, 0, 0, 0, 0, 0, 1, 1, 1, 1, 0, 0, 77),
-    (78, N'HO_TRO', N'MNU_TROGIUP', N'', N'HoTroSuDungCommand', N'Hỗ trợ sử dụng', 1, 0, 0, 0, 0, 0, 1, 1, 1, 1, 0, 0, 78),
-    (79, N'ZALO', N'MNU_TROGIUP', N'', N'ZaloConnectCommand', N'Kết nối Zalo', 1, 0, 0, 0, 0, 0, 1, 1, 1, 1, 0, 0, 79),
-    (80, N'DANG_XUAT', N'MNU_TROGIUP', N'', N'LogoutCommand', N'Đăng xuất', 1, 0, 0, 0, 0, 0, 1, 1, 1, 1, 0, 0, 80);
+    (77, N'HUONG_DAN', N'MNU_TROGIUP', N'', N'HuongDanSuDungCommand', N'Hướng dẫn sử dụng', 1, 0, 0, 0, 0, 0, 1, 1, 1, 1, 0, 0, 78),
+    (78, N'HO_TRO', N'MNU_TROGIUP', N'', N'HoTroSuDungCommand', N'Hỗ trợ sử dụng', 1, 0, 0, 0, 0, 0, 1, 1, 1, 1, 0, 0, 79),
+    (79, N'ZALO', N'MNU_TROGIUP', N'', N'ZaloConnectCommand', N'Kết nối Zalo', 1, 0, 0, 0, 0, 0, 1, 1, 1, 1, 0, 0, 80),
+    (80, N'DANG_XUAT', N'MNU_TROGIUP', N'', N'LogoutCommand', N'Đăng xuất', 1, 0, 0, 0, 0, 0, 1, 1, 1, 1, 0, 0, 81),
+    -- Title_Short = PublicVariable.PubSeparatorReportName draws a separator.
+    (90, N'SEP_TROGIUP', N'MNU_TROGIUP', N'', N'', N'Separator', 1, 0, 0, 0, 0, 0, 1, 1, 1, 1, 0, 0, 77);
 GO

@@ -108,5 +108,14 @@ namespace Bridetra.ZalneVia
         } 
 
         #endregion
+
+        /// <summary>
+        /// Each list view model has its own public dtgMain_MouseDoubleClick (pick in a lookup,
+        /// edit otherwise); the grid's double-click is handed to the one this window holds.
+        /// </summary>
+        private void dtgMain_MouseDoubleClick(object sender, System.Windows.Input.MouseButtonEventArgs e)
+        {
+            if (Viewmodel != null) ((dynamic)Viewmodel).dtgMain_MouseDoubleClick(sender, e);
+        }
     }
 }

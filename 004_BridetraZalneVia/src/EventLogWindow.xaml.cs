@@ -27,5 +27,18 @@ namespace Bridetra.ZalneVia
             // the screen.
             this.MaxHeight = System.Windows.SystemParameters.MaximizedPrimaryScreenHeight;
         }
+
+        /// <summary>The grids' and tabs' selection changes are handled by the view model.</summary>
+        private void dtgMain_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            Viewmodel.dtgMain_SelectionChanged(sender, e);
+        }
+
+        private void TabControl_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            // Selection changes of the grids inside the tabs bubble up here too; only the tab's own
+            // count, and only once Loaded has given the view model this window.
+            if (e.OriginalSource is TabControl && Viewmodel.WindowBrowserCur != null) Viewmodel.TabControl_SelectionChanged(sender, e);
+        }
     }
 }

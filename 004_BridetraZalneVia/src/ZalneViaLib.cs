@@ -867,7 +867,7 @@ namespace Bridetra.ZalneVia
             return rightResult; 
         }
 
-        static bool CheckExpirationDateFunction(DrareTia.DTO.Menu menuItem )
+        static bool CheckExpirationDateFunction(DTO.Menu menuItem )
         {
             bool expirationDateResult = false;
             if (menuItem.IsDisabled && BridetraLibrary.DisabledPrograms()) 

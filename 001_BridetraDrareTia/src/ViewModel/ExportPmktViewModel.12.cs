@@ -2,7 +2,6 @@ namespace Bridetra.DrareTia.ViewModel {
     using Bridetra.Controls;
     using Bridetra.DrareTia.DTO;
     using Bridetra.DrareTia.Model;
-    using Bridetra.DrareTia.View;
     using Bridetra.Lib;
     using Bridetra.Resource;
     using System;

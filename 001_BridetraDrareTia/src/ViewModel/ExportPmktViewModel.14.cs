@@ -11,10 +11,8 @@ using System.Linq;
 
 namespace Bridetra.DrareTia.ViewModel
 {
-    public class ExportPmktViewModel : Bridetra.BaseViewModel.BaseViewModel
+    public partial class ExportPmktViewModel : Bridetra.BaseViewModel.BaseViewModel
     {
-
-        public ObservableCollection<Invoice> ListData { get; set; }
 
         /// <summary>
         /// Writes the 8%-rate appendix into the "Bridetra_Invoice" sheet of the given workbook and

@@ -1,5 +1,4 @@
 using ClosedXML.Excel;
-using ExcelDataReader;
 using Bridetra.Controls;
 using Bridetra.DrareTia.DTO;
 using Bridetra.DrareTia.Model;

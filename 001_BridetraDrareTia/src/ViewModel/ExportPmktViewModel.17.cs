@@ -6,12 +6,8 @@ using System.Linq;
 
 namespace Bridetra.DrareTia.ViewModel
 {
-    public class ExportPmktViewModel : Bridetra.BaseViewModel.BaseViewModel
+    public partial class ExportPmktViewModel : Bridetra.BaseViewModel.BaseViewModel
     {
-        public ObservableCollection<Invoice> ListData { get; set; }
-        private string _sTk111;
-        private string _sTk331;
-        private string _sTk1331;
 
         /// <summary>
         /// Writes the heading row at row 8 and one data row per invoice beneath it, in columns A to

@@ -12,13 +12,9 @@ using System.Data;
 using System.Linq;
 namespace Bridetra.DrareTia.ViewModel
 {
-    public class ExportPmktViewModel : Bridetra.BaseViewModel.BaseViewModel
+    public partial class ExportPmktViewModel : Bridetra.BaseViewModel.BaseViewModel
     {
-        string _sTk111;
-        string _sTk331;
         string _sTk33311;
-
-        public ObservableCollection<Invoice> ListData { get; set; }
 
         /// <summary>
         /// Writes one header row and one row per invoice onto the existing "Fast" sheet, and

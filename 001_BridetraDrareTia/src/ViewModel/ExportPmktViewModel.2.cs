@@ -1,7 +1,6 @@
 using Bridetra.DrareTia.DTO;
 using Bridetra.Lib;
 using Bridetra.DrareTia.Model;
-using Bridetra.DrareTia.DTO.PMS;
 using Bridetra.BaseViewModel;
 using Newtonsoft.Json;
 using PuppeteerSharp;

@@ -1,6 +1,5 @@
 using ClosedXML.Excel;
 using Bridetra.DrareTia.DTO;
-using Bridetra.DrareTia.Lib;
 using Bridetra.DrareTia.Model;
 using System;
 using System.Collections.ObjectModel;

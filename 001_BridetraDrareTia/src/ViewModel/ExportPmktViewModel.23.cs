@@ -1,17 +1,12 @@
 using ClosedXML.Excel;
 using Bridetra.BaseViewModel;
-using Bridetra.DrareTia.BUS;
-using Bridetra.DrareTia.BUS.Configs;
 using Bridetra.DrareTia.DTO;
-using Bridetra.DrareTia.Model.Dtos;
 using Bridetra.DrareTia.Model;
 using Bridetra.Lib;
 using Bridetra.Resource;
-using OpenPop.Pop3;
 using System;
 using System.Collections.ObjectModel;
 using System.Linq;
-using static Bridetra.DrareTia.BUS.HotelAdjustmentEmailBus;
 using System.Runtime.InteropServices;
 using System.Net.Http;
 using System.Net.Http.Headers;

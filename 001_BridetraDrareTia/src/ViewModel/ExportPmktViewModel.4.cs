@@ -1,15 +1,10 @@
 using ClosedXML.Excel;
 using Bridetra.BaseViewModel;
 using Bridetra.Controls;
-using Bridetra.DrareTia.BLL;
 using Bridetra.DrareTia.DTO;
-using Bridetra.DrareTia.DTO.InvoiceVat;
-using Bridetra.DrareTia.Model.Data;
 using Bridetra.Resource;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using OpenPop.Mime;
-using OpenPop.Pop3;
 using System;
 using System.Collections.ObjectModel;
 using System.Linq;

@@ -12,7 +12,7 @@ namespace Bridetra.DrareTia.ViewModel
     /// View model that turns invoice lines into a worksheet laid out for import by the accounting
     /// package, one row per line.
     /// </summary>
-    public class ExportPmktViewModel : BaseViewModel.BaseViewModel
+    public partial class ExportPmktViewModel : BaseViewModel.BaseViewModel
     {
         /// <summary>
         /// Account codes written into column Q; _sTk331 or _sTk111 is chosen per row by amount in

@@ -1,12 +1,10 @@
 using ClosedXML.Excel;
 using Bridetra.BaseViewModel;
-using Bridetra.Controls.BridetraMsgbox;
 using Bridetra.DrareTia.DTO;
 using Bridetra.DrareTia.Model;
 using Bridetra.Lib;
 using Bridetra.Report;
 using Microsoft.Win32;
-using Select.HtmlToPdf;
 using System;
 using System.Collections.ObjectModel;
 using System.Drawing;

@@ -250,7 +250,7 @@ namespace Bridetra.DrareTia.ViewModel
             }
             new Thread(() =>
             {
-                MyFileDownload myFileDownload = new('.' + "xml", "");
+                MyFileDownload myFileDownload = new('.' + "xml", "", null);
                 try
                 {
                     myFileDownload.Invoice = _SelectedItem;

@@ -4,7 +4,6 @@ using Bridetra.DrareTia.Model;
 using Bridetra.DrareTia.UserControlDrareTia;
 using Bridetra.Lib;
 using Bridetra.Resource;
-using OpenPop.Pop3;
 using System;
 using System.Dynamic;
 using System.Windows;

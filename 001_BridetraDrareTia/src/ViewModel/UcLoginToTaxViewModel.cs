@@ -16,7 +16,7 @@ using System.Windows.Media;
 
 namespace Bridetra.DrareTia.ViewModel
 {
-    public class UcLoginToTaxViewModel : BaseViewModel
+    public class UcLoginToTaxViewModel : BaseViewModel.BaseViewModel
     {
         public UcLoginToTax _UcLogin;
         private const string TEMP_DIR = "BridetraInvoice";
@@ -126,14 +126,13 @@ namespace Bridetra.DrareTia.ViewModel
                     // captcha requested on that same client.
                     var resultHomePage = BridetraHttpToThue.GetHomePageAsync(BridetraHttpToThue.PubBridetraTaxHttpClient).Result;
 
-                    // Up to five attempts are made. A result starting with lowercase "erro" counts
-                    // as a failed attempt. Any other result ends the loop by jumping the counter
-                    // to 5.
+                    // Up to five attempts are made. A result starting with "ERRO" counts as a failed
+                    // attempt. Any other result ends the loop by jumping the counter to 5.
                     int timeErrorConnect = 0;
                     while (timeErrorConnect < 5)
                     {
                         resultGetCaptcha = BridetraHttpToThue.GetCaptCha(BridetraHttpToThue.PubBridetraTaxHttpClient, pathSaveFileCaptcha).Result;
-                        if (resultGetCaptcha.Trim().StartsWith("erro"))
+                        if (resultGetCaptcha.Trim().StartsWith("ERRO"))
                         {
                             timeErrorConnect++;
                         }
@@ -279,8 +278,8 @@ namespace Bridetra.DrareTia.ViewModel
                 if (index > 0)
                 {
                     UserName = infoLogin.Substring(0, index);
-                    Password = infoLogin.Substring(index + 5);
-                    UcLogin.txtPassword.Password = infoLogin.Substring(index + 5);
+                    Password = infoLogin.Substring(index + "_bridetra_".Length);
+                    UcLogin.txtPassword.Password = infoLogin.Substring(index + "_bridetra_".Length);
                 }
             }
             // Only the exact string "True" turns the checkbox on. It is never set to false here,
@@ -358,14 +357,14 @@ namespace Bridetra.DrareTia.ViewModel
                 // The parent window drops Topmost first so the browser that opens is not hidden
                 // behind it.
                 BridetraLibrary.GetWindowParent(UcLogin).Topmost = false;
-                Process.Start(e.Uri.ToString());
+                Process.Start(new ProcessStartInfo(e.Uri.ToString()) { UseShellExecute = true });
             }
         }
 
         void HyperLink1_RequestNavigate(object sender, System.Windows.Navigation.RequestNavigateEventArgs e)
         {
             BridetraLibrary.GetWindowParent(UcLogin).Topmost = false;
-            Process.Start(e.Uri.ToString());
+            Process.Start(new ProcessStartInfo(e.Uri.ToString()) { UseShellExecute = true });
         }
 
         public UcLoginToTaxViewModel()

@@ -19,6 +19,7 @@ using System.Runtime.InteropServices;
 using Bridetra.ZalneVia.Model;
 using System.Windows.Documents;
 using Bridetra.ZalneVia.DTO;
+using PhanLoai = Bridetra.ZalneVia.DTO.PhanLoai;
 using Bridetra.DrareTia.DTO;
 
 namespace Bridetra.ZalneVia.ViewModel

@@ -4,7 +4,6 @@ using Bridetra.ZalneVia.DTO;
 using Bridetra.ZalneVia.Model;
 using Bridetra.Lib;
 using Bridetra.Resource;
-using Bridetra.Solution;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -9,6 +9,7 @@ using Bridetra.BaseViewModel;
 using Bridetra.Resource;
 using System.Windows.Input;
 using Bridetra.ZalneVia.DTO;
+using PhanLoai = Bridetra.ZalneVia.DTO.PhanLoai;
 using Bridetra.ZalneVia.ViewModel;
 using Bridetra.ZalneVia.Model;
 using System.Windows.Controls;
@@ -790,7 +791,9 @@ namespace Bridetra.ZalneVia.ViewModel
             DeleteCommand = new RelayCommand<Object>((p) =>
             {
                 // Deleting is offered only to administrators and only when the focused tab has
-                // rows. These checks read grdFocus, which is null until the first load completes.
+                // rows. grdFocus is null until the first load completes: nothing to delete yet.
+                if (grdFocus == null)
+                    return false;
                 if (grdFocus.Name.Equals("dtgMain1") && List1.Count == 0)
                     return false;
                 if (grdFocus.Name.Equals("dtgMain2") && List2.Count == 0)
@@ -811,6 +814,8 @@ namespace Bridetra.ZalneVia.ViewModel
 
             DeleteAllCommand = new RelayCommand<Object>((p) =>
             {
+                if (grdFocus == null)
+                    return false;
                 if (grdFocus.Name.Equals("dtgMain1") && List1.Count == 0)
                     return false;
                 if (grdFocus.Name.Equals("dtgMain2") && List2.Count == 0)

@@ -18,7 +18,7 @@ namespace Bridetra.ZalneVia.ViewModel
     /// View model for the customer list window; the list is loaded on a background thread and shown
     /// with a record counter.
     /// </summary>
-    public class KhachHangViewModel : BaseViewModel
+    public class KhachHangViewModel : BaseViewModel.BaseViewModel
     {
         private ObservableCollection<DoiTuong> _ListAll;
         private ObservableCollection<DoiTuong> _ListMaster;

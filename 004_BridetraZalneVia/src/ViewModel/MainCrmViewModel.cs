@@ -1,5 +1,6 @@
 using Bridetra.BaseViewModel;
 using Bridetra.ZalneVia.DTO;
+using TienTe = Bridetra.ZalneVia.DTO.TienTe;
 using Bridetra.ZalneVia.Model;
 using Bridetra.DrareTia.DTO;
 using Bridetra.DrareTia.Model;

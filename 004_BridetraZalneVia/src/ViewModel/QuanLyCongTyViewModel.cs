@@ -1,6 +1,7 @@
 using Bridetra.BaseViewModel;
 using Bridetra.Controls;
 using Bridetra.ZalneVia.DTO;
+using TienTe = Bridetra.ZalneVia.DTO.TienTe;
 using Bridetra.ZalneVia.Model;
 using Bridetra.DrareTia.DTO;
 using Bridetra.DrareTia.Model;

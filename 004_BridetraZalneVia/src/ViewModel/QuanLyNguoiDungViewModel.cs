@@ -1,6 +1,5 @@
 using Bridetra.BaseViewModel;
 using Bridetra.Controls;
-using Bridetra.ZalneVia.Lib;
 using Bridetra.ZalneVia.Model;
 using Bridetra.DrareTia.DTO;
 using Bridetra.DrareTia.Model;

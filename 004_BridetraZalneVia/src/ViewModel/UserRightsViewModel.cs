@@ -18,7 +18,7 @@ namespace Bridetra.ZalneVia.ViewModel
     /// Edits one account's rights: which companies it may access and its menu settings. Loading and
     /// saving both run in the background.
     /// </summary>
-    public class UserRightsViewModel : BaseViewModel
+    public class UserRightsViewModel : BaseViewModel.BaseViewModel
     {
         #region ==========  VARIABLE DECLARE ==========
         private Account _ItemAccount;

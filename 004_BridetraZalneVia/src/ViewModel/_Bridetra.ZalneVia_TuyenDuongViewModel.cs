@@ -18,7 +18,7 @@ namespace Bridetra.ZalneVia.ViewModel
     /// <summary>
     /// Class xử lý logic, cập nhật và thao tác dữ liệu giao diện
     /// </summary>
-    public class TuyenDuongViewModel : BaseViewModel
+    public class TuyenDuongViewModel : BaseViewModel.BaseViewModel
     {
         #region Custom event browser
 

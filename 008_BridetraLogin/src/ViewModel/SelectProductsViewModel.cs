@@ -64,8 +64,8 @@ namespace Bridetra.Login.ViewModel
         }
 
         /// <summary>
-        /// Marks as default the product whose Id is the one remembered in the settings file; no
-        /// other product is default. Returns that product, or null when none matches.
+        /// Marks as default the product with this Id; no other product is default. An empty Id
+        /// leaves none default. Returns that product, or null when none matches.
         /// </summary>
         public static SanPham SetDefaultSanPham(IEnumerable<SanPham> listSanPham, string idSanPhamDefault)
         {
@@ -111,7 +111,7 @@ namespace Bridetra.Login.ViewModel
                         return;
                     }
 
-                    SanPham itemDefault = SetDefaultSanPham(ListSanPham, BridetraLibrary.ReadValueFromXmlFile("id_san_pham_default"));
+                    SanPham itemDefault = ListSanPham.FirstOrDefault(x => x.IsDefault);
                     CreateListProducts();
 
                     if (!WindowCur.bShowSelect && itemDefault != null)
@@ -147,15 +147,27 @@ namespace Bridetra.Login.ViewModel
         }
 
         /// <summary>
-        /// The flag of a card makes its product the default (remembered in the settings file); a
-        /// second click on the default product clears it.
+        /// The flag of a card makes its product the account's default; a second click on the
+        /// default product clears it. Only a product the account has a link to can be default.
         /// </summary>
         private void UcSelectProducts_SetDefaultEvent(object sender, EventArgs e)
         {
             SanPham itemSanPham = (sender as UcSelectProducts).ItemSanPham;
-            string idSanPhamDefault = itemSanPham.IsDefault ? "" : itemSanPham.Id;
-            BridetraLibrary.SaveValueToXmlFile("id_san_pham_default", idSanPhamDefault);
-            SetDefaultSanPham(ListSanPham, idSanPhamDefault);
+            bool isDefault = !itemSanPham.IsDefault;
+            try
+            {
+                if (!AccountSanPhamModel.Instance.SetDefault(GetIdAccountFinal(), itemSanPham.Id, isDefault))
+                {
+                    MessageBox.Show("Chỉ sản phẩm đã sử dụng mới đặt được làm mặc định!", BridetraLibrary.GetStringFromCurrentResource("MSG_Title_Notification"), MessageBoxButton.OK, MessageBoxImage.Warning);
+                    return;
+                }
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show("void UcSelectProducts_SetDefaultEvent()\n" + ex.ToString());
+                return;
+            }
+            SetDefaultSanPham(ListSanPham, isDefault ? itemSanPham.Id : "");
 
             foreach (UcSelectProducts ucSelectProducts in WindowCur.grdMain.Children.OfType<UcSelectProducts>())
             {

@@ -51,10 +51,7 @@ namespace Bridetra.DrareTia.Model
                 item.Ma_So_Thue = row["Ma_So_Thue"].ToString();
                 item.THHDVu = row["THHDVu"].ToString();
 
-                string sWarning = "";
-                if (string.IsNullOrEmpty(item.Ten_Cong_Ty)) sWarning += "\nChưa kiểm tra được tên người mua";
-                if (string.IsNullOrEmpty(item.Ma_So_Thue)) sWarning += "\nChưa kiểm tra được MST người mua";
-                if (string.IsNullOrEmpty(item.Dc_Cong_Ty)) sWarning += "\nChưa kiểm tra được địa chỉ người mua";
+                string sWarning = InvoiceModel.GetWarningNmua(item.Ten_Cong_Ty, item.Ma_So_Thue, item.Dc_Cong_Ty);
                 item.IsWarning = sWarning.Length > 0;
                 item.MsgWarning = sWarning.Length > 0 ? "Cần kiểm tra lại thông tin hóa đơn" + sWarning : "";
                 list.Add(item);

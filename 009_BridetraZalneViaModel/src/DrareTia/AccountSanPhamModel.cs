@@ -73,6 +73,20 @@ namespace Bridetra.DrareTia.Model
         }
 
         /// <summary>
+        /// Makes the product the account's default (isDefault true) or clears it; the account's
+        /// other products stop being default. False when the account has no link to the product.
+        /// </summary>
+        public bool SetDefault(string id_Account, string id_San_Pham, bool isDefault)
+        {
+            string query = @"UPDATE [dbo].[Ght_AccountSanPham] SET IsDefault = CASE WHEN Id_San_Pham = @Id_San_Pham THEN @IsDefault ELSE 0 END
+                             WHERE Id_Account = @Id_Account
+                                AND EXISTS (SELECT 1 FROM [dbo].[Ght_AccountSanPham] WHERE Id_Account = @Id_Account AND Id_San_Pham = @Id_San_Pham)";
+            List<SqlParameter> parameters = new List<SqlParameter>(Parameters(id_Account, id_San_Pham));
+            parameters.Add(new SqlParameter("@IsDefault", SqlDbType.Bit) { Value = isDefault });
+            return SqlExecute.NonQuery(query, parameters.ToArray());
+        }
+
+        /// <summary>
         /// Removes every product link of the account.
         /// </summary>
         public bool DeleteData(string id_Account)

@@ -60,9 +60,7 @@ namespace Bridetra.DrareTia.Model
 
                 if ((item.Mst_Nban ?? "").Contains(MstNTNN))
                 {
-                    if (string.IsNullOrEmpty(item.Ten_Nmua)) sWarning += "\nChưa kiểm tra được tên người mua";
-                    if (string.IsNullOrEmpty(item.Mst_Nmua)) sWarning += "\nChưa kiểm tra được MST người mua";
-                    if (string.IsNullOrEmpty(item.Dchi_Nmua)) sWarning += "\nChưa kiểm tra được địa chỉ người mua";
+                    sWarning += GetWarningNmua(item.Ten_Nmua, item.Mst_Nmua, item.Dchi_Nmua);
                 }
                 else
                 {
@@ -104,6 +102,19 @@ namespace Bridetra.DrareTia.Model
                 item.IsWarning = sWarning.Length > 0;
                 item.MsgWarning = item.IsWarning ? "Cần kiểm tra lại thông tin hóa đơn" + sWarning : "";
             }
+        }
+
+        /// <summary>
+        /// One line for each part of the buyer that is still unknown, in the words of the PDF
+        /// check of foreign-contractor invoices.
+        /// </summary>
+        internal static string GetWarningNmua(string ten_Nmua, string mst_Nmua, string dchi_Nmua)
+        {
+            string sWarning = "";
+            if (string.IsNullOrEmpty(ten_Nmua)) sWarning += "\nChưa kiểm tra được tên người mua";
+            if (string.IsNullOrEmpty(mst_Nmua)) sWarning += "\nChưa kiểm tra được MST người mua";
+            if (string.IsNullOrEmpty(dchi_Nmua)) sWarning += "\nChưa kiểm tra được địa chỉ người mua";
+            return sWarning;
         }
 
         #endregion Warning..

@@ -22,10 +22,13 @@ namespace Bridetra.DrareTia.Model
         {
         }
 
+        private const string SqlSelect = "SELECT IdKey, Stt_Nhom, Ten_Nhom, Ten_Nhom_Ngan, Ten_Nhom_English, Ten_Nhom_Ngan_English, Ten_Nhom_French, Ten_Nhom_Ngan_French,"
+            + " Ten_Nhom_Thailand, Ten_Nhom_Ngan_Thailand, Ten_Nhom_Chinese, Ten_Nhom_Ngan_Chinese, Ghi_Chu, CreatedBy, ModifiedBy, IsActive FROM [dbo].[Ght_ReportGroup]";
+
         public List<ReportGroup> GetListModel()
         {
             List<ReportGroup> list = new List<ReportGroup>();
-            DataTable data = DataProvider.Instance.ExecuteQuery("SELECT * FROM [dbo].[Ght_ReportGroup] ORDER BY Stt_Nhom");
+            DataTable data = DataProvider.Instance.ExecuteQuery(SqlSelect + " ORDER BY Stt_Nhom");
             foreach (DataRow item in data.Rows)
             {
                 list.Add(new ReportGroup(item));
@@ -39,7 +42,7 @@ namespace Bridetra.DrareTia.Model
         public ReportGroup GetListModel_ByStt_Nhom(int stt_Nhom)
         {
             ReportGroup model = new ReportGroup();
-            DataTable data = DataProvider.Instance.ExecuteQueryWithPara("SELECT * FROM [dbo].[Ght_ReportGroup] WHERE Stt_Nhom = @Stt_Nhom",
+            DataTable data = DataProvider.Instance.ExecuteQueryWithPara(SqlSelect + " WHERE Stt_Nhom = @Stt_Nhom",
                 new SqlParameter[] { new SqlParameter("@Stt_Nhom", SqlDbType.Int) { Value = stt_Nhom } });
             foreach (DataRow item in data.Rows)
             {

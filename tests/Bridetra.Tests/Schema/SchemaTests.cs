@@ -32,7 +32,13 @@ namespace Bridetra.Tests.Schema
         [Fact]
         public void Script_parses_without_errors()
         {
-            Assert.Empty(Db.Value.Errors.Select(e => $"line {e.Line}: {e.Message}"));
+            var errors = Db.Value.Errors.Select(e => $"line {e.Line}: {e.Message}").ToList();
+            // Seed rows with a value too many or too few fail only on the server.
+            foreach (var insert in Db.Value.Inserts)
+                if (insert.InsertSpecification.InsertSource is ValuesInsertSource values)
+                    errors.AddRange(values.RowValues.Where(r => r.ColumnValues.Count != insert.InsertSpecification.Columns.Count)
+                                          .Select(r => $"line {r.StartLine}: {r.ColumnValues.Count} values for {insert.InsertSpecification.Columns.Count} columns"));
+            NoneMissing(errors);
         }
 
         [Fact]
@@ -42,9 +48,12 @@ namespace Bridetra.Tests.Schema
             foreach (CodeFile file in Code.Value)
             {
                 foreach (var literal in file.Literals)
+                {
                     foreach (Match m in TableRef.Matches(literal.Value))
                         if (!Keywords.Contains(m.Groups[1].Value) && !Db.Value.Tables.ContainsKey(m.Groups[1].Value))
                             missing.Add($"{file.Path}: table {m.Groups[1].Value}");
+                    missing.AddRange(Db.Value.UnknownSelectedColumns(literal.Value).Select(c => $"{file.Path}: column {c} in \"{literal.Value.Trim()}\""));
+                }
 
                 foreach (Match m in InsertColumns.Matches(file.Joined))
                     foreach (string column in m.Groups[2].Value.Split(','))
@@ -126,6 +135,25 @@ namespace Bridetra.Tests.Schema
             NoneMissing(missing);
         }
 
+        /// <summary>
+        /// The start-up copies each seeded setting onto the PublicVariable property its Key_Command
+        /// names, and the main window binds each seeded menu row to the command its Key_Command
+        /// names; a name that does not exist breaks the start-up loop or leaves the item dead.
+        /// </summary>
+        [Fact]
+        public void Every_seeded_setting_and_menu_command_names_a_member_of_the_code()
+        {
+            var missing = new List<string>();
+            foreach (string key in Db.Value.Seeded("Gtm_VariableList", "Key_Command").Where(k => k != ""))
+                if (typeof(Bridetra.Resource.PublicVariable).GetProperty(key)?.CanWrite != true)
+                    missing.Add("Gtm_VariableList: no PublicVariable property " + key);
+            string mainCrm = Code.Value.Single(f => f.Path.EndsWith("ViewModel/MainCrmViewModel.cs")).Text;
+            foreach (string key in Db.Value.Seeded("Ght_Menu", "Key_Command").Where(k => k != ""))
+                if (!Regex.IsMatch(mainCrm, @"\bICommand\s+" + key + @"\b"))
+                    missing.Add("Ght_Menu: no MainCrmViewModel command " + key);
+            NoneMissing(missing);
+        }
+
         static void NoneMissing(List<string> missing)
         {
             Assert.True(missing.Count == 0, string.Join(Environment.NewLine, missing.Distinct()));
@@ -178,6 +206,7 @@ namespace Bridetra.Tests.Schema
             public readonly Dictionary<string, HashSet<string>> Outputs = new Dictionary<string, HashSet<string>>(StringComparer.OrdinalIgnoreCase);
             readonly List<CreateViewStatement> views = new List<CreateViewStatement>();
             readonly List<CreateProcedureStatement> procedures = new List<CreateProcedureStatement>();
+            public readonly List<InsertStatement> Inserts = new List<InsertStatement>();
 
             public Script(string path)
             {
@@ -209,6 +238,51 @@ namespace Bridetra.Tests.Schema
                         names.UnionWith(columns);
                 return names;
             }
+
+            /// <summary>
+            /// Columns a SELECT written in the code lists (plainly, by name) that no table of its
+            /// FROM has and no alias of the text names.
+            /// </summary>
+            public IEnumerable<string> UnknownSelectedColumns(string sql)
+            {
+                if (!Regex.IsMatch(sql, @"\bSELECT\b"))
+                    yield break;
+                sql = Regex.Replace(sql, @"\{\d+\}", "0");
+                TSqlFragment fragment = new TSql160Parser(true).Parse(new StringReader(sql), out IList<ParseError> errors);
+                if (errors.Count > 0)
+                    yield break;
+                var known = new HashSet<string>(Regex.Matches(sql, @"\bAS\s+\[?(\w+)", RegexOptions.IgnoreCase).Select(a => a.Groups[1].Value), StringComparer.OrdinalIgnoreCase);
+                var tables = new Collector<NamedTableReference>();
+                fragment.Accept(tables);
+                foreach (var table in tables.Found)
+                    if (Tables.TryGetValue(table.SchemaObject.BaseIdentifier.Value, out var columns))
+                        known.UnionWith(columns);
+                    else
+                        yield break;   // reported as a missing table
+                var queries = new Collector<QuerySpecification>();
+                fragment.Accept(queries);
+                foreach (QuerySpecification query in queries.Found.Where(q => q.FromClause != null))
+                    foreach (var element in query.SelectElements.OfType<SelectScalarExpression>())
+                        if (element.Expression is ColumnReferenceExpression column && column.MultiPartIdentifier != null
+                            && !known.Contains(column.MultiPartIdentifier.Identifiers.Last().Value))
+                            yield return column.MultiPartIdentifier.Identifiers.Last().Value;
+            }
+
+            /// <summary>The text values the script's INSERT ... VALUES rows give a column of a table.</summary>
+            public IEnumerable<string> Seeded(string table, string column)
+            {
+                foreach (var insert in Inserts)
+                {
+                    var spec = insert.InsertSpecification;
+                    int index = spec.Columns.ToList().FindIndex(c => c.MultiPartIdentifier.Identifiers.Last().Value.Equals(column, StringComparison.OrdinalIgnoreCase));
+                    if ((spec.Target as NamedTableReference)?.SchemaObject.BaseIdentifier.Value == table && index >= 0 && spec.InsertSource is ValuesInsertSource values)
+                        foreach (var row in values.RowValues)
+                            if (row.ColumnValues[index] is StringLiteral text)
+                                yield return text.Value;
+                }
+            }
+
+            public override void ExplicitVisit(InsertStatement node) => Inserts.Add(node);
 
             public override void ExplicitVisit(CreateTableStatement node)
             {
