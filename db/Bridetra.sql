@@ -5,7 +5,8 @@
     connection string in 009_BridetraZalneViaModel/src/DataProvider.cs), every table, view and stored
     procedure the code calls, and the seed rows the code depends on.
 
-    Run it once, on an empty server instance, with sqlcmd or SSMS:
+    Run it once, on an instance whose ZalneVia database (if any) holds none of these objects, and
+    whose collation is case-insensitive (the code passes @code_Doan and @Code_Doan alike):
         sqlcmd -S "(local)\BRIDETRA" -E -i db/Bridetra.sql
     Then create the SQL login and user the connection string names (user id=zalnevia) with
     DEFAULT_LANGUAGE = us_english: the code writes dates as 'yyyy-MM-dd HH:mm:ss' literals into
@@ -816,7 +817,7 @@ CREATE TABLE dbo.EscapeCompany (
 GO
 
 /* ============================================================================================
-   9. Stored procedures (ZalneVia lists)
+   7. Stored procedures (ZalneVia lists)
    The list procedures return the company's rows, or the one row whose Id is @Id (an empty @Id
    matches nothing).
    ============================================================================================ */
@@ -1062,7 +1063,7 @@ END
 GO
 
 /* ============================================================================================
-   10. Stored procedures (system)
+   8. Stored procedures (system)
    ============================================================================================ */
 
 -- Categories of a group, or the one category @Id of the group (an empty @Id matches nothing).
@@ -1292,7 +1293,7 @@ END
 GO
 
 /* ============================================================================================
-   20. Seed rows the code depends on
+   9. Seed rows the code depends on
    ============================================================================================ */
 
 INSERT dbo.Ght_Language (Culture, DisplayName) VALUES
@@ -1323,7 +1324,7 @@ INSERT dbo.Gdm_Phan_Loai (Ma_Nhom_Phan_Loai, Id, Ten_Loai, Stt_Sap_Xep, IsTimerO
     (N'LOAI_XE', N'7', N'Xe 7 chỗ', 2, 0),
     (N'LOAI_XE', N'16', N'Xe 16 chỗ', 3, 0),
     (N'LOAI_XE', N'29', N'Xe 29 chỗ', 4, 0),
-    (N'LOAI_XE', N'45', N'Xe 45 chỗ', 5),
+    (N'LOAI_XE', N'45', N'Xe 45 chỗ', 5, 0),
     (N'LOAI_XENHA_CTV', N'1', N'Xe công ty', 1, 0),
     (N'LOAI_XENHA_CTV', N'2', N'Xe cộng tác viên', 2, 0),
     (N'PHANLOAI_FORMATNUMBER', N'{0:#,##0}', N'1,234', 1, 0),
@@ -1334,9 +1335,61 @@ INSERT dbo.Gdm_Phan_Loai (Ma_Nhom_Phan_Loai, Id, Ten_Loai, Stt_Sap_Xep, IsTimerO
     (N'PHANLOAI_NUMBERTOSTRING', N'{0:N2}', N'Hai số lẻ (1,234.56)', 2, 0),
     (N'LOAI_THUE_NHA_THAU', N'1', N'Facebook', 1, 0),
     (N'LOAI_THUE_NHA_THAU', N'2', N'TikTok', 2, 0),
+    (N'LOAI_HOA_DON', N'1', N'Hóa đơn mua vào', 1, 0),
+    (N'LOAI_HOA_DON', N'2', N'Hóa đơn bán ra', 2, 0),
     (N'LOAI_VATTU', N'1', N'Hàng hóa', 1, 0),
     (N'LOAI_VATTU', N'2', N'Dịch vụ', 2, 0),
-    (N'LOAI_VATTU', N'3', N'Nguyên vật liệu', 3, 0);
+    (N'LOAI_VATTU', N'3', N'Nguyên vật liệu', 3, 0),
+    (N'LOAI_XUAT_PMKT', N'1', N'Bảng kê chi tiết chứng từ', 1, 0),
+    (N'LOAI_THONG_TU', N'200', N'Thông tư 200/2014/TT-BTC', 1, 0),
+    (N'LOAI_THONG_TU', N'133', N'Thông tư 133/2016/TT-BTC', 2, 0),
+    (N'LOAI_THONG_TU', N'99', N'Thông tư 99/2025/TT-BTC', 3, 0),
+    -- Export to accounting software: LOAI_BK_EXPORT the software (Ids dispatched by
+    -- ExportPmktViewModel.GetWb_Export), LOAI_BK_EXPORT_<Id> its layouts (Ids of each GetWb_*).
+    (N'LOAI_BK_EXPORT', N'1', N'MISA SME', 1, 0),
+    (N'LOAI_BK_EXPORT', N'2', N'Fast Accounting', 2, 0),
+    (N'LOAI_BK_EXPORT', N'3', N'MISA SME 2017', 3, 0),
+    (N'LOAI_BK_EXPORT', N'4', N'MISA AMIS', 4, 0),
+    (N'LOAI_BK_EXPORT', N'5', N'G9 Accounting', 5, 0),
+    (N'LOAI_BK_EXPORT', N'6', N'Fast Financial', 6, 0),
+    (N'LOAI_BK_EXPORT', N'7', N'Bảng kê Bridetra', 7, 0),
+    (N'LOAI_BK_EXPORT_1', N'0', N'Mua hàng giảm giá', 1, 0),
+    (N'LOAI_BK_EXPORT_1', N'1', N'Mua dịch vụ', 2, 0),
+    (N'LOAI_BK_EXPORT_1', N'2', N'Mua hàng không qua kho', 3, 0),
+    (N'LOAI_BK_EXPORT_1', N'3', N'Mua hàng nhiều hóa đơn không qua kho', 4, 0),
+    (N'LOAI_BK_EXPORT_1', N'4', N'Mua hàng qua kho', 5, 0),
+    (N'LOAI_BK_EXPORT_1', N'5', N'Mua hàng nhiều hóa đơn qua kho', 6, 0),
+    (N'LOAI_BK_EXPORT_1', N'6', N'Bán hàng', 7, 0),
+    (N'LOAI_BK_EXPORT_2', N'0', N'Phiếu nhập mua hàng', 1, 0),
+    (N'LOAI_BK_EXPORT_2', N'1', N'Phiếu nhập mua dịch vụ', 2, 0),
+    (N'LOAI_BK_EXPORT_2', N'2', N'Hóa đơn bán hàng kiêm phiếu xuất', 3, 0),
+    (N'LOAI_BK_EXPORT_2', N'3', N'Hóa đơn bán dịch vụ', 4, 0),
+    (N'LOAI_BK_EXPORT_3', N'1', N'Mua hàng nhiều hóa đơn qua kho', 1, 0),
+    (N'LOAI_BK_EXPORT_3', N'0', N'Mua dịch vụ', 2, 0),
+    (N'LOAI_BK_EXPORT_3', N'2', N'Bán hàng', 3, 0),
+    (N'LOAI_BK_EXPORT_4', N'0', N'Mua hàng qua kho', 1, 0),
+    (N'LOAI_BK_EXPORT_4', N'2', N'Mua dịch vụ', 2, 0),
+    (N'LOAI_BK_EXPORT_4', N'1', N'Bán hàng', 3, 0),
+    (N'LOAI_BK_EXPORT_5', N'0', N'Bán hàng', 1, 0),
+    (N'LOAI_BK_EXPORT_5', N'2', N'Bán dịch vụ', 2, 0),
+    (N'LOAI_BK_EXPORT_5', N'3', N'Mua hàng', 3, 0),
+    (N'LOAI_BK_EXPORT_5', N'4', N'Mua dịch vụ', 4, 0),
+    (N'LOAI_BK_EXPORT_5', N'5', N'Phiếu thu', 5, 0),
+    (N'LOAI_BK_EXPORT_5', N'6', N'Phiếu chi', 6, 0),
+    (N'LOAI_BK_EXPORT_5', N'7', N'Báo có', 7, 0),
+    (N'LOAI_BK_EXPORT_5', N'8', N'Báo nợ', 8, 0),
+    (N'LOAI_BK_EXPORT_5', N'9', N'Chứng từ chung', 9, 0),
+    (N'LOAI_BK_EXPORT_6', N'0', N'Hóa đơn', 1, 0),
+    (N'LOAI_BK_EXPORT_6', N'1', N'Phiếu thu', 2, 0),
+    (N'LOAI_BK_EXPORT_6', N'2', N'Phiếu chi', 3, 0),
+    (N'LOAI_BK_EXPORT_6', N'3', N'Báo có', 4, 0),
+    (N'LOAI_BK_EXPORT_6', N'4', N'Báo nợ', 5, 0),
+    (N'LOAI_BK_EXPORT_6', N'5', N'Phiếu kế toán khác', 6, 0),
+    (N'LOAI_BK_EXPORT_7', N'0', N'Bảng kê mẫu 1', 1, 0),
+    (N'LOAI_BK_EXPORT_7', N'1', N'Bảng kê mẫu 2', 2, 0),
+    (N'LOAI_BK_EXPORT_7', N'2', N'Phụ lục giảm thuế GTGT (NQ 101/2023/QH15)', 3, 0),
+    (N'LOAI_BK_EXPORT_7', N'3', N'Phụ lục giảm thuế GTGT (NĐ 142): mua vào', 4, 0),
+    (N'LOAI_BK_EXPORT_7', N'4', N'Phụ lục giảm thuế GTGT (NĐ 142): bán ra', 5, 0);
 
 -- Template currencies (company 0), copied to each new company.
 INSERT dbo.Gdm_Tien_Te (Id, IdKey_Company, Ma_Tien_Te, Ten_Tien_Te, Ty_Gia, CreatedBy) VALUES
@@ -1388,13 +1441,15 @@ INSERT dbo.Ght_SanPham (Id, Ten_San_Pham, Mo_Ta, Image_Cover, Link_Video, Server
     (N'DRARETIA', N'Bridetra DrareTia', N'Quản lý hóa đơn điện tử: tải, kiểm tra và kết xuất hóa đơn.', N'cover_draretia.png', N'', N'(local)\BRIDETRA', N'ZalneVia', N'zalnevia', N'<password>', N'false', 1),
     (N'ZALNEVIA', N'Bridetra ZalneVia', N'Quản lý khách hàng và tour.', N'cover_zalnevia.png', N'', N'(local)\BRIDETRA', N'ZalneVia', N'zalnevia', N'<password>', N'false', 2);
 
--- Report groups and the catalogue reports of this suite's lists.
+-- Report groups and the catalogue reports of this suite's lists. Group 0 holds no report of its
+-- own: it lists the company's favourites (Ght_ReportByCom.IsFavorite) out of every group.
 INSERT dbo.Ght_ReportGroup (Stt_Nhom, Ten_Nhom, Ten_Nhom_Ngan, Ten_Nhom_English, Ten_Nhom_Ngan_English) VALUES
-    (0, N'Báo cáo danh mục', N'Danh mục', N'Catalogue reports', N'Catalogues');
+    (0, N'Báo cáo yêu thích', N'Yêu thích', N'Favourite reports', N'Favourites'),
+    (1, N'Báo cáo danh mục', N'Danh mục', N'Catalogue reports', N'Catalogues');
 INSERT dbo.Ght_Report (Stt_Nhom, Str_Key, Ten_Bc, Tieu_De) VALUES
-    (0, N'rep_DanhMucDoiTuong', N'Danh mục khách hàng', N'DANH MỤC KHÁCH HÀNG'),
-    (0, N'rep_DanhMucNguonKhach', N'Danh mục nguồn khách', N'DANH MỤC NGUỒN KHÁCH'),
-    (0, N'rep_DanhMucTienTe', N'Danh mục tiền tệ', N'DANH MỤC TIỀN TỆ');
+    (1, N'rep_DanhMucDoiTuong', N'Danh mục khách hàng', N'DANH MỤC KHÁCH HÀNG'),
+    (1, N'rep_DanhMucNguonKhach', N'Danh mục nguồn khách', N'DANH MỤC NGUỒN KHÁCH'),
+    (1, N'rep_DanhMucTienTe', N'Danh mục tiền tệ', N'DANH MỤC TIỀN TỆ');
 
 -- Menus and side panel of the ZalneVia main window. Key_Command names a command of
 -- MainCrmViewModel. Business functions are not in the Starter plan and are disabled when the

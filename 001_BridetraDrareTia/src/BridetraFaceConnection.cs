@@ -601,9 +601,7 @@ namespace Bridetra.DrareTia
                     if (bCallFromFaceBook)
                     {
                         onUpdateJson?.Invoke("msg: Đang lấy danh sách tài khoản quảng cáo từ Facebook...");
-                        // The proxy argument is not passed on here, so this fetch uses
-                        // CreatePageAsync's default for proxy.
-                        var (Ids, ActId) = await GetFacebookAdAccountIdsAsync(profileId);
+                        var (Ids, ActId) = await GetFacebookAdAccountIdsAsync(profileId, proxy);
                         List <string> ids = Ids;
                         string actId = ActId;
                         if (string.IsNullOrEmpty(actId))

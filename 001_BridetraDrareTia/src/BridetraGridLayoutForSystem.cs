@@ -1,7 +1,9 @@
 using Bridetra.Controls;
 using Bridetra.DrareTia.DTO;
 using Bridetra.DrareTia.UserControlDrareTia;
-using Bridetra.DrareTia.UserControlDrareTia.ucPosMoney;
+using Bridetra.ZalneVia.UserControlZalneVia;
+using VariableList = Bridetra.ZalneVia.DTO.VariableList;
+using SystemSettingWindow = Bridetra.ZalneVia.SystemSettingWindow;
 using Bridetra.Lib;
 using Bridetra.Resource;
 using MaterialDesignThemes.Wpf;

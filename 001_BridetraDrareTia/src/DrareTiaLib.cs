@@ -5,6 +5,10 @@ using AutoIt;
 using Bridetra.Controls;
 using Bridetra.DrareTia.DTO;
 using Bridetra.DrareTia.UserControlDrareTia;
+using Bridetra.ZalneVia.UserControlZalneVia;
+using BrowserListWindow = Bridetra.ZalneVia.BrowserListWindow;
+using WarningWindow = Bridetra.ZalneVia.WarningWindow;
+using VerifiedAccountWindow = Bridetra.BridetraSolution.VerifiedAccountWindow;
 using Bridetra.Lib;
 using Bridetra.Resource;
 using System.Globalization;
@@ -793,7 +797,7 @@ namespace Bridetra.DrareTia
          * --> Kiểm tra gói dịch vụ đang đăng ký cao hay thấp hơn rồi check menu
          * -> quyết định hiện hay không
          */
-        public static bool CheckLimitedFunction(DTO.Menu menuItem)
+        public static bool CheckLimitedFunction(Bridetra.ZalneVia.DTO.Menu menuItem)
         {
             // A plan not listed here leaves isLimited false, so every menu item stays allowed.
             var isLimited = false;
@@ -834,7 +838,7 @@ namespace Bridetra.DrareTia
          * --> Kiểm hết hạn
          * -> Quyết định có hiện hay không
          */
-        private static bool CheckExpirationDateFunction(DTO.Menu menuItem)
+        private static bool CheckExpirationDateFunction(Bridetra.ZalneVia.DTO.Menu menuItem)
         {
             var bIsExpired = false;
             // An item counts as expired only when it is marked disabled and DisabledPrograms also
@@ -851,7 +855,7 @@ namespace Bridetra.DrareTia
          * Kiểm tra và xuất thông báo bị giới hạn
          * - có liên quan đến nghiệp vụ 1.1 và nghiệp vụ 2.2
          */
-        public static bool CheckDisabledFunction(object mainWindow, DTO.Menu menuItem)
+        public static bool CheckDisabledFunction(object mainWindow, Bridetra.ZalneVia.DTO.Menu menuItem)
         {
             // Returns true only when the menu item is outside the current plan. In that case the
             // upgrade dialog has already been shown. The inner check is always true on first

@@ -2,6 +2,10 @@ using Bridetra.BaseViewModel;
 using Bridetra.DrareTia.ViewModel;
 using static Bridetra.Resource.PublicVariable;
 using System.Windows;
+using BrowserListWindow = Bridetra.ZalneVia.BrowserListWindow;
+using TienTeViewModel = Bridetra.ZalneVia.ViewModel.TienTeViewModel;
+using DoiTuongViewModel = Bridetra.ZalneVia.ViewModel.DoiTuongViewModel;
+using QuanLyCongTyViewModel = Bridetra.ZalneVia.ViewModel.QuanLyCongTyViewModel;
 
 namespace Bridetra.DrareTia
 {

@@ -3,7 +3,6 @@ using Bridetra.Lib;
 using Bridetra.BaseViewModel;
 using System.Windows;
 using System.Windows.Controls;
-using Bridetra.Lib.Helper;
 
 namespace Bridetra.DrareTia
 {

@@ -45,6 +45,7 @@ namespace Bridetra.DrareTia
             // before the window is shown.
             this.StrWarning = StrWarning;
             this.MaxHeight = SystemParameters.MaximizedPrimaryScreenHeight;
+            dtgMain.PreviewKeyDown += _Viewmodel.dtgMain_PreviewKeyDown;
         }
         public Bridetra.BaseViewModel.BaseViewModel Viewmodel { get; set; }
 

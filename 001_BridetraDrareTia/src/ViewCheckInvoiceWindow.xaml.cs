@@ -26,6 +26,10 @@ namespace Bridetra.DrareTia
             // PreviewKeyDown tunnels from the window first, so Escape closes the dialog even while
             // txtCaptcha or a toggle has focus.
             this.PreviewKeyDown += HandleEsc;
+            // Only a click of the user accepts or rejects the buyer's name or address; the value
+            // shown on load does not post anything.
+            togName.Click += (s, e) => { if (togName.IsChecked == true) vm.togName_Checked(s, e); else vm.togName_Unchecked(s, e); };
+            togAddress.Click += (s, e) => { if (togAddress.IsChecked == true) vm.togAddress_Checked(s, e); else vm.togAddress_Unchecked(s, e); };
         }
 
         private void HandleEsc(object sender, KeyEventArgs e)

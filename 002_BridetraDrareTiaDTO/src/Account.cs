@@ -128,10 +128,9 @@ namespace Bridetra.DrareTia.DTO
         /// </summary>
         public Account(System.Data.DataRow row)
         {
-            // The int columns go through short.Parse. A value outside -32768..32767 (say 40000)
-            // throws OverflowException even though the property is int, and a NULL column (empty
-            // text) throws FormatException.
-            this.IdKey = short.Parse(row["idKey"].ToString());
+            // The int columns go through int.Parse; a NULL column (empty text) throws
+            // FormatException.
+            this.IdKey = int.Parse(row["idKey"].ToString());
             this.Id = row["id"].ToString();
             this.Ten_Role = row["ten_Role"].ToString();
             this.Id_Role = row["id_Role"].ToString();
@@ -142,16 +141,15 @@ namespace Bridetra.DrareTia.DTO
             this.Email = row["email"].ToString();
             this.Dia_Chi = row["dia_Chi"].ToString();
             this.Ghi_Chu = row["ghi_Chu"].ToString();
-            // Same short range applies to the day and invoice counts below; NULL in any of them
-            // aborts the whole constructor.
-            this.So_Ngay_Sdung = short.Parse(row["so_Ngay_Sdung"].ToString());
-            this.So_Ngay_Hhan = short.Parse(row["so_Ngay_Hhan"].ToString());
-            this.So_Hoa_Don = short.Parse(row["so_Hoa_Don"].ToString());
+            // NULL in any of the day and invoice counts below aborts the whole constructor.
+            this.So_Ngay_Sdung = int.Parse(row["so_Ngay_Sdung"].ToString());
+            this.So_Ngay_Hhan = int.Parse(row["so_Ngay_Hhan"].ToString());
+            this.So_Hoa_Don = int.Parse(row["so_Hoa_Don"].ToString());
             // A direct cast, so the column must hold a DateTime; NULL (DBNull) throws
             // InvalidCastException.
             this.Ngay_Het_Han = (DateTime)row["ngay_Het_Han"];
-            this.CreatedBy = short.Parse(row["createdBy"].ToString());
-            this.ModifiedBy = short.Parse(row["modifiedBy"].ToString());
+            this.CreatedBy = int.Parse(row["createdBy"].ToString());
+            this.ModifiedBy = int.Parse(row["modifiedBy"].ToString());
             // The bool columns are cast directly and must be non-NULL bits; only isVerified below
             // tolerates NULL.
             this.IsActive = (bool)row["isActive"];
@@ -167,7 +165,7 @@ namespace Bridetra.DrareTia.DTO
                 this.IsVerified = (bool)row["isVerified"];
             }
 
-            this.CompanyNumber = short.Parse(row["companyNumber"].ToString());
+            this.CompanyNumber = int.Parse(row["companyNumber"].ToString());
 
             this.IsPartner = (bool)row["IsPartner"];
             this.Id_Partner = row["Id_Partner"].ToString();

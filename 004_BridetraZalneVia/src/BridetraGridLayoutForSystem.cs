@@ -170,7 +170,7 @@ namespace Bridetra.ZalneVia
             #endregion "CodeTextbox"
 
             #region "Combobox"
-            else if (itemVariable.ObjType == BridetraEnumControlType.Combobox.ToString())
+            else if (itemVariable.ObjType == BridetraEnumControlType.ComboBox.ToString())
             {
                 BridetraFilteredComboBox item = new BridetraFilteredComboBox();
                 // The items come from listSource rather than from the row. The selected item is

@@ -46,6 +46,14 @@ namespace Bridetra.ZalneVia
             MaxHeight = SystemParameters.MaximizedPrimaryScreenHeight;
         }
 
+        // The detail grid's events are handled by the view model.
+        private void dtgDoanhThu_PreviewKeyDown(object sender, System.Windows.Input.KeyEventArgs e) => Viewmodel.dtgDoanhThu_PreviewKeyDown(sender, e);
+        private void dtgDoanhThu_CellEditEnding(object sender, System.Windows.Controls.DataGridCellEditEndingEventArgs e) => Viewmodel.dtgDoanhThu_CellEditEnding(sender, e);
+        private void dtgDoanhThu_colTuyenDuong_Loaded(object sender, RoutedEventArgs e) => Viewmodel.dtgDoanhThu_colTuyenDuong_Loaded(sender, e);
+        private void dtgDoanhThu_colTuyenDuong_SelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e) => Viewmodel.dtgDoanhThu_colTuyenDuong_SelectionChanged(sender, e);
+        private void dtgDoanhThu_colLoaiXe_Loaded(object sender, RoutedEventArgs e) => Viewmodel.dtgDoanhThu_colLoaiXe_Loaded(sender, e);
+        private void dtgDoanhThu_colLoaiXe_SelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e) => Viewmodel.dtgDoanhThu_colLoaiXe_SelectionChanged(sender, e);
+
     }
     #endregion
 }

@@ -47,7 +47,7 @@ namespace Bridetra.ZalneVia
                 CreateControlOnGridBrowserWindow(w, PublicVariable.BridetraEnumControlType.TextBox, "Ten_Doi_Tuong1", "Thương hiệu", 120);
                 // The day/month/year format is applied through the binding's StringFormat and
                 // affects display only.
-                CreateControlOnGridBrowserWindow(w, PublicVariable.BridetraEnumControlType.TextBox, "Ngay_Bd_Qh", "Ngày liên hệ", 100, "{0:dd/MM/yyyy}");
+                CreateControlOnGridBrowserWindow(w, PublicVariable.BridetraEnumControlType.TextBox, "Ngay_Bdau_Qhe", "Ngày liên hệ", 100, "{0:dd/MM/yyyy}");
                 CreateControlOnGridBrowserWindow(w, PublicVariable.BridetraEnumControlType.TextBox, "Ten_Loai1", "Phân loại", 200);
                 CreateControlOnGridBrowserWindow(w, PublicVariable.BridetraEnumControlType.TextBox, "Ghi_Chu", "Ghi chú", 280);
             }
@@ -221,10 +221,10 @@ namespace Bridetra.ZalneVia
                 CreateControlOnEditWindow(w, PublicVariable.BridetraEnumControlType.TextBox, 7, "Email", "Email");
                 CreateControlOnEditWindow(w, PublicVariable.BridetraEnumControlType.TextBox, 8, "Link_Zalo", "Link nhóm liên lạc Zalo");
                 CreateControlOnEditWindow(w, PublicVariable.BridetraEnumControlType.TextBox, 9, "Website", "Website");
-                CreateControlOnEditWindow(w, PublicVariable.BridetraEnumControlType.TextBoxDateTime, 10, "Ngay_Bd_Qh", "Ngày bắt đầu giao dịch");
+                CreateControlOnEditWindow(w, PublicVariable.BridetraEnumControlType.TextBoxDateTime, 10, "Ngay_Bdau_Qhe", "Ngày bắt đầu giao dịch");
                 // ComboBoxSearch binds SelectedItem to the view model property and shows the named
                 // member of the list passed last.
-                CreateControlOnEditWindow(w, PublicVariable.BridetraEnumControlType.ComboBoxSearch, 11, "SelectedPhanLoai", "Phân loại","Ten_Loai","",PublicVariable.BridetraEnumListName.DoiTuong_Loai,((DoiTuongViewModel)w.Viewmodel).ListPhanLoai);
+                CreateControlOnEditWindow(w, PublicVariable.BridetraEnumControlType.ComboBoxSearch, 11, "SelectedPhanLoai", "Phân loại","", "Ten_Loai", PublicVariable.BridetraEnumListName.DoiTuong_Loai,((DoiTuongViewModel)w.Viewmodel).ListPhanLoai);
                 CreateControlOnEditWindow(w, PublicVariable.BridetraEnumControlType.TextBoxArea, 12, "Ghi_Chu", "Ghi chú");
             }
             else if (w.ListNameWindow == PublicVariable.BridetraEnumListName.DoiTac)
@@ -236,8 +236,8 @@ namespace Bridetra.ZalneVia
                 CreateControlOnEditWindow(w, PublicVariable.BridetraEnumControlType.TextBox, 4, "Zalo", "Id Zalo");
                 CreateControlOnEditWindow(w, PublicVariable.BridetraEnumControlType.TextBox, 5, "Email", "Email");
                 CreateControlOnEditWindow(w, PublicVariable.BridetraEnumControlType.TextBox, 6, "Link_Face", "Link Facebook");
-                CreateControlOnEditWindow(w, PublicVariable.BridetraEnumControlType.ComboBoxSearch, 7, "SelectedDoiTuong", "Công ty", "Ten_Doi_Tuong", "", PublicVariable.BridetraEnumListName.DoiTuong, ((DoiTacViewModel)w.Viewmodel).ListDoiTuong);
-                CreateControlOnEditWindow(w, PublicVariable.BridetraEnumControlType.ComboBoxSearch, 8, "SelectedChucVu", "Chức vụ", "Ten_Chuc_Vu", "", PublicVariable.BridetraEnumListName.ChucVu, ((DoiTacViewModel)w.Viewmodel).ListChucVu);
+                CreateControlOnEditWindow(w, PublicVariable.BridetraEnumControlType.ComboBoxSearch, 7, "SelectedDoiTuong", "Công ty", "", "Ten_Doi_Tuong", PublicVariable.BridetraEnumListName.DoiTuong, ((DoiTacViewModel)w.Viewmodel).ListDoiTuong);
+                CreateControlOnEditWindow(w, PublicVariable.BridetraEnumControlType.ComboBoxSearch, 8, "SelectedChucVu", "Chức vụ", "", "Ten_Chuc_Vu", PublicVariable.BridetraEnumListName.ChucVu, ((DoiTacViewModel)w.Viewmodel).ListChucVu);
                 CreateControlOnEditWindow(w, PublicVariable.BridetraEnumControlType.TextBoxArea, 9, "Ghi_Chu", "Ghi chú");
             }
             else if (w.ListNameWindow == PublicVariable.BridetraEnumListName.QuanLyNguoiDung)
@@ -277,7 +277,7 @@ namespace Bridetra.ZalneVia
                 {
                     vis = Visibility.Collapsed;
                 }
-                CreateControlOnEditWindow(w, PublicVariable.BridetraEnumControlType.ComboBoxSearch, 7, "SelectedRole", "Quyền", "Ten_Role", "", PublicVariable.BridetraEnumListName.Role, vis, isReadOnly, ((QuanLyNguoiDungViewModel)w.Viewmodel).ListRole);
+                CreateControlOnEditWindow(w, PublicVariable.BridetraEnumControlType.ComboBoxSearch, 7, "SelectedRole", "Quyền", "", "Ten_Role", PublicVariable.BridetraEnumListName.Role, vis, isReadOnly, ((QuanLyNguoiDungViewModel)w.Viewmodel).ListRole);
 
                 // The manager picker is added only when the selected user has an Id_Admin value.
                 // When it is skipped, row 8 is never created, and the note field asks for row 9
@@ -286,7 +286,7 @@ namespace Bridetra.ZalneVia
                 {
                     // Reuses vis and isReadOnly as last set for Ten_Role, so hiding or locking the
                     // role field does the same to the manager picker.
-                    CreateControlOnEditWindow(w, PublicVariable.BridetraEnumControlType.ComboBoxSearch, 8, "SelectedNguoiQuanLy", "Người quản lý", "Ten_Hien_Thi", "", PublicVariable.BridetraEnumListName.QuanLyNguoiDung, vis, isReadOnly, ((QuanLyNguoiDungViewModel)w.Viewmodel).ListNguoiQuanLy);
+                    CreateControlOnEditWindow(w, PublicVariable.BridetraEnumControlType.ComboBoxSearch, 8, "SelectedNguoiQuanLy", "Người quản lý", "", "Ten_Hien_Thi", PublicVariable.BridetraEnumListName.QuanLyNguoiDung, vis, isReadOnly, ((QuanLyNguoiDungViewModel)w.Viewmodel).ListNguoiQuanLy);
                 }
 
                 CreateControlOnEditWindow(w, PublicVariable.BridetraEnumControlType.TextBoxArea, 9, "Ghi_Chu", "Ghi chú");
@@ -299,8 +299,8 @@ namespace Bridetra.ZalneVia
                 CreateControlOnEditWindow(w, PublicVariable.BridetraEnumControlType.TextBox, 3, "Email", "Email");
                 CreateControlOnEditWindow(w, PublicVariable.BridetraEnumControlType.TextBox, 4, "Dien_Thoai", "Điện thoại");
                 CreateControlOnEditWindow(w, PublicVariable.BridetraEnumControlType.TextBox, 5, "Website", "Website");
-                CreateControlOnEditWindow(w, PublicVariable.BridetraEnumControlType.ComboBoxSearch, 6, "SelectedTienTe", "Đồng tiền hạch toán", "Ten_Tien_Te", "", PublicVariable.BridetraEnumListName.TienTe, ((QuanLyCongTyViewModel)w.Viewmodel).ListTienTe);
-                CreateControlOnEditWindow(w, PublicVariable.BridetraEnumControlType.ComboBoxSearch, 7, "SelectedLanguage", "Ngôn ngữ mặc định", "DisplayName", "", PublicVariable.BridetraEnumListName.Language, ((QuanLyCongTyViewModel)w.Viewmodel).ListLanguage);
+                CreateControlOnEditWindow(w, PublicVariable.BridetraEnumControlType.ComboBoxSearch, 6, "SelectedTienTe", "Đồng tiền hạch toán", "", "Ten_Tien_Te", PublicVariable.BridetraEnumListName.TienTe, ((QuanLyCongTyViewModel)w.Viewmodel).ListTienTe);
+                CreateControlOnEditWindow(w, PublicVariable.BridetraEnumControlType.ComboBoxSearch, 7, "SelectedLanguage", "Ngôn ngữ mặc định", "", "DisplayName", PublicVariable.BridetraEnumListName.Language, ((QuanLyCongTyViewModel)w.Viewmodel).ListLanguage);
                 CreateControlOnEditWindow(w, PublicVariable.BridetraEnumControlType.TextBoxArea, 8, "Ghi_Chu", "Ghi chú");
             }
             else if (w.ListNameWindow == PublicVariable.BridetraEnumListName.NguonKhach)
@@ -338,8 +338,6 @@ namespace Bridetra.ZalneVia
                 CreateControlOnEditWindow(w, PublicVariable.BridetraEnumControlType.TextBoxDateTime, 15, "Ngay_Vao_Cty", "Ngày vào công ty");
                 CreateControlOnEditWindow(w, PublicVariable.BridetraEnumControlType.TextBoxDateTime, 16, "Ngay_Ky_Hdld", "Ngày ký HĐLĐ");
                 CreateControlOnEditWindow(w, PublicVariable.BridetraEnumControlType.TextBoxDateTime, 17, "Ngay_Ra_Cty", "Ngày nghỉ việc");
-                // Here the display field is passed as strFormat and fieldNameDisplayComboBox is
-                // empty. The combo therefore gets an empty DisplayMemberPath and is named "cb".
                 CreateControlOnEditWindow(w, PublicVariable.BridetraEnumControlType.ComboBoxSearch, 18, "SelectedChucVu", "Chức vụ", "", "Ten_Chuc_Vu", PublicVariable.BridetraEnumListName.ChucVu, ((NhanVienViewModel)w.Viewmodel).ListChucVu);
                 CreateControlOnEditWindow(w, PublicVariable.BridetraEnumControlType.ComboBoxSearch, 19, "SelectedBoPhan", "Bộ phận", "", "Ten_Bo_Phan", PublicVariable.BridetraEnumListName.BoPhan, ((NhanVienViewModel)w.Viewmodel).ListBoPhan);
                 CreateControlOnEditWindow(w, PublicVariable.BridetraEnumControlType.TextBoxArea, 20, "Ghi_Chu", "Ghi chú");

@@ -23,5 +23,11 @@ namespace Bridetra.ZalneVia
             // so bindings and code share the same instance.
             this.DataContext = Viewmodel = new MainCrmViewModel();
         }
+
+        /// <summary>The menu's exit item closes the main window (ClosingWindowCommand does the rest).</summary>
+        private void exitMenuItem_Click(object sender, RoutedEventArgs e)
+        {
+            this.Close();
+        }
     }
 }

@@ -22,6 +22,11 @@ namespace Bridetra.ZalneVia
             // past the taskbar.
             MaxHeight = SystemParameters.MaximizedPrimaryScreenHeight;
         }
+
+        private void dtgMaster_MouseDoubleClick(object sender, System.Windows.Input.MouseButtonEventArgs e)
+        {
+            Viewmodel.dtgMaster_MouseDoubleClick(sender, e);
+        }
     }
 
     #endregion

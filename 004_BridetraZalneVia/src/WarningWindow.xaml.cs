@@ -34,7 +34,7 @@ namespace Bridetra.ZalneVia
         {
             // The link opens through the shell in the default browser; the window stays open
             // afterwards.
-            System.Diagnostics.Process.Start(PublicVariable.PubConstLinkSupport);
+            System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(PublicVariable.PubConstLinkSupport) { UseShellExecute = true });
         }
 
         private void cmdHuyBo_Click(object sender, RoutedEventArgs e)

@@ -69,7 +69,7 @@ namespace Bridetra.ZalneVia
         /// Walks the grid and fills every filtered combo box bound to TableName. An empty objName
         /// fills all of them; otherwise only the box whose Name equals objName is filled.
         /// </summary>
-        public static void ShowDataComboBox(Grid grid, object SelectedItem, object ListItem, PublicVariable.BridetraEnumListName TableName, bool isAllowEmpty, bool isLookUp, string objName = "")
+        public static void ShowDataComboBox(Grid grid, object SelectedItem, object ListItem, PublicVariable.BridetraEnumListName TableName, bool isAllowEmpty = true, bool isLookUp = true, string objName = "")
         {
             // Only direct children are inspected. Nested Grids are searched recursively, but combo
             // boxes inside other panel types (StackPanel, Border and so on) are not reached.
@@ -147,7 +147,7 @@ namespace Bridetra.ZalneVia
         {
             // Opens the hyperlink's address with the shell, which launches the default browser.
             // Process.Start throws if no handler is registered.
-            System.Diagnostics.Process.Start(e.Uri.ToString());
+            System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(e.Uri.ToString()) { UseShellExecute = true });
         }
 
         /// <summary>

@@ -13,12 +13,6 @@ namespace Bridetra.Lib
 {
     public static class ReportLib
     {
-        #region Fields
-
-        private static CrystalDecisions.CrystalReports.Engine.ReportDocument crystalReport;
-
-        #endregion Fields
-
         #region Methods
 
         /// <summary>
@@ -267,13 +261,12 @@ namespace Bridetra.Lib
                 // The window opens with a loading message, which is replaced by the viewer once
                 // the report is built.
                 window.Show();
-                // The handler closes and disposes whichever document the static field holds when
-                // the window closes.
-                window.Closing += Window_Closing;
 
                 CrystalReportsViewer viewer = new CrystalReportsViewer();
-                crystalReport = GetReportsDocument(pathFileXml,
+                var crystalReport = GetReportsDocument(pathFileXml,
                      lstInvocie, fileNameXml);
+                // Each window closes and disposes its own document when it closes.
+                window.Closing += (sender, e) => { crystalReport.Close(); crystalReport.Dispose(); };
                 viewer.ViewerCore.ReportSource = crystalReport;
                 viewer.ViewerCore.ToggleSidePanel = SAPBusinessObjects.WPF.Viewer.Constants.SidePanelKind.None;
                 viewer.ViewerCore.EnableRefresh = false;
@@ -287,12 +280,6 @@ namespace Bridetra.Lib
             {
                
             }
-        }
-
-        private static void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
-        {
-            crystalReport.Close();
-            crystalReport.Dispose();
         }
 
         public static void PrintInvoiceReport(string pathFileXml,

@@ -30,6 +30,12 @@ namespace Bridetra.Report
             // The view model is created before IdGroupReport is set, so it cannot read the group
             // during construction.
             this.DataContext = Viewmodel = new ListReportViewModel();
+            // The view model's handlers: double click opens the report, the signer boxes save on
+            // leaving, unchecking a favourite drops it from the favourites group.
+            lstReport.MouseDoubleClick += Viewmodel.lstReport_MouseDoubleClick;
+            grdMain.GotFocus += Viewmodel.textBox_GotFocus;
+            grdMain.LostFocus += Viewmodel.textBox_LostFocus;
+            chkIsFavorite.Unchecked += Viewmodel.chkIsFavorite_Unchecked;
             // Caps the window at the usable primary-screen height so it never grows past the
             // taskbar.
             this.MaxHeight = SystemParameters.MaximizedPrimaryScreenHeight;

@@ -16,6 +16,9 @@ namespace Bridetra.DrareTia.UserControlDrareTia
         {
             InitializeComponent();
             DataContext = Viewmodel = new UcInvoiceThauViewModel();
+            dtgMain.PreviewKeyDown += Viewmodel.dtgMain_PreviewKeyDown;
+            dtgMain.MouseDoubleClick += Viewmodel.dtgMain_MouseDoubleClick;
+            dtgMain.CopyingRowClipboardContent += Viewmodel.dtgMain_CopyingRowClipboardContent;
         }
         public void chkCheckAll_Checked(object sender, RoutedEventArgs e)
         {

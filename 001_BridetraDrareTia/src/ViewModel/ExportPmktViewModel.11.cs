@@ -81,7 +81,7 @@ namespace Bridetra.DrareTia.ViewModel
                 wbSheet.Cell("A" + rowStart).DataType = XLDataType.DateTime;
 
 
-                wbSheet.Cell("B" + rowStart).Value = item.So_Hoa_Don;
+                wbSheet.Cell("B" + rowStart).Value = "'" + item.So_Hoa_Don;
                 wbSheet.Cell("B" + rowStart).DataType = XLDataType.Text;
 
 

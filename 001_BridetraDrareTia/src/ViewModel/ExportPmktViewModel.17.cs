@@ -105,12 +105,12 @@ namespace Bridetra.DrareTia.ViewModel
                 ws.Cell("A" + row).Value = "Mua hàng trong nước nhập kho";
                 ws.Cell("A" + row).DataType = XLDataType.Text;
 
-                ws.Cell("B" + row).Value = "Nhận kèm hóa đơn";
-                ws.Cell("B" + row).DataType = XLDataType.Text;
-
                 // Columns with no source data receive a lone apostrophe instead of being left
                 // blank, so every column of the row holds a text value.
-                ws.Cell("C" + row).Value = "'";
+                ws.Cell("B" + row).Value = "'";
+                ws.Cell("B" + row).DataType = XLDataType.Text;
+
+                ws.Cell("C" + row).Value = "Nhận kèm hóa đơn";
                 ws.Cell("C" + row).DataType = XLDataType.Text;
 
                 // The invoice date fills the posting date, document date and invoice date alike,

@@ -240,15 +240,14 @@ namespace Bridetra.DrareTia.ViewModel
                 }
                 try
                 {
-                    // W repeats the discount from Q. Both columns carry Tien_Ckkm unchanged, with
-                    // no conversion by Ty_Gia.
-                    wsFast.Cell("W" + row).Value = item.Tien_Ckkm;
+                    // W is the discount of Q in the base currency (× Ty_Gia), like U and V.
+                    wsFast.Cell("W" + row).Value = item.Tien_Ckkm * item.Ty_Gia;
                     wsFast.Cell("W" + row).Style.NumberFormat.Format = "#,##0";
                     wsFast.Cell("W" + row).DataType = XLDataType.Number;
                 }
                 catch
                 {
-                    wsFast.Cell("W" + row).Value = item.Tien_Ckkm;
+                    wsFast.Cell("W" + row).Value = item.Tien_Ckkm * item.Ty_Gia;
                     wsFast.Cell("W" + row).Style.NumberFormat.Format = "#.##0";
                     wsFast.Cell("W" + row).DataType = XLDataType.Number;
                 }
@@ -305,13 +304,13 @@ namespace Bridetra.DrareTia.ViewModel
                 }
                 try
                 {
-                    wsFast.Cell("Z" + row).Value = (item.Tien_Thue);
+                    wsFast.Cell("Z" + row).Value = (item.Tien_Thue * item.Ty_Gia);
                     wsFast.Cell("Z" + row).Style.NumberFormat.Format = "#,##0";
                     wsFast.Cell("Z" + row).DataType = XLDataType.Number;
                 }
                 catch
                 {
-                    wsFast.Cell("Z" + row).Value = (item.Tien_Thue);
+                    wsFast.Cell("Z" + row).Value = (item.Tien_Thue * item.Ty_Gia);
                     wsFast.Cell("Z" + row).Style.NumberFormat.Format = "#.##0";
                     wsFast.Cell("Z" + row).DataType = XLDataType.Number;
                 }

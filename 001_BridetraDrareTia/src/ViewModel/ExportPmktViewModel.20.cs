@@ -240,15 +240,15 @@ namespace Bridetra.DrareTia.ViewModel
 				{
 					worksheet.Cell("X" + row).Value = item.Tien_Thue * item.Ty_Gia; worksheet.Cell("X" + row).Style.NumberFormat.Format = "#.##0"; worksheet.Cell("X" + row).DataType = XLDataType.Number;
 				}
-				// The ledger accounts are the same configured values on every row. Note that Y
-				// takes _sTk511, and both the discount column AC and the tax column AD take
-				// _sTk33311.
-				worksheet.Cell("Y" + row).Value = "'" + _sTk511; worksheet.Cell("Y" + row).DataType = XLDataType.Text;
-				worksheet.Cell("Z" + row).Value = "'" + _sTk15; worksheet.Cell("Z" + row).DataType = XLDataType.Text;
-				worksheet.Cell("AA" + row).Value = "'" + _sTk632; worksheet.Cell("AA" + row).DataType = XLDataType.Text;
+				// The ledger accounts: Y the debit account chosen by amount as in the other Fast
+				// sales layout, then revenue, goods, cost of goods; AC (discount) stays empty and the
+				// tax column AD takes _sTk33311.
+				worksheet.Cell("Y" + row).Value = "'" + ((item.Tong_Tien > 20000000) ? _sTk331 : _sTk111); worksheet.Cell("Y" + row).DataType = XLDataType.Text;
+				worksheet.Cell("Z" + row).Value = "'" + _sTk511; worksheet.Cell("Z" + row).DataType = XLDataType.Text;
+				worksheet.Cell("AA" + row).Value = "'" + _sTk15; worksheet.Cell("AA" + row).DataType = XLDataType.Text;
 
-				worksheet.Cell("AB" + row).Value = "'"; worksheet.Cell("AB" + row).DataType = XLDataType.Text;
-				worksheet.Cell("AC" + row).Value = "'" + _sTk33311; worksheet.Cell("AC" + row).DataType = XLDataType.Text;
+				worksheet.Cell("AB" + row).Value = "'" + _sTk632; worksheet.Cell("AB" + row).DataType = XLDataType.Text;
+				worksheet.Cell("AC" + row).Value = "'"; worksheet.Cell("AC" + row).DataType = XLDataType.Text;
 				worksheet.Cell("AD" + row).Value = "'" + _sTk33311; worksheet.Cell("AD" + row).DataType = XLDataType.Text;
 				worksheet.Cell("AE" + row).Value = "'"; worksheet.Cell("AE" + row).DataType = XLDataType.Text;
 

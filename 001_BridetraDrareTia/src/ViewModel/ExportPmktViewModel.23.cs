@@ -112,9 +112,9 @@ namespace Bridetra.DrareTia.ViewModel
                 // same rule, so change both together.
                 wb.Cell("E" + i).Value = "'" + (item.Tong_Tien > 20000000 ? _sTk331 : _sTk111);
                 wb.Cell("E" + i).DataType = XLDataType.Text;
-                // The invoice number and serial are written without the apostrophe prefix but are
-                // still typed as text, so values with leading zeros are kept as text.
-                wb.Cell("F" + i).Value = item.So_Hoa_Don;
+                // The invoice number is written with the apostrophe prefix and typed as text, so
+                // values with leading zeros are kept as text.
+                wb.Cell("F" + i).Value = "'" + item.So_Hoa_Don;
                 wb.Cell("F" + i).DataType = XLDataType.Text;
                 // The invoice date fills both the document date and the posting date, so the two
                 // columns always hold the same value.
@@ -333,7 +333,7 @@ namespace Bridetra.DrareTia.ViewModel
                 wb.Cell("F" + i).DataType = XLDataType.Text;
                 wb.Cell("G" + i).Value = "'";
                 wb.Cell("G" + i).DataType = XLDataType.Text;
-                wb.Cell("H" + i).Value = item.So_Hoa_Don;
+                wb.Cell("H" + i).Value = "'" + item.So_Hoa_Don;
                 wb.Cell("H" + i).DataType = XLDataType.Text;
                 wb.Cell("I" + i).Value = item.Ngay_Hoa_Don;
                 wb.Cell("I" + i).DataType = XLDataType.DateTime;
@@ -441,7 +441,7 @@ namespace Bridetra.DrareTia.ViewModel
                 // In this layout the document number and date come before the reason column, so
                 // the column letters differ from the receipt layout even where the fields are the
                 // same.
-                wb.Cell("E" + i).Value = item.So_Hoa_Don;
+                wb.Cell("E" + i).Value = "'" + item.So_Hoa_Don;
                 wb.Cell("E" + i).DataType = XLDataType.Text;
                 wb.Cell("F" + i).Value = item.Ngay_Hoa_Don;
                 wb.Cell("F" + i).DataType = XLDataType.DateTime;

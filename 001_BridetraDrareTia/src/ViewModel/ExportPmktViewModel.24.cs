@@ -78,9 +78,9 @@ namespace Bridetra.DrareTia.ViewModel
                 wb_Ffin.Cell("F" + row).DataType = XLDataType.Text;
                 wb_Ffin.Cell("G" + row).Value = "'";
                 wb_Ffin.Cell("G" + row).DataType = XLDataType.Text;
-                // The document number is stored unprefixed but typed as Text, so the number keeps
-                // its exact form, including leading zeros.
-                wb_Ffin.Cell("H" + row).Value = item.So_Hoa_Don;
+                // The document number is stored with the apostrophe prefix and typed as Text, so
+                // the number keeps its exact form, including leading zeros.
+                wb_Ffin.Cell("H" + row).Value = "'" + item.So_Hoa_Don;
                 wb_Ffin.Cell("H" + row).DataType = XLDataType.Text;
                 wb_Ffin.Cell("I" + row).Value = item.Ngay_Hoa_Don;
                 wb_Ffin.Cell("I" + row).DataType = XLDataType.DateTime;
@@ -188,7 +188,7 @@ namespace Bridetra.DrareTia.ViewModel
                 wb_Ffin.Cell("D" + row).DataType = XLDataType.Text;
                 // In this layout the document number and date sit in E and F, before the reason,
                 // unlike the receipt layout.
-                wb_Ffin.Cell("E" + row).Value = item.So_Hoa_Don;
+                wb_Ffin.Cell("E" + row).Value = "'" + item.So_Hoa_Don;
                 wb_Ffin.Cell("E" + row).DataType = XLDataType.Text;
                 wb_Ffin.Cell("F" + row).Value = item.Ngay_Hoa_Don;
                 wb_Ffin.Cell("F" + row).DataType = XLDataType.DateTime;
@@ -307,13 +307,11 @@ namespace Bridetra.DrareTia.ViewModel
             {
                 wb_Ffin.Cell("A" + row).Value = "'";
                 wb_Ffin.Cell("A" + row).DataType = XLDataType.Text;
-                // Column B receives the invoice date typed as DateTime, the same value as columns
-                // C and V.
-                wb_Ffin.Cell("B" + row).Value = item.Ngay_Hoa_Don;
-                wb_Ffin.Cell("B" + row).DataType = XLDataType.DateTime;
+                wb_Ffin.Cell("B" + row).Value = "'" + (sLoaiHDon.Equals("V") ? item.MNCCap : item.MKHang);
+                wb_Ffin.Cell("B" + row).DataType = XLDataType.Text;
                 wb_Ffin.Cell("C" + row).Value = item.Ngay_Hoa_Don;
                 wb_Ffin.Cell("C" + row).DataType = XLDataType.DateTime;
-                wb_Ffin.Cell("D" + row).Value = item.So_Hoa_Don;
+                wb_Ffin.Cell("D" + row).Value = "'" + item.So_Hoa_Don;
                 wb_Ffin.Cell("D" + row).DataType = XLDataType.Text;
                 wb_Ffin.Cell("E" + row).Value = "'" + item.Ma_Tte;
                 wb_Ffin.Cell("E" + row).DataType = XLDataType.Text;

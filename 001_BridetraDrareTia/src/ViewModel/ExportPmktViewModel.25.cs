@@ -46,9 +46,10 @@ namespace Bridetra.DrareTia.ViewModel
                 string sTkPath = BridetraLibrary.ReadValueFromXmlFile(string.Format("{0}_bridetra_{1}", PublicVariable.PubCompanyCurrent.Ma_So_Thue.Trim(), "taikhoan"));
                 _sTk111 = BridetraLibrary.GetTaiKhoan(sTkPath, "tktm");
                 _sTk131 = BridetraLibrary.GetTaiKhoan(sTkPath, "tkcn");
-                // Input VAT and payable accounts are fixed; every other account comes from the
-                // company settings.
+                // Input and output VAT and payable accounts are fixed; every other account comes
+                // from the company settings.
                 _sTk1331 = "1331";
+                _sTk33311 = "33311";
                 _sTk331 = "331";
                 _sTk511 = BridetraLibrary.GetTaiKhoan(sTkPath, "tkdt");
                 _sTk632 = BridetraLibrary.GetTaiKhoan(sTkPath, "tkgv");
@@ -182,11 +183,16 @@ namespace Bridetra.DrareTia.ViewModel
                 System.Windows.Forms.FolderBrowserDialog fldrDialog = new System.Windows.Forms.FolderBrowserDialog();
                 fldrDialog.ShowNewFolderButton = true;
                 fldrDialog.Description = "Chon thu muc luu file ket xuat";
-                fldrDialog.SelectedPath = Path_Save_File;
+                fldrDialog.SelectedPath = string.IsNullOrEmpty(Path_Save_File) ? "" : Path.GetDirectoryName(Path_Save_File);
                 if (fldrDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                 {
                     Path_Save_File = fldrDialog.SelectedPath;
                     BridetraLibrary.SaveValueToXmlFile("SelectedPath", Path_Save_File);
+                }
+                else if (!string.IsNullOrEmpty(Path_Save_File))
+                {
+                    // Cancelled: the file name chosen before stays as it is.
+                    return;
                 }
 
                 // Reached when the dialog is cancelled with no path or returns an empty one; falls
@@ -199,8 +205,7 @@ namespace Bridetra.DrareTia.ViewModel
                         Directory.CreateDirectory(Path_Save_File);
                     }
                 }
-                // Appended even when the dialog was cancelled, so the file name is always rebuilt
-                // from Path_Save_File as it stands.
+                // Path_Save_File is a folder here; the file name is built in it.
                 Path_Save_File = string.Format("{0}\\bkct{1}.xlsx", Path_Save_File, DateTime.Now.ToString().Replace("/", "").Replace(" ", "").Replace(":", ""));
             });
 

@@ -16,7 +16,6 @@ using System.Windows;
 using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Threading;
-using System.Xml.Linq;
 using static Bridetra.Resource.PublicVariable;
 using PhanLoai = Bridetra.ZalneVia.DTO.PhanLoai;
 
@@ -201,13 +200,13 @@ namespace Bridetra.DrareTia.ViewModel
             ListSource = list;
             WindowBrowserCur.lblValueRecord.Text = ListSource.Count.ToString();
             ProcessDetail = nNotXml == 0 ? "" : string.Format("Còn {0} hóa đơn chưa có File .Xml (chưa có chi tiết hàng hóa), bấm Làm mới để tải!", nNotXml);
-            WindowBrowserCur.lblNote.Text = ProcessDetail;
             SetStatus(false);
         }
 
         /// <summary>
-        /// One Invoice per goods line (HHDVu) of the invoice's XML, the header fields copied from
-        /// the invoice; the invoice itself when there is no XML or it holds no line.
+        /// One Invoice per goods line of the invoice's XML (BridetraHttpToThue.ReadXmlToListInvoice),
+        /// each a copy of the invoice with the line's goods, quantity, price, amount, rate and
+        /// discount; the invoice itself when there is no XML or it holds no line.
         /// </summary>
         public static List<Invoice> GetListLine(Invoice item, string fileXml)
         {
@@ -216,28 +215,27 @@ namespace Bridetra.DrareTia.ViewModel
             {
                 if (!string.IsNullOrEmpty(fileXml) && File.Exists(fileXml))
                 {
-                    List<XElement> lines = XDocument.Load(fileXml).Descendants().Where(x => x.Name.LocalName == "HHDVu").ToList();
-                    foreach (XElement hh in lines)
+                    List<Invoice> rows = BridetraHttpToThue.ReadXmlToListInvoice(fileXml, item).Where(x => x.THHDVu != null).ToList();
+                    foreach (Invoice row in rows)
                     {
                         Invoice line = JsonConvert.DeserializeObject<Invoice>(JsonConvert.SerializeObject(item));
-                        line.STT = (int)GetNumber(hh, "STT");
-                        line.MHHDVu = GetText(hh, "MHHDVu");
-                        line.THHDVu = GetText(hh, "THHDVu");
-                        line.DVTinh = GetText(hh, "DVTinh");
-                        line.SLuong = GetNumber(hh, "SLuong");
-                        line.DGia = GetNumber(hh, "DGia");
-                        line.ThTien = GetNumber(hh, "ThTien");
-                        line.TSuat = GetText(hh, "TSuat");
-                        line.STCKhau = GetNumber(hh, "STCKhau");
-                        line.Tien_Ckkm = line.STCKhau;
-                        line.Tien_Tthue = line.ThTien;
+                        line.STT = row.STT;
+                        line.MHHDVu = row.MHHDVu;
+                        line.THHDVu = row.THHDVu;
+                        line.DVTinh = row.DVTinh;
+                        line.SLuong = row.SLuong;
+                        line.DGia = row.DGia;
+                        line.ThTien = row.ThTien;
+                        line.TSuat = row.TSuat;
+                        line.STCKhau = row.STCKhau;
+                        line.Tien_Ckkm = row.STCKhau;
+                        line.Tien_Tthue = row.ThTien;
                         // With one line the invoice's own tax stands; otherwise each line carries
                         // its amount at its rate.
-                        if (lines.Count > 1)
+                        if (rows.Count > 1)
                         {
                             decimal rate = 0;
-                            string sRate = line.TSuat.Replace("%", "").Trim();
-                            decimal.TryParse(sRate, NumberStyles.Any, CultureInfo.InvariantCulture, out rate);
+                            decimal.TryParse(line.TSuat.Replace("%", "").Trim(), NumberStyles.Any, CultureInfo.InvariantCulture, out rate);
                             line.Tien_Thue = Math.Round(line.ThTien * rate / 100, 2);
                         }
                         list.Add(line);
@@ -254,19 +252,6 @@ namespace Bridetra.DrareTia.ViewModel
                 list.Add(item);
             }
             return list;
-        }
-
-        private static string GetText(XElement parent, string name)
-        {
-            XElement el = parent.Elements().FirstOrDefault(x => x.Name.LocalName == name);
-            return el == null ? "" : el.Value.Trim();
-        }
-
-        private static decimal GetNumber(XElement parent, string name)
-        {
-            decimal value = 0;
-            decimal.TryParse(GetText(parent, name), NumberStyles.Any, CultureInfo.InvariantCulture, out value);
-            return value;
         }
 
         /// <summary>
@@ -441,7 +426,6 @@ namespace Bridetra.DrareTia.ViewModel
                 MessageBox.Show("Không thể lưu được File Excel!", BridetraLibrary.GetStringFromCurrentResource("MSG_Title_Notification"), MessageBoxButton.OK, MessageBoxImage.Exclamation);
                 return;
             }
-            EventLogModel.Instance.InsertData("ExportExcelPmkt");
             WindowSelectCur.Close();
             if (MessageBox.Show("Đã lưu xong File kết xuất, bạn có muốn mở luôn không?", BridetraLibrary.GetStringFromCurrentResource("MSG_Title_Notification"), MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)
             {

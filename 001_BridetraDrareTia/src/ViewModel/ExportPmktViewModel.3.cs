@@ -142,7 +142,7 @@ namespace Bridetra.DrareTia.ViewModel
                     wsExcel.Cell("G" + row).DataType = XLDataType.Text;
                     wsExcel.Cell("H" + row).Value = item3.Mau_So;//Mẫu số HĐ
                     wsExcel.Cell("I" + row).Value = item3.So_Seri;//Ký hiệu HĐ
-                    wsExcel.Cell("J" + row).Value = item3.So_Hoa_Don;//Số hóa đơn
+                    wsExcel.Cell("J" + row).Value = "'" + item3.So_Hoa_Don;//Số hóa đơn
                     wsExcel.Cell("J" + row).DataType = XLDataType.Text;
                     wsExcel.Cell("K" + row).Value = item3.Ngay_Hoa_Don;//Ngày hóa đơn
                     wsExcel.Cell("K" + row).DataType = XLDataType.DateTime;

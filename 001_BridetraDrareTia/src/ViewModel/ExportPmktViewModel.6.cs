@@ -41,9 +41,9 @@ namespace Bridetra.DrareTia.ViewModel
             // contain it.
             IXLWorksheet wsCopy = workbook.Worksheet("Misa");
             string colStartName = "A";
-            // The header styling spans A..AZ although data stops at AU, and the caller receives AZ
+            // The header styling spans A..AU, the last column written, and the caller receives AU
             // as the last column.
-            string colFinishName = "AZ";
+            string colFinishName = "AU";
             int rowDetail = 1;
             int row = rowDetail;
 

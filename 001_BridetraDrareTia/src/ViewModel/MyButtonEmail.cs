@@ -1,6 +1,4 @@
-using Bridetra.DrareTia.DTO.TypeDataLocal;
 using Bridetra.DrareTia.UserControlDrareTia;
-using Bridetra.DrareTia.View;
 using System.Windows.Controls;
 
 namespace Bridetra.DrareTia.ViewModel

@@ -29,12 +29,13 @@ namespace Bridetra.DrareTia.ViewModel
         }
 
         /// <summary>
-        /// Only the extension and the default save folder are set here.
+        /// The extension, the default save folder and the e-mail the file belongs to.
         /// </summary>
         public MyFileDownload(string extention, string folderDefaultSave,Email email)
         {
             Extention = extention;
             FolderDefaultSave = folderDefaultSave;
+            Email = email;
         }
 
         public string FileNameDownload { get => fileNameDownload; set => fileNameDownload = value; }

@@ -16,6 +16,10 @@ using System.Windows.Data;
 using System.Windows.Input;
 using Bridetra.DrareTia.DTO;
 using static Bridetra.Resource.PublicVariable;
+using BrowserListWindow = Bridetra.ZalneVia.BrowserListWindow;
+using LocDuLieuWindow = Bridetra.ZalneVia.LocDuLieuWindow;
+using DoiMatKhauWindow = Bridetra.ZalneVia.DoiMatKhauWindow;
+using VerifiedAccountWindow = Bridetra.BridetraSolution.VerifiedAccountWindow;
 
 
 namespace Bridetra.DrareTia.ViewModel
@@ -648,7 +652,7 @@ namespace Bridetra.DrareTia.ViewModel
             (p) =>
             {
                 (p as DoiMatKhauWindow).Close();
-                bHuyGopMa = true;
+                bHuyDoiMatKhau = true;
             });
             #endregion
 
@@ -699,6 +703,15 @@ namespace Bridetra.DrareTia.ViewModel
         #endregion
 
         #region<<<=====FUNCTIONS=====>>>
+        /// <summary>
+        /// The browser window hands its grid's double click here: it opens the selected account
+        /// for editing.
+        /// </summary>
+        public void dtgMain_MouseDoubleClick(object sender, MouseButtonEventArgs e)
+        {
+            if (EditCommand.CanExecute(null))
+                EditCommand.Execute(null);
+        }
         private void GetDataToVariable()
         {
             if (SelectedItem != null)
@@ -722,16 +735,16 @@ namespace Bridetra.DrareTia.ViewModel
         {
             if (SelectedItem != null)
                 SelectedRole = RoleModel.Instance.GetItemModel_ById(SelectedItem.Id_Role);
-            DrareTiaLib.ShowDataComboBox(f.grdMainControls, SelectedRole, ListRole, BridetraEnumListName.ROLE);
+            DrareTiaLib.ShowDataComboBox(f.grdMainControls, SelectedRole, ListRole, BridetraEnumListName.ROLE, false, false);
         }
         #region<<<=====Browser Functions=======>>>
         private void LoadDataBrowser()
         {
             ListAll = new ObservableCollection<Account>();
             #region<<<=====Thêm tài khoản hiện thời vào và quản trị nếu có=======>>>
-            // The logged-in account always comes first. Its login name is decrypted in place on
-            // the shared object before it is shown.
-            Account itemAccountCur = PublicVariable.PubAccountCurrent;
+            // The logged-in account always comes first. Its login name is decrypted on a copy, so
+            // PubAccountCurrent keeps the encrypted name the rest of the program reads.
+            Account itemAccountCur = Newtonsoft.Json.JsonConvert.DeserializeObject<Account>(Newtonsoft.Json.JsonConvert.SerializeObject(PublicVariable.PubAccountCurrent));
             itemAccountCur.Ten_Dang_Nhap = BridetraLibrary.DecryptString(itemAccountCur.Ten_Dang_Nhap);
             ListAll.Add(itemAccountCur);
             // Only network admins also see the accounts they manage. Other users see only their

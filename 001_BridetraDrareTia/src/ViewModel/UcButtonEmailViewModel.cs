@@ -2,7 +2,6 @@ using Bridetra.BaseViewModel;
 using Bridetra.DrareTia.DTO;
 using Bridetra.DrareTia.Model;
 using Bridetra.Resource;
-using OpenPop.Mime.Decode;
 using System;
 using System.Windows;
 using System.Windows.Controls;

@@ -632,7 +632,7 @@ namespace Bridetra.DrareTia.ViewModel
             Invoice invCheck = sender as Invoice;
             // The accepted choice is spread to every row with the same trimmed buyer address, and
             // the warnings are then recomputed.
-            List.Where(x => x.Dchi_Nmua.Trim().Equals(invCheck.Dchi_Nmua)).Select(S =>
+            List.Where(x => x.Dchi_Nmua.Trim().Equals(invCheck.Dchi_Nmua.Trim())).Select(S =>
             {
                 S.IsCheckDc_Nmua = invCheck.IsCheckDc_Nmua;
                 return S;
@@ -643,7 +643,7 @@ namespace Bridetra.DrareTia.ViewModel
         private void UcInvoiceViewModel_AcceptNameEvent(object sender, EventArgs e)
         {
             Invoice invCheck = sender as Invoice;
-            List.Where(x => x.Ten_Nmua.Trim().Equals(invCheck.Ten_Nmua)).Select(S =>
+            List.Where(x => x.Ten_Nmua.Trim().Equals(invCheck.Ten_Nmua.Trim())).Select(S =>
             {
                 S.IsCheckTen_Nmua = invCheck.IsCheckTen_Nmua;
                 return S;
@@ -1059,7 +1059,7 @@ namespace Bridetra.DrareTia.ViewModel
                     invNewRow.TThue_Dong = amount - (Math.Round(amount / 1.1m, 0));
                 }
                 invNewRow.DGia = invNewRow.Tien_Tthue;
-                invNewRow.MsgWarning = "Cần lấy chi tiết hóa đơn để cập nhật chính xác thông tin người mua, người bán " + invNewRow.IsExistsPdf;
+                invNewRow.MsgWarning = "Cần lấy chi tiết hóa đơn để cập nhật chính xác thông tin người mua, người bán";
 
                 invNewRow.Ten_Nban = "Meta Platforms Ireland Limited";
                 invNewRow.Dchi_Nban = "Merrion Road Dublin 4 D04 X2K5 Ireland";
@@ -1231,9 +1231,9 @@ namespace Bridetra.DrareTia.ViewModel
                 {
                     if (List.Count > 0)
                     {
-                        // The sort uses Ngay_Ky and replaces the collection, so the grid rebinds
-                        // to the new instance.
-                        List = new ObservableCollection<Invoice>(List.OrderByDescending(x => x.Ngay_Ky));
+                        // The sort uses Ngay_Hoa_Don and replaces the collection, so the grid
+                        // rebinds to the new instance.
+                        List = new ObservableCollection<Invoice>(List.OrderByDescending(x => x.Ngay_Hoa_Don));
                         BridetraLibrary.SelectFirstRowDataGrid(UcMain.dtgMain, 0);
                     }
 
@@ -2017,7 +2017,7 @@ namespace Bridetra.DrareTia.ViewModel
                         FileInfo f = new FileInfo(sFullPathFileName);
                         if (f.Exists)
                         {
-                            Process.Start(sFullPathFileName);
+                            Process.Start(new ProcessStartInfo(sFullPathFileName) { UseShellExecute = true });
                         }
                         sFullPathFileName = "";
                     }
@@ -2448,7 +2448,8 @@ namespace Bridetra.DrareTia.ViewModel
 
         public void PrintUsingSumatraPDF(string fullFilePathForPrintProcess, string printerName, CancellationToken cancellationToken)
         {
-            var localPrintServer = LocalPrintServer.GetDefaultPrintQueue();
+            var localPrintServer = new LocalPrintServer().GetPrintQueues(new[] { EnumeratedPrintQueueTypes.Local, EnumeratedPrintQueueTypes.Connections })
+                .FirstOrDefault(q => q.Name == printerName || q.FullName == printerName) ?? LocalPrintServer.GetDefaultPrintQueue();
 
             string is64 = "";
             // The printer executable is chosen from the x64 or x86 subfolder to match the process
@@ -2474,8 +2475,8 @@ namespace Bridetra.DrareTia.ViewModel
 
             // Wait until document will be added to queue or exit with timeout.
             PrintSystemJobInfo sumatraPrintJob = null;
-            // The loop polls the default queue every 50 ms until a job whose name equals the file
-            // path appears, or the printing process exits, or cancellation is requested.
+            // The loop polls the chosen printer's queue every 50 ms until a job whose name equals
+            // the file name appears, or the printing process exits, or cancellation is requested.
             while (!printingProcessInfo.HasExited && sumatraPrintJob is null)
             {
                 if (cancellationToken.IsCancellationRequested)
@@ -2487,7 +2488,7 @@ namespace Bridetra.DrareTia.ViewModel
                 foreach (PrintSystemJobInfo printJob in localPrintServer.GetPrintJobInfoCollection())
                 {
                     // Printing queue document names are the same as process input file name (see `sumatrapdf -print-to` arguments).
-                    if (printJob.Name.Substring(printJob.Name.LastIndexOf("\\") + 1) == fullFilePathForPrintProcess)
+                    if (printJob.Name.Substring(printJob.Name.LastIndexOf("\\") + 1) == Path.GetFileName(fullFilePathForPrintProcess))
                     {
                         sumatraPrintJob = printJob;
                     }

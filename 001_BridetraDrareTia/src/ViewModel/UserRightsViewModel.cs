@@ -12,7 +12,7 @@ using System.Windows.Input;
 
 namespace Bridetra.DrareTia.ViewModel
 {
-    public class UserRightsViewModel : BaseViewModel
+    public class UserRightsViewModel : BaseViewModel.BaseViewModel
     {
         public ICommand LoadedWindowCommand { get; set; }
         public ICommand SaveCommand { get; set; }

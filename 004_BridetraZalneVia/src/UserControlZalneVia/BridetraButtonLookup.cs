@@ -19,6 +19,17 @@ namespace Bridetra.ZalneVia.UserControlZalneVia
             get { return _ComboBoxFilter; }
             set { _ComboBoxFilter = value; }
         }
+        /// <summary>
+        /// The list the lookup browser opens for (read by DrareTia's BridetraControlsLib).
+        /// </summary>
+        public Bridetra.Resource.PublicVariable.BridetraEnumListName TableName { get; set; }
+        /// <summary>
+        /// Passes the item picked in a DrareTia lookup browser to ComboBoxFilter.
+        /// </summary>
+        public void Viewmodel_SelectedItemEvent(object oSelectedItem)
+        {
+            BridetraControlsLib.CallSelectedItemEvent(ComboBoxFilter, oSelectedItem);
+        }
         private void BridetraButtonLookup_Click(object sender, RoutedEventArgs e)
         {
             BridetraControlsLib.DeclareSelectedItemEvent(this);

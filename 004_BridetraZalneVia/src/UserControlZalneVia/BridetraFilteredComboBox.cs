@@ -254,6 +254,27 @@ namespace Bridetra.ZalneVia.UserControlZalneVia
         {
             BridetraControlsLib.CallSelectedItemEvent(this, oSelectedItem, oList);
         }
+        /// <summary>
+        /// The list and selected item a DrareTia caller hands over before ShowDataDefault(selected, list).
+        /// </summary>
+        public object ListLookup { get; set; }
+        public object SelectedLookup { get; set; }
+        /// <summary>
+        /// Takes the item picked in a lookup browser (DrareTia's SelectedItemEvent) into this combo.
+        /// </summary>
+        public void Viewmodel_SelectedItemEvent(object oSelectedItem)
+        {
+            BridetraControlsLib.CallSelectedItemEvent(this, oSelectedItem, ListLookup);
+        }
+        /// <summary>
+        /// Fills the items from the list when none are bound yet, then shows the selected item.
+        /// </summary>
+        public void ShowDataDefault(object _SelectedItem, object _List)
+        {
+            if (ItemsSource == null && _List is IEnumerable list)
+                ItemsSource = list;
+            ShowDataDefault(_SelectedItem);
+        }
         public void ShowDataDefault(object _SelectedItem)
         {
             string strValue = "";

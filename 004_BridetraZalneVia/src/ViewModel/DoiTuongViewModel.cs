@@ -312,6 +312,7 @@ namespace Bridetra.ZalneVia.ViewModel
             });
         }
 
+        public event SelectedItemHandler SelectedItemEvent;
         private void CallSelectedItemEvent()
         {
             if (WindowBrowserCur.BrowserListType == PublicVariable.BridetraEnumBrowserListType.SelectValueBrowserList)
@@ -321,6 +322,8 @@ namespace Bridetra.ZalneVia.ViewModel
                     // In picker mode the selection is handed to the subscriber before the window
                     // closes. If the handler throws, the window stays open.
                     base.RaiseSelectedItemLookupEvent(ListAll, SelectedItem);
+                    // DrareTia lookups subscribe here with a single-item handler.
+                    SelectedItemEvent?.Invoke(SelectedItem);
                     WindowBrowserCur.Close();
                 }
                 catch (Exception ex)

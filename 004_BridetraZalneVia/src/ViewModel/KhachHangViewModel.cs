@@ -89,10 +89,16 @@ namespace Bridetra.ZalneVia.ViewModel
             get { return _WindowBrowserCur; }
             set { _WindowBrowserCur = value; OnPropertyChanged("WindowBrowserCur"); }
         }
+        /// <summary>The partners tab shows the partners of the selected customer.</summary>
         private void GetDataToVariable()
         {
+            if (_ListDtacAll != null)
+            {
+                ListDtac = new ObservableCollection<DoiTac>(_ListDtacAll.Where(x => x.Id_Dtuong == SelectedItemMaster.Id));
+            }
         }
 
+        private ObservableCollection<DoiTac> _ListDtacAll;
         private void LoadDataDetail()
         {
             ListDtac = new ObservableCollection<DoiTac>(DoiTacModel.Instance.GetListModel());
@@ -100,6 +106,9 @@ namespace Bridetra.ZalneVia.ViewModel
         private void LoadDataBrowser()
         {
             ListAll = new ObservableCollection<DoiTuong>(DoiTuongModel.Instance.GetListModel());
+            // Every partner is read once with the customers; selecting a customer filters them.
+            LoadDataDetail();
+            _ListDtacAll = ListDtac;
         }
         /// <summary>
         /// Disables the action buttons and shows the progress bar until the load finishes. The grid

@@ -433,7 +433,7 @@ namespace Bridetra.ZalneVia.ViewModel
             // Only the main window has the language menu. Every item in it must be a MenuItem
             // whose Tag holds a culture name, because it is compared with the current thread
             // culture to set the check mark.
-            if (windowCurrent.ToString().Contains("mainCrmWindow"))
+            if (windowCurrent is MainCrmWindow)
             {
                 foreach (var item in (windowCurrent as MainCrmWindow).languageMenuItem.Items)
                 {
@@ -1023,8 +1023,8 @@ namespace Bridetra.ZalneVia.ViewModel
                 WorkerCreate.DoWork += WorkerCreate_DoWork;
                 WorkerCreate.RunWorkerCompleted += WorkerCreate_RunWorkerCompleted;
                 // Passing the IdKey as the argument makes LoadCompanyByUser take the given id
-                // instead of picking a default. It also makes CreateInterfaceByCompany skip
-                // CreateMenu, because the main menu is built only once.
+                // instead of picking a default. CreateInterfaceByCompany then keeps the main menu
+                // if it is already built, because the main menu is built only once.
                 WorkerCreate.RunWorkerAsync(PublicVariable.PubCompanyCurrent.IdKey);
             }
         }
@@ -1142,8 +1142,9 @@ namespace Bridetra.ZalneVia.ViewModel
                 {
                     //Không có công ty nào -- Thêm mới công ty
                     AddCompany();
+                    // The default lists are seeded once, in LoadCompanyByUserInThreading, after the
+                    // product database is in use.
                     bCreateNewCompany = true;
-                    MainCrmModel.Instance.GetDataListDefault(PublicVariable.PubCompanyCurrent.IdKey, PublicVariable.PubAccountCurrent.IdKey, PublicVariable.PubCompanyCurrent);
                 }
             }
             else
@@ -1269,7 +1270,7 @@ namespace Bridetra.ZalneVia.ViewModel
         #region CreateInterfaceByCompany 1
         /// <summary>
         /// Builds the side panel, and on the first load also the main menu, for PubCompanyCurrent.
-        /// idKeyCompanyLoad &gt; 0 means a company switch, so the existing menu is kept.
+        /// idKeyCompanyLoad &gt; 0 means a company switch, so an existing menu is kept.
         /// </summary>
         private void CreateInterfaceByCompany(int idKeyCompanyLoad = 0)
         {
@@ -1292,7 +1293,10 @@ namespace Bridetra.ZalneVia.ViewModel
                     }
                 }
                 CreatePanel();
-                if (idKeyCompanyLoad <= 0)
+                // The main menu is built once: on the first load, or on the first company loaded
+                // by IdKey (a company picked at start-up), while languageMenuItem still sits
+                // directly in mnuMain.
+                if (idKeyCompanyLoad <= 0 || WindowCur.mnuMain.Items.Contains(WindowCur.languageMenuItem))
                 {
                     CreateMenu();
                 }
@@ -1616,7 +1620,7 @@ namespace Bridetra.ZalneVia.ViewModel
                     stp.Orientation = Orientation.Vertical;
                     stp.Margin = new Thickness(20, 0, 14, 16);
                     List<Menu> ListItemChild = new List<Menu>(from n in LstAllItemPanel
-                                                              where n.Id_Parent_Panel == itemGroupPanel.Id|| n.IsPanel
+                                                              where n.Id_Parent_Panel == itemGroupPanel.Id && n.IsPanel
                                                               select n);
                     foreach (var itemMenu in ListItemChild)
                     {
@@ -2020,7 +2024,7 @@ namespace Bridetra.ZalneVia.ViewModel
             /***********UpgradeCommand************/
             this.UpgradeCommand = new RelayCommand<object>((p) => { return true; }, (p) =>
             {
-                Process.Start(PublicVariable.PubConstLinkUpgrade);
+                Process.Start(new System.Diagnostics.ProcessStartInfo(PublicVariable.PubConstLinkUpgrade) { UseShellExecute = true });
             });
 
             
@@ -2292,17 +2296,17 @@ namespace Bridetra.ZalneVia.ViewModel
             /***********ZaloConnectCommand************/
             this.ZaloConnectCommand = new RelayCommand<object>((p) => { return true; }, (p) =>
             {
-                Process.Start(PublicVariable.PubConstLinkZalo);
+                Process.Start(new System.Diagnostics.ProcessStartInfo(PublicVariable.PubConstLinkZalo) { UseShellExecute = true });
             });
             /***********HoTroSuDungCommand************/
             this.HoTroSuDungCommand = new RelayCommand<object>((p) => { return true; }, (p) =>
             {
-                Process.Start(PublicVariable.PubConstLinkSupport);
+                Process.Start(new System.Diagnostics.ProcessStartInfo(PublicVariable.PubConstLinkSupport) { UseShellExecute = true });
             });
             /***********HuongDanSuDungCommand************/
             this.HuongDanSuDungCommand = new RelayCommand<object>((p) => { return true; }, (p) =>
             {
-                Process.Start("https://www.youtube.com/watch?v=VIDEO_ID&list=PLAYLIST_ID&index=3");
+                Process.Start(new System.Diagnostics.ProcessStartInfo("https://www.youtube.com/watch?v=VIDEO_ID&list=PLAYLIST_ID&index=3") { UseShellExecute = true });
             });
         }
         #endregion

@@ -126,7 +126,7 @@ namespace Bridetra.ZalneVia.ViewModel
         private void HyperLink_RequestNavigate(object sender, RequestNavigateEventArgs e)
         {
             // The link opens through the shell with the system's default handler for the URI.
-            Process.Start(e.Uri.ToString());
+            Process.Start(new System.Diagnostics.ProcessStartInfo(e.Uri.ToString()) { UseShellExecute = true });
         }
 
         /// <summary>
@@ -217,16 +217,14 @@ namespace Bridetra.ZalneVia.ViewModel
                         WindowCur.tabMain.IsSelected = true;
                         WindowCur.tablDetail.Visibility = Visibility.Visible;
                         Title_Window = "Thu nhập của đối tác";
+                        // Newest customers first; the Stt numbers follow that order.
+                        ListAccountPartner = new ObservableCollection<Account>(ListAccountPartner.OrderByDescending(x => x.CreatedAt));
                         var j = 1;
                         foreach (var item in ListAccountPartner)
                         {
                             item.Stt = j;
                             j++;
                         }
-                        // OrderByDescending returns a new sequence that is not stored, so
-                        // ListAccountPartner keeps its loaded order and the Stt numbers above
-                        // follow that order.
-                        ListAccountPartner.OrderByDescending(x => x.CreatedAt);
 
                     }
                     else

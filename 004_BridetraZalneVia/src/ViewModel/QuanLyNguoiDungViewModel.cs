@@ -1286,7 +1286,7 @@ namespace Bridetra.ZalneVia.ViewModel
                 Layout.LoadStructureGridEditor(WindowEditorCur);
                 BridetraLibrary.CreateLogFile("LoadedEditWindowCommand5");
                 // Thực hiện các bước:
-                // - Bỏ người dùng chỉ định khỏi list
+                // - Bỏ người dùng chỉ định khỏi list: the list takes every account other than the selected one
                 ListNguoiQuanLy = new ObservableCollection<Account>();
                 if (!string.IsNullOrEmpty(SelectedItem.Id_Admin))
                 {
@@ -1294,7 +1294,7 @@ namespace Bridetra.ZalneVia.ViewModel
                     {
                         if (!SelectedItem.Id.Equals(item.Id) || SelectedItem.Id.Equals(item.Id_Quan_Ly))
                         {
-                            ListNguoiQuanLy.Remove(SelectedItem);
+                            ListNguoiQuanLy.Add(item);
                         }
                     }
                 }

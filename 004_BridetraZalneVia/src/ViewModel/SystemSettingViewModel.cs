@@ -579,10 +579,8 @@ namespace Bridetra.ZalneVia.ViewModel
                 button.Content = AddContentButton(item, false);
                 WindowBrowserCur.stpTreeMain.Children.Add(button);
 
-                // The counter reported in DoWork starts at 0, so percentage 1 is the second group.
-                // With fewer than two groups, btnMainFirst stays the detached Button created with
-                // the field.
-                if (isFirstRun && e.ProgressPercentage == 1)
+                // The counter reported in DoWork starts at 0, so percentage 0 is the first group.
+                if (isFirstRun && e.ProgressPercentage == 0)
                 {
                     btnMainFirst = button;
                     isFirstRun = false;

@@ -482,6 +482,7 @@ namespace Bridetra.ZalneVia.ViewModel
         /// Works only in look-up mode. It passes the chosen row to whoever opened the list and then
         /// closes the browser. In a normal list, a double click does nothing.
         /// </summary>
+        public event SelectedItemHandler SelectedItemEvent;
         private void CallSelectedItemEvent()
         {
             if (WindowBrowserCur.BrowserListType == PublicVariable.BridetraEnumBrowserListType.LookUpList)
@@ -489,6 +490,8 @@ namespace Bridetra.ZalneVia.ViewModel
                 try
                 {
                     RaiseSelectedItemLookupEvent(ListAll, SelectedItem);
+                    // DrareTia lookups subscribe here with a single-item handler.
+                    SelectedItemEvent?.Invoke(SelectedItem);
                     WindowBrowserCur.Close();
                 }
                 catch (Exception ex)

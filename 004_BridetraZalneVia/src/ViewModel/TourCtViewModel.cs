@@ -133,11 +133,11 @@ namespace Bridetra.ZalneVia.ViewModel
             int lCurRow = (sender as DataGrid).Items.IndexOf((sender as DataGrid).CurrentItem);
             (sender as DataGrid).SelectedIndex = lCurRow;
             int lCurCol = (sender as DataGrid).CurrentColumn.DisplayIndex;
-            if (lCurCol == 3 || lCurCol == WindowEditorCur.dtgDoanhThu_colThem.DisplayIndex)
+            if (lCurCol == WindowEditorCur.dtgDoanhThu_colTuyenDuong.DisplayIndex || lCurCol == WindowEditorCur.dtgDoanhThu_colThem.DisplayIndex)
             {
-                // Enter in column 3 on a row with neither a route code nor a route name ends
-                // entry: the blank row is dropped and focus jumps to the Save button.
-                if (lCurCol == 3 && string.IsNullOrEmpty(SelectedTourCt.Ma_Tuyen) && string.IsNullOrEmpty(SelectedTourCt.Ten_Tuyen))
+                // Enter in the route column on a row with neither a route code nor a route name
+                // ends entry: the blank row is dropped and focus jumps to the Save button.
+                if (lCurCol == WindowEditorCur.dtgDoanhThu_colTuyenDuong.DisplayIndex && string.IsNullOrEmpty(SelectedTourCt.Ma_Tuyen) && string.IsNullOrEmpty(SelectedTourCt.Ten_Tuyen))
                 {
                     DeleteOneRow(sender as DataGrid);
                     BridetraControlsLib.SetFocusControl(WindowEditorCur.grdActionButton, "btnSave");

@@ -354,16 +354,19 @@ namespace Bridetra.ZalneVia.ViewModel
 			string pDoi_Tuong = "";
 			// An empty string stands for "all customers" when no customer is picked.
 			if (SelectedDoiTuong != null) { pDoi_Tuong = SelectedDoiTuong.Id; }
+			// Likewise for the tour operator (staff) filter.
+			string pNhan_Vien = "";
+			if (SelectedNhanVien != null) { pNhan_Vien = SelectedNhanVien.Id; }
 			ObservableCollection<TourCt> ListTourCtTemp = new ObservableCollection<TourCt>();
 			// A value of 0 means no date filter, so the overload without Tu_Ngay and Den_Ngay is
 			// used. Any other value queries between the two dates.
 			if (Loai_Thoi_Gian == 0)
 			{
-				ListTourCtTemp = new ObservableCollection<TourCt>(TourModel.Instance.GetListCtModel(pDoi_Tuong, "", Code_Doan));
+				ListTourCtTemp = new ObservableCollection<TourCt>(TourModel.Instance.GetListCtModel(pDoi_Tuong, pNhan_Vien, Code_Doan));
 			}
 			else
 			{
-				ListTourCtTemp = new ObservableCollection<TourCt>(TourModel.Instance.GetListCtModel(Tu_Ngay, Den_Ngay, pDoi_Tuong, "", Code_Doan));
+				ListTourCtTemp = new ObservableCollection<TourCt>(TourModel.Instance.GetListCtModel(Tu_Ngay, Den_Ngay, pDoi_Tuong, pNhan_Vien, Code_Doan));
 			}
 			if (bFirstLoad)
 			{

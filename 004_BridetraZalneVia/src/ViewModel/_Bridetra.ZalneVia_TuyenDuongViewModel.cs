@@ -909,7 +909,7 @@ namespace Bridetra.ZalneVia.ViewModel
                 return;
 
             }
-            GopMaWindow svWindow = new GopMaWindow {  Viewmodel = WindowBrowserCur.Viewmodel as ChucVuViewModel, DataContext= WindowBrowserCur.Viewmodel as ChucVuViewModel };
+            GopMaWindow svWindow = new GopMaWindow {  Viewmodel = WindowBrowserCur.Viewmodel as TuyenDuongViewModel, DataContext= WindowBrowserCur.Viewmodel as TuyenDuongViewModel };
             svWindow.cbMergerListNew.TableName = PublicVariable.BridetraEnumListName.MergerListNew;
             svWindow.cbMergerListNew.IsAllowEmpty = false;
             svWindow.cbMergerListNew.IsLookUp = false;
@@ -991,7 +991,7 @@ namespace Bridetra.ZalneVia.ViewModel
             #endregion
 
             //Mở cửa sổ lọc
-            LocDuLieuWindow svWindow = new LocDuLieuWindow { Viewmodel = WindowBrowserCur.Viewmodel as BoPhanViewModel, DataContext = WindowBrowserCur.Viewmodel as BoPhanViewModel };
+            LocDuLieuWindow svWindow = new LocDuLieuWindow { Viewmodel = WindowBrowserCur.Viewmodel as TuyenDuongViewModel, DataContext = WindowBrowserCur.Viewmodel as TuyenDuongViewModel };
             svWindow.cbFieldFilter.TableName = PublicVariable.BridetraEnumListName.FieldFilter;
             svWindow.cbFieldFilter.IsAllowEmpty = false;
             svWindow.cbFieldFilter.IsLookUp = false;

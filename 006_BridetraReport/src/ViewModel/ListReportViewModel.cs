@@ -159,10 +159,9 @@ namespace Bridetra.Report.ViewModel
 
         private bool _IsFavorite;
         /// <summary>
-        /// After its first assignment, a toggle calls SaveInfoReport at once, which still writes
-        /// only when isChangeData is set.
+        /// After its first assignment, a toggle counts as a change and is saved at once.
         /// </summary>
-        public bool IsFavorite { get => _IsFavorite; set { bool tmp = IsFavorite; _IsFavorite = value; OnPropertyChanged("IsFavorite"); if (!isFirst_IsFavorite && _IsFavorite != tmp) { SaveInfoReport(); } isFirst_IsFavorite = false; } }
+        public bool IsFavorite { get => _IsFavorite; set { bool tmp = IsFavorite; _IsFavorite = value; OnPropertyChanged("IsFavorite"); if (!isFirst_IsFavorite && _IsFavorite != tmp) { isChangeData = true; SaveInfoReport(); } isFirst_IsFavorite = false; } }
 
         private bool isFirst_IsFavorite = true;
 

@@ -26,13 +26,21 @@ namespace Bridetra.Solution
         }
 
         /// <summary>
-        /// Opens the main window of the chosen product. Each product joins its main window here
-        /// (ZalneVia: MainCrmWindow of 004, DrareTia: MainWindow of 001), once its project is
-        /// referenced by this one. A product without a main window shows the product choice again.
+        /// Opens the main window of the chosen product (Ght_SanPham.Id). Each product joins its
+        /// main window here once its project is referenced by this one: ZALNEVIA opens
+        /// MainCrmWindow (004), DRARETIA opens MainWindow (001). A product without a main window
+        /// shows the product choice again.
         /// </summary>
         private void OpenMainWindowProduct(SanPham itemSanPham)
         {
             Window mainWindow = null;
+            switch (itemSanPham.Id)
+            {
+                case "ZALNEVIA":
+                    break;
+                case "DRARETIA":
+                    break;
+            }
 
             if (mainWindow == null)
             {

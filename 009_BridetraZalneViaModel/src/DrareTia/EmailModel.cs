@@ -1,4 +1,6 @@
 using Bridetra.DrareTia.DTO;
+using Bridetra.ZalneVia.Model;
+using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
 
@@ -58,6 +60,36 @@ namespace Bridetra.DrareTia.Model
                 new SqlParameter("@PdfFileBase64", SqlDbType.NVarChar, -1) { Value = item.PdfFileBase64 ?? "" }
             };
             return SqlExecute.NonQuery(query, parameters);
+        }
+
+        /// <summary>
+        /// Every mail record of the company, the deleted ones (IsActive 0) included so that a mail
+        /// deleted from the inbox is not received again; newest first.
+        /// </summary>
+        public List<Email> GetListModel(int idKey_Company)
+        {
+            List<Email> list = new List<Email>();
+            string query = @"SELECT Id_Email, IdKey_Company, DateReceived, Subject, From_Email, IsActive, IsChecked, IsCheck_Nmua, IsDownload, IsDuplicate, IsIdentify, IsToInvoice,
+                                IsManual, XmlFileName, PdfFileName, XmlFileBase64, PdfFileBase64
+                             FROM [dbo].[Email] WHERE IdKey_Company = @IdKey_Company ORDER BY DateReceived DESC";
+            DataTable data = DataProvider.Instance.ExecuteQueryWithPara(query, new SqlParameter[]
+            {
+                new SqlParameter("@IdKey_Company", SqlDbType.Int) { Value = idKey_Company }
+            });
+            foreach (DataRow row in data.Rows)
+            {
+                list.Add(new Email(row));
+            }
+            return list;
+        }
+
+        /// <summary>
+        /// Deletes the mail from the inbox: the record stays, inactive (IsActive 0).
+        /// </summary>
+        public bool DeleteModel(string id_Email)
+        {
+            return SqlExecute.NonQuery("UPDATE [dbo].[Email] SET IsActive = 0 WHERE Id_Email = @Id_Email",
+                new SqlParameter("@Id_Email", id_Email ?? ""));
         }
     }
 }

@@ -319,6 +319,38 @@ namespace Bridetra.DrareTia.Model
             return result;
         }
 
+        /// <summary>
+        /// The invoices of the current company kept in the Invoice table, of one kind (1 purchase,
+        /// 2 sold) and dated in the period (both days included; no period when fromDate is
+        /// DateTime.MinValue), read back from their JSON.
+        /// </summary>
+        public List<Invoice> GetListModel(int loai_Hoa_Don, DateTime fromDate, DateTime toDate)
+        {
+            List<Invoice> list = new List<Invoice>();
+            List<SqlParameter> parameters = new List<SqlParameter>
+            {
+                new SqlParameter("@IdKey_Company", SqlDbType.Int) { Value = PublicVariable.PubIdCompanyCurrent },
+                new SqlParameter("@Loai_Hoa_Don", SqlDbType.Int) { Value = loai_Hoa_Don }
+            };
+            string query = "SELECT Id_Email, Nguon_Hoa_Don, Json FROM [dbo].[Invoice] WHERE IdKey_Company = @IdKey_Company AND Loai_Hoa_Don = @Loai_Hoa_Don";
+            if (fromDate > DateTime.MinValue)
+            {
+                query += " AND CAST(Ngay_Hoa_Don AS date) BETWEEN CAST(@Tu_Ngay AS date) AND CAST(@Den_Ngay AS date)";
+                parameters.Add(new SqlParameter("@Tu_Ngay", SqlDbType.DateTime) { Value = fromDate });
+                parameters.Add(new SqlParameter("@Den_Ngay", SqlDbType.DateTime) { Value = toDate });
+            }
+            DataTable data = DataProvider.Instance.ExecuteQueryWithPara(query + " ORDER BY Ngay_Hoa_Don, So_Hoa_Don", parameters.ToArray());
+            foreach (DataRow row in data.Rows)
+            {
+                Invoice item = JsonConvert.DeserializeObject<Invoice>(row["Json"].ToString());
+                item.Id_Email = row["Id_Email"].ToString();
+                item.Nguon_Hoa_Don = Convert.ToInt32(row["Nguon_Hoa_Don"]);
+                item.IsSelected = false;
+                list.Add(item);
+            }
+            return list;
+        }
+
         #endregion Save..
     }
 }

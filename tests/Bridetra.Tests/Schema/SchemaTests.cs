@@ -138,15 +138,21 @@ namespace Bridetra.Tests.Schema
         /// <summary>
         /// The start-up copies each seeded setting onto the PublicVariable property its Key_Command
         /// names, and the main window binds each seeded menu row to the command its Key_Command
-        /// names; a name that does not exist breaks the start-up loop or leaves the item dead.
+        /// names; a name that does not exist breaks the start-up loop or leaves the item dead. The
+        /// category groups the code asks for by name must have rows.
         /// </summary>
         [Fact]
-        public void Every_seeded_setting_and_menu_command_names_a_member_of_the_code()
+        public void Seed_rows_match_the_names_the_code_uses()
         {
             var missing = new List<string>();
             foreach (string key in Db.Value.Seeded("Gtm_VariableList", "Key_Command").Where(k => k != ""))
                 if (typeof(Bridetra.Resource.PublicVariable).GetProperty(key)?.CanWrite != true)
                     missing.Add("Gtm_VariableList: no PublicVariable property " + key);
+            var groups = Db.Value.Seeded("Gdm_Phan_Loai", "Ma_Nhom_Phan_Loai").ToList();
+            foreach (CodeFile file in Code.Value)
+                foreach (Match m in Regex.Matches(file.Text, @"PhanLoaiModel\.Instance\.\w+\((?:[^;""]*,\s*)?""(\w+)""\s*\)"))
+                    if (!groups.Contains(m.Groups[1].Value))
+                        missing.Add($"{file.Path}: no Gdm_Phan_Loai row of group {m.Groups[1].Value}");
             string mainCrm = Code.Value.Single(f => f.Path.EndsWith("ViewModel/MainCrmViewModel.cs")).Text;
             foreach (string key in Db.Value.Seeded("Ght_Menu", "Key_Command").Where(k => k != ""))
                 if (!Regex.IsMatch(mainCrm, @"\bICommand\s+" + key + @"\b"))
