@@ -1022,8 +1022,8 @@ BEGIN
     LEFT JOIN dbo.Gdm_Nhan_Vien AS nv ON nv.Id = t.Id_Nvien_Dhanh
     LEFT JOIN dbo.Gdm_Phan_Loai AS pl ON pl.Ma_Nhom_Phan_Loai = N'LOAI_XE' AND pl.Id = t.Id_Loai_Xe
     WHERE t.IdKey_Company = @IdKey_Company
-      AND (ISNULL(@Tu_Ngay, N'') = N'' OR t.Ngay_Out >= CAST(@Tu_Ngay AS datetime))
-      AND (ISNULL(@Den_Ngay, N'') = N'' OR t.Ngay_Out <= CAST(@Den_Ngay AS datetime))
+      AND (ISNULL(@Tu_Ngay, N'') = N'' OR t.Ngay_Out >= CONVERT(datetime, @Tu_Ngay, 120))
+      AND (ISNULL(@Den_Ngay, N'') = N'' OR t.Ngay_Out <= CONVERT(datetime, @Den_Ngay, 120))
       AND (ISNULL(@id_Dtuong, N'') = N'' OR t.Id_Dtuong = @id_Dtuong)
       AND (ISNULL(@id_Nvien_Dhanh, N'') = N'' OR t.Id_Nvien_Dhanh = @id_Nvien_Dhanh)
       AND (ISNULL(@Code_Doan, N'') = N'' OR t.Code_Doan = @Code_Doan)
@@ -1095,8 +1095,8 @@ AS
 BEGIN
     SET NOCOUNT ON;
     DECLARE @Tu datetime = NULL, @Den datetime = NULL;
-    IF ISNULL(@Tu_Ngay, N'') <> N'' SET @Tu = CAST(@Tu_Ngay AS datetime);
-    IF ISNULL(@Den_Ngay, N'') <> N'' SET @Den = CAST(@Den_Ngay AS datetime);
+    IF ISNULL(@Tu_Ngay, N'') <> N'' SET @Tu = CONVERT(datetime, @Tu_Ngay, 120);
+    IF ISNULL(@Den_Ngay, N'') <> N'' SET @Den = CONVERT(datetime, @Den_Ngay, 120);
     IF @IsByHour = 0
     BEGIN
         SET @Tu = CAST(CAST(@Tu AS date) AS datetime);
@@ -1452,7 +1452,8 @@ INSERT dbo.Ght_Report (Stt_Nhom, Str_Key, Ten_Bc, Tieu_De) VALUES
     (1, N'rep_DanhMucTienTe', N'Danh mục tiền tệ', N'DANH MỤC TIỀN TỆ');
 
 -- Menus and side panel of the ZalneVia main window. Key_Command names a command of
--- MainCrmViewModel. Business functions are not in the Starter plan and are disabled when the
+-- MainCrmViewModel (ZalneVia) or MainViewModel (DrareTia, which checks the plan of its functions
+-- by these rows). Business functions are not in the Starter plan and are disabled when the
 -- licence has run out; system and account functions stay open.
 INSERT dbo.Ght_Menu (IdKey, Id, Id_Parent_Menu, Id_Parent_Panel, Key_Command, Title_Short,
                      IsMenu, IsPanel, IsParent, IsOpen, IsItem, IsItemReport,
@@ -1480,6 +1481,8 @@ INSERT dbo.Ght_Menu (IdKey, Id, Id_Parent_Menu, Id_Parent_Panel, Key_Command, Ti
     (42, N'DANH_SACH_CONG_TY', N'MNU_HETHONG', N'PNL_HETHONG', N'DanhSachCongTyViewCommand', N'Danh sách công ty', 1, 1, 0, 0, 0, 0, 1, 1, 1, 1, 0, 42, 42),
     (43, N'THIET_LAP_HE_THONG', N'MNU_HETHONG', N'PNL_HETHONG', N'ThietLapHeThongViewCommand', N'Thiết lập hệ thống', 1, 1, 0, 0, 0, 0, 1, 1, 1, 1, 0, 43, 43),
     (44, N'NHAT_KY', N'MNU_HETHONG', N'PNL_HETHONG', N'EventLogViewCommand', N'Nhật ký sử dụng', 1, 1, 0, 0, 0, 0, 1, 1, 1, 1, 0, 44, 44),
+    -- A DrareTia function (MainWindow's plan check finds it by Key_Command); no ZalneVia group.
+    (51, N'ACCOUNT_AI', N'', N'', N'AccountAiViewCommand', N'Tài khoản AI', 1, 0, 0, 0, 0, 0, 0, 1, 1, 1, 1, 0, 51),
     (71, N'NGUOI_DUNG_HIEN_THOI', N'MNU_TROGIUP', N'', N'NguoiDungHienThoiCommand', N'Người dùng hiện thời', 1, 0, 0, 0, 0, 0, 1, 1, 1, 1, 0, 0, 71),
     (72, N'THONG_TIN_TAI_KHOAN', N'MNU_TROGIUP', N'', N'AccountDetailCommand', N'Thông tin tài khoản', 1, 0, 0, 0, 0, 0, 1, 1, 1, 1, 0, 0, 72),
     (73, N'DOI_MAT_KHAU', N'MNU_TROGIUP', N'', N'ChangePasswordCommand', N'Đổi mật khẩu', 1, 0, 0, 0, 0, 0, 1, 1, 1, 1, 0, 0, 73),

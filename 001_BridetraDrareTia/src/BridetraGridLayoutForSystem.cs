@@ -209,7 +209,7 @@ namespace Bridetra.DrareTia
             }
             else if (itemVariable.ObjType == PublicVariable.BridetraEnumControlType.ButtonColor.ToString())
             {
-                Bridetra.DrareTia.UserControlDrareTia.UcButtonColor btn = new UserControlDrareTia.UcButtonColor(itemVariable.ObjValue, itemVariable.Title);
+                UcButtonColor btn = new UcButtonColor(itemVariable.ObjValue, itemVariable.Title);
                 btn.Name = itemVariable.Key_Command;
                 btn.Margin = new Thickness(0.0, 5.0, 15.0, 5.0);
                 // The colour button raises its own ContentChanged, which is passed on with the

@@ -8,6 +8,8 @@ using Bridetra.DrareTia.UserControlDrareTia;
 using Bridetra.ZalneVia.UserControlZalneVia;
 using BrowserListWindow = Bridetra.ZalneVia.BrowserListWindow;
 using WarningWindow = Bridetra.ZalneVia.WarningWindow;
+using Role = Bridetra.ZalneVia.DTO.Role;
+using DoiTuong = Bridetra.ZalneVia.DTO.DoiTuong;
 using VerifiedAccountWindow = Bridetra.BridetraSolution.VerifiedAccountWindow;
 using Bridetra.Lib;
 using Bridetra.Resource;
@@ -248,8 +250,9 @@ namespace Bridetra.DrareTia
                 }
             }
 
-            // Opens the link in the system's default handler for the URI.
-            System.Diagnostics.Process.Start(e.Uri.ToString());
+            // Opens the link in the system's default handler for the URI (on .NET a URL opens only
+            // through the shell).
+            System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(e.Uri.ToString()) { UseShellExecute = true });
         }
 
         /**

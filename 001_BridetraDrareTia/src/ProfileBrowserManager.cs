@@ -1,4 +1,5 @@
 using Bridetra.Lib;
+using Newtonsoft.Json.Linq;
 using PuppeteerSharp;
 using System;
 using System.Collections.Generic;
@@ -125,6 +126,7 @@ namespace Bridetra.DrareTia
 
                 string userDataDir = GetUserDataDir(profileId);
                 Directory.CreateDirectory(userDataDir);
+                SetPreferencesDownload(userDataDir);
 
                 List<string> args = new List<string>
                 {
@@ -186,6 +188,28 @@ namespace Bridetra.DrareTia
                 }).ConfigureAwait(false);
             }
             return page;
+        }
+
+        /// <summary>
+        /// Makes the profile save a PDF it opens (an invoice link) into the tab's download folder
+        /// instead of showing it, without asking: the keys plugins.always_open_pdf_externally and
+        /// download.prompt_for_download of the profile's Default\Preferences.
+        /// </summary>
+        private static void SetPreferencesDownload(string userDataDir)
+        {
+            try
+            {
+                string folder = Path.Combine(userDataDir, "Default");
+                string filePreferences = Path.Combine(folder, "Preferences");
+                JObject preferences = File.Exists(filePreferences) ? JObject.Parse(File.ReadAllText(filePreferences)) : new JObject();
+                preferences.Merge(JObject.Parse("{\"plugins\":{\"always_open_pdf_externally\":true},\"download\":{\"prompt_for_download\":false}}"));
+                Directory.CreateDirectory(folder);
+                File.WriteAllText(filePreferences, preferences.ToString(Newtonsoft.Json.Formatting.None));
+            }
+            catch (Exception ex)
+            {
+                BridetraLibrary.CreateLogFile(ex.ToString());
+            }
         }
 
         /// <summary>

@@ -243,11 +243,12 @@ namespace Bridetra.ZalneVia
             else if (w.ListNameWindow == PublicVariable.BridetraEnumListName.QuanLyNguoiDung)
             {
                 CreateControlOnEditWindow(w, PublicVariable.BridetraEnumControlType.TextBox, 0, "Ten_Dn_Decry", "Tên đăng nhập");
-                // The password and confirmation fields are collapsed when adding a user and
-                // visible for every other action. Their rows are still created, and as Auto rows
-                // they collapse to zero height.
-                CreateControlOnEditWindow(w, PublicVariable.BridetraEnumControlType.TextBox, 1, "Mat_Khau", "Mật khẩu","",w.EnumDataAction == PublicVariable.BridetraEnumDataAction.Add ? Visibility.Collapsed : Visibility.Visible);
-                CreateControlOnEditWindow(w, PublicVariable.BridetraEnumControlType.TextBox, 2, "Lai_Mat_Khau", "Nhập lại mật khẩu", "", w.EnumDataAction == PublicVariable.BridetraEnumDataAction.Add ? Visibility.Collapsed : Visibility.Visible);
+                // The password and confirmation fields are required when adding a user and
+                // collapsed when editing one (the update does not change the password; that is
+                // done by PasswordChange). Their rows are still created, and as Auto rows they
+                // collapse to zero height.
+                CreateControlOnEditWindow(w, PublicVariable.BridetraEnumControlType.TextBox, 1, "Mat_Khau", "Mật khẩu","",w.EnumDataAction == PublicVariable.BridetraEnumDataAction.Edit ? Visibility.Collapsed : Visibility.Visible);
+                CreateControlOnEditWindow(w, PublicVariable.BridetraEnumControlType.TextBox, 2, "Lai_Mat_Khau", "Nhập lại mật khẩu", "", w.EnumDataAction == PublicVariable.BridetraEnumDataAction.Edit ? Visibility.Collapsed : Visibility.Visible);
                 CreateControlOnEditWindow(w, PublicVariable.BridetraEnumControlType.TextBox, 3, "Ten_Hien_Thi", "Tên hiển thị");
                 CreateControlOnEditWindow(w, PublicVariable.BridetraEnumControlType.TextBox, 4, "Dia_Chi", "Địa chỉ");
                 CreateControlOnEditWindow(w, PublicVariable.BridetraEnumControlType.TextBox, 5, "Dien_Thoai", "Điện thoại");
@@ -299,7 +300,8 @@ namespace Bridetra.ZalneVia
                 CreateControlOnEditWindow(w, PublicVariable.BridetraEnumControlType.TextBox, 3, "Email", "Email");
                 CreateControlOnEditWindow(w, PublicVariable.BridetraEnumControlType.TextBox, 4, "Dien_Thoai", "Điện thoại");
                 CreateControlOnEditWindow(w, PublicVariable.BridetraEnumControlType.TextBox, 5, "Website", "Website");
-                CreateControlOnEditWindow(w, PublicVariable.BridetraEnumControlType.ComboBoxSearch, 6, "SelectedTienTe", "Đồng tiền hạch toán", "", "Ten_Tien_Te", PublicVariable.BridetraEnumListName.TienTe, ((QuanLyCongTyViewModel)w.Viewmodel).ListTienTe);
+                // No display member: the currency shows, and the filtered combo matches it, by its code (TienTe.ToString).
+                CreateControlOnEditWindow(w, PublicVariable.BridetraEnumControlType.ComboBoxSearch, 6, "SelectedTienTe", "Đồng tiền hạch toán", "Ten_Tien_Te", "", PublicVariable.BridetraEnumListName.TienTe, ((QuanLyCongTyViewModel)w.Viewmodel).ListTienTe);
                 CreateControlOnEditWindow(w, PublicVariable.BridetraEnumControlType.ComboBoxSearch, 7, "SelectedLanguage", "Ngôn ngữ mặc định", "", "DisplayName", PublicVariable.BridetraEnumListName.Language, ((QuanLyCongTyViewModel)w.Viewmodel).ListLanguage);
                 CreateControlOnEditWindow(w, PublicVariable.BridetraEnumControlType.TextBoxArea, 8, "Ghi_Chu", "Ghi chú");
             }

@@ -138,7 +138,7 @@ namespace Bridetra.DrareTia.ViewModel
                 wb_Bridetra.Cell("P" + rowDetail).DataType = XLDataType.Text;
                 wb_Bridetra.Cell("Q" + rowDetail).Value = item.Ngay_Hoa_Don;  //"Ngày hóa đơn";
                 wb_Bridetra.Cell("Q" + rowDetail).DataType = XLDataType.DateTime;
-                wb_Bridetra.Cell("R" + rowDetail).Value = BridetraLibrary.DateTimeToString(item.Ngay_Ky, true);  //"Ngày ký";
+                wb_Bridetra.Cell("R" + rowDetail).Value = item.Ngay_Ky.Date;  //"Ngày ký";
                 wb_Bridetra.Cell("R" + rowDetail).DataType = XLDataType.DateTime;
                 wb_Bridetra.Cell("S" + rowDetail).Value = "'" + item.TSuat;  //"Thuế suất";
                 wb_Bridetra.Cell("S" + rowDetail).DataType = XLDataType.Text;

@@ -217,15 +217,15 @@ namespace Bridetra.DrareTia.ViewModel
             {
                 string sPath = Environment.CurrentDirectory + "\\dmdt.xltx";
                 FileInfo fi = new FileInfo(sPath);
-                // Opens the catalogue template with its associated program; nothing happens if the
-                // template is missing.
-                if (fi.Exists) { Process.Start(sPath); }
+                // Opens the catalogue template with its associated program (through the shell, as
+                // .NET does not by default); nothing happens if the template is missing.
+                if (fi.Exists) { Process.Start(new ProcessStartInfo(sPath) { UseShellExecute = true }); }
             });
             OpenDmVtCommand = new RelayCommand<object>((p) => { return true; }, (p) =>
             {
                 string sPath = Environment.CurrentDirectory + "\\dmvt.xltx";
                 FileInfo fi = new FileInfo(sPath);
-                if (fi.Exists) { Process.Start(sPath); }
+                if (fi.Exists) { Process.Start(new ProcessStartInfo(sPath) { UseShellExecute = true }); }
             });
             AddDmDtCommand = new RelayCommand<object>((p) => { return true; }, (p) =>
             {
@@ -332,6 +332,7 @@ namespace Bridetra.DrareTia.ViewModel
                         {
 
                             string ten = Row[2].ToString().Trim();
+                            ten = ten.Replace("\n", "");
                             sErr = sErr + "\nten:" + ten;
                             string ma = Row[1].ToString().Trim();
                             ma = ma.Replace("\n", "");

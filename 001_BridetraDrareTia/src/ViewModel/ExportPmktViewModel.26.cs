@@ -179,16 +179,8 @@ namespace Bridetra.DrareTia.ViewModel
             int nNotXml = 0;
             foreach (Invoice item in ListData)
             {
-                string fileXml = "";
-                try
-                {
-                    fileXml = BridetraHttpToThue.GetFolderFileTemp(item, folderTemp) + "\\invoice.xml";
-                }
-                catch (Exception ex)
-                {
-                    BridetraLibrary.CreateLogFile("LoadListSource\n" + ex.ToString(), "");
-                }
-                if (string.IsNullOrEmpty(fileXml) || !File.Exists(fileXml))
+                string fileXml = BridetraHttpToThue.GetFolderFileTemp(item, folderTemp) + "\\invoice.xml";
+                if (!File.Exists(fileXml))
                 {
                     nNotXml++;
                 }
@@ -208,7 +200,7 @@ namespace Bridetra.DrareTia.ViewModel
         /// each a copy of the invoice with the line's goods, quantity, price, amount, rate and
         /// discount; the invoice itself when there is no XML or it holds no line.
         /// </summary>
-        public static List<Invoice> GetListLine(Invoice item, string fileXml)
+        private static List<Invoice> GetListLine(Invoice item, string fileXml)
         {
             List<Invoice> list = new List<Invoice>();
             try
@@ -546,7 +538,7 @@ namespace Bridetra.DrareTia.ViewModel
             }
         }
 
-        public static DataTable ReadTableExcel(XLWorkbook workbook)
+        private static DataTable ReadTableExcel(XLWorkbook workbook)
         {
             IXLWorksheet ws = workbook.Worksheet(1);
             int nCol = Math.Max(6, ws.LastColumnUsed() == null ? 0 : ws.LastColumnUsed().ColumnNumber());

@@ -281,6 +281,7 @@ namespace Bridetra.DrareTia.ViewModel
                 Title_Main = PublicVariable.PubCompanyNameCur;
                 BridetraLibrary.GetResourceLanguage(WindowCur, PublicVariable.PubCultureForLanguageDefault);
                 bool isShowExit = ShowNoticeLicense();
+                KhoiTaoThuMucLamViec();
                 CreateTabs();
                 IsLoadedCompany = true;
                 EventLogModel.Instance.InsertData("MainView");
@@ -330,6 +331,21 @@ namespace Bridetra.DrareTia.ViewModel
             if (!string.IsNullOrEmpty(dateShowLater))
                 date = DateTime.ParseExact(dateShowLater, "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.CurrentCulture);
             return !bool.TrueString.Equals(isShowLater) || date.AddDays(3) < BridetraLibrary.GetDatetime_UtcLocal();
+        }
+
+        /// <summary>
+        /// The working folders the tabs write into (captcha images, downloaded files, browser
+        /// profiles, logs): some of their code reads them from the working directory, some from the
+        /// program folder.
+        /// </summary>
+        private void KhoiTaoThuMucLamViec()
+        {
+            foreach (string root in new[] { Environment.CurrentDirectory, AppDomain.CurrentDomain.BaseDirectory })
+            {
+                System.IO.Directory.CreateDirectory(System.IO.Path.Combine(root, "temp", "captcha"));
+                System.IO.Directory.CreateDirectory(System.IO.Path.Combine(root, "Fb_Profiles"));
+                System.IO.Directory.CreateDirectory(System.IO.Path.Combine(root, "debug"));
+            }
         }
 
         /// <summary>

@@ -788,6 +788,9 @@ namespace Bridetra.DrareTia.ViewModel
         #region<<<=====Editor Functions===>>>
         private bool CheckValidateData()
         {
+            // The Save button asks before the editor's Loaded has handed its window over.
+            if (WindowEditorCur == null)
+                return false;
             if (WindowEditorCur.EnumDataAction == BridetraEnumDataAction.CREATED_DATA)
             {
                 if (string.IsNullOrEmpty(Ten_Dang_Nhap) || string.IsNullOrEmpty(Ten_Dang_Nhap) || string.IsNullOrEmpty(Mat_Khau) || string.IsNullOrEmpty(Mat_Khau) || string.IsNullOrEmpty(Ten_Hien_Thi) || string.IsNullOrEmpty(Ten_Hien_Thi) || string.IsNullOrEmpty(Lai_Mat_Khau) || string.IsNullOrEmpty(Lai_Mat_Khau))

@@ -26,8 +26,8 @@ namespace Bridetra.DrareTia.ViewModel
         public ICommand LoginDvcCommand { get; set; }
         public ICommand LoginTdtCommand { get; set; }
         public ICommand CancelCommand { get; set; }
-        public ICommand DownAllCommand { get; set; }
-        public ICommand DownAllDvcCommand { get; set; }
+        public ICommand ShowToKhaiCommand { get; set; }
+        public ICommand ShowToKhaiDvcCommand { get; set; }
         public ICommand ExportTdtCommand { get; set; }
         public ICommand ExportDvcCommand { get; set; }
         public ICommand LoadedShowWindowCommand { get; set; }
@@ -105,12 +105,12 @@ namespace Bridetra.DrareTia.ViewModel
                 WindowCur.tabLogin.IsSelected = true;
             });
 
-            DownAllCommand = new RelayCommand<object>((p) => { return WindowCur != null; }, (p) =>
+            ShowToKhaiCommand = new RelayCommand<object>((p) => { return WindowCur != null; }, (p) =>
             {
                 ShowToKhai(WindowCur.tabDetailGNT.IsSelected ? ListGnt : ListToKhai);
             });
 
-            DownAllDvcCommand = new RelayCommand<object>((p) => { return WindowCur != null; }, (p) =>
+            ShowToKhaiDvcCommand = new RelayCommand<object>((p) => { return WindowCur != null; }, (p) =>
             {
                 ShowToKhai(ListToKhaiDvc);
             });

@@ -546,11 +546,11 @@ namespace Bridetra.DrareTia.ViewModel
                                 string detail = BridetraHttpToThue.GetDetailInvoice(client, inv).Result;
                                 if (!detail.StartsWith("ERRO"))
                                 {
-                                    CopyInfoThue(InvoiceModel.Instance.JsonToRelateInvoice("[" + detail + "]").First(), inv);
+                                    BridetraHttpToThue.CopyInfoThue(InvoiceModel.Instance.JsonToRelateInvoice("[" + detail + "]").First(), inv);
                                 }
                             }
                         }
-                        listNotExists = SoSanhVoiThue(listLocal, listTax);
+                        listNotExists = BridetraHttpToThue.SoSanhVoiThue(listLocal, listTax);
                         foreach (Invoice item in listLocal.Where(x => x.IsExistsOnTax))
                         {
                             InvoiceModel.Instance.SaveInvoiceAndCustomer(item.Id_Email, item, null, item.Nguon_Hoa_Don);
@@ -583,59 +583,6 @@ namespace Bridetra.DrareTia.ViewModel
                 });
             })
             { IsBackground = true }.Start();
-        }
-
-        /// <summary>
-        /// Marks each kept invoice as checked with the portal, found there or not, and copies the
-        /// portal's data into the ones found. Answers the portal's invoices that are not kept.
-        /// Invoices are matched on seller tax code, series and number (leading zeros ignored).
-        /// </summary>
-        public static List<Invoice> SoSanhVoiThue(List<Invoice> listLocal, List<Invoice> listTax)
-        {
-            Dictionary<string, Invoice> dicTax = new Dictionary<string, Invoice>();
-            foreach (Invoice inv in listTax)
-            {
-                dicTax[KeyInvoice(inv)] = inv;
-            }
-            foreach (Invoice item in listLocal)
-            {
-                item.IsKtra_Thue = true;
-                item.IsExistsOnTax = false;
-                if (dicTax.TryGetValue(KeyInvoice(item), out Invoice inv))
-                {
-                    item.IsExistsOnTax = true;
-                    CopyInfoThue(inv, item);
-                    dicTax.Remove(KeyInvoice(item));
-                }
-            }
-            return dicTax.Values.ToList();
-        }
-
-        private static string KeyInvoice(Invoice inv)
-        {
-            return string.Format("{0}|{1}|{2}", (inv.Mst_Nban ?? "").Trim(), (inv.So_Seri ?? "").Trim().ToUpper(), (inv.So_Hoa_Don ?? "").Trim().TrimStart('0'));
-        }
-
-        /// <summary>
-        /// The data only the portal knows: status, processing result, authority code, signing.
-        /// </summary>
-        private static void CopyInfoThue(Invoice source, Invoice target)
-        {
-            target.Trang_Thai = source.Trang_Thai;
-            target.TThai_Xly = source.TThai_Xly;
-            if (!string.IsNullOrEmpty(source.Ma_Cqt)) target.Ma_Cqt = source.Ma_Cqt;
-            if (source.Ngay_Cap_Ma.Year > 1900) target.Ngay_Cap_Ma = source.Ngay_Cap_Ma;
-            if (source.Ngay_Ky.Year > 1900) target.Ngay_Ky = source.Ngay_Ky;
-            if (!string.IsNullOrEmpty(source.Cks_Nban)) target.Cks_Nban = source.Cks_Nban;
-            if (!string.IsNullOrEmpty(source.So_Hd_Goc))
-            {
-                target.Mau_So_Goc = source.Mau_So_Goc;
-                target.So_Seri_Goc = source.So_Seri_Goc;
-                target.So_Hd_Goc = source.So_Hd_Goc;
-                target.Ngay_Lap_Goc = source.Ngay_Lap_Goc;
-            }
-            target.IsKtra_Thue = true;
-            target.IsExistsOnTax = true;
         }
 
         /// <summary>
@@ -700,9 +647,8 @@ namespace Bridetra.DrareTia.ViewModel
                 MessageBox.Show("Không đọc được File hóa đơn!", BridetraLibrary.GetStringFromCurrentResource("MSG_Title_Notification"), MessageBoxButton.OK, MessageBoxImage.Warning);
                 return;
             }
-            List<Invoice> listNotExists = SoSanhVoiThue(new List<Invoice>(), listNew);
-            HashSet<string> keys = new HashSet<string>(_ListAll.Select(KeyInvoice));
-            listNotExists = listNotExists.Where(x => !keys.Contains(KeyInvoice(x))).ToList();
+            HashSet<string> keys = new HashSet<string>(_ListAll.Select(BridetraHttpToThue.KeyInvoice));
+            List<Invoice> listNotExists = listNew.GroupBy(BridetraHttpToThue.KeyInvoice).Select(g => g.First()).Where(x => !keys.Contains(BridetraHttpToThue.KeyInvoice(x))).ToList();
             if (listNotExists.Count == 0)
             {
                 MessageBox.Show("Các hóa đơn trong File đã có trong dữ liệu!", BridetraLibrary.GetStringFromCurrentResource("MSG_Title_Notification"), MessageBoxButton.OK, MessageBoxImage.Information);

@@ -283,9 +283,8 @@ namespace Bridetra.ZalneVia.UserControlZalneVia
                 strValue = _SelectedItem.ToString();
                 if (string.IsNullOrEmpty(strValue) && !IsAllowEmpty)
                 {
-                    // Takes the first item whose text is not empty. This assumes ItemsSource is an
-                    // ObservableCollection<object>.
-                    foreach (object item in ItemsSource as ObservableCollection<object>)
+                    // Takes the first item whose text is not empty.
+                    foreach (object item in ItemsSource)
                     {
                         if (string.IsNullOrEmpty(strValue))
                             strValue = item.ToString();

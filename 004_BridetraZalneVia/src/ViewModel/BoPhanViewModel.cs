@@ -463,7 +463,7 @@ namespace Bridetra.ZalneVia.ViewModel
                 this.WindowEditorCur = p as EditorListWindow;
                 if (this.WindowEditorCur.EnumDataAction == PublicVariable.BridetraEnumDataAction.ADD)
                 {
-                    Title_Edit = "Thêm chức vụ mới";
+                    Title_Edit = "Thêm bộ phận mới";
                 }
                 else
                 {

@@ -1010,8 +1010,8 @@ namespace Bridetra.ZalneVia.ViewModel
                 //Hiển thị tiêu đề chính
                 BridetraLibrary.GetResourceLanguage(p, Thread.CurrentThread.CurrentCulture.Name);
                 Title_Browser = "Danh mục chức vụ: F2-Thêm, F3-Sửa, F4-Lọc, F5-Làm mới, F6-Gộp mã, F8-Xóa, Esc-Thoát";
-                // Logs that the screen was opened, using the view model's type name.
-                EventLogModel.Instance.InsertData(this.ToString());
+                // Logs that the screen was opened, under its menu command name.
+                EventLogModel.Instance.InsertData("ChucVuViewCommand");
 
             });
 

@@ -532,7 +532,7 @@ namespace Bridetra.ZalneVia.ViewModel
 
                 if (SelectedPhanLoai == null)
                 {
-                    MessageBox.Show("Không được bỏ trắng trường phân loại xe!", BridetraLibrary.GetStringFromCurrentResource("MSG_Title_Notification"), MessageBoxButton.OK, MessageBoxImage.Warning);
+                    MessageBox.Show("Không được bỏ trắng trường phân loại công việc!", BridetraLibrary.GetStringFromCurrentResource("MSG_Title_Notification"), MessageBoxButton.OK, MessageBoxImage.Warning);
                     return false;
                 }
             }

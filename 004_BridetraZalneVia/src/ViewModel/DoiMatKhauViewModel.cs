@@ -177,10 +177,11 @@ namespace Bridetra.ZalneVia.ViewModel
                 _bPassWordChange = AccountModel.Instance.PasswordChange(Bridetra.Lib.BridetraLibrary.EncryptString(_Ten_Dang_Nhap.ToLower()), Bridetra.Lib.BridetraLibrary.EncryptString(Mat_Khau_Moi));
                 WindowCur.Dispatcher.Invoke(() =>
                 {
-                    if (!_bPassWordChange)
+                    if (_bPassWordChange)
                     {
                        MessageBox.Show("Mật khẩu mới đã được đổi thành công!", BridetraLibrary.GetStringFromCurrentResource("MSG_Title_Notification"), MessageBoxButton.OK, MessageBoxImage.Information);
-                       PublicVariable.PubAccountCurrent.Mat_Khau = Mat_Khau_Moi;
+                       // Mat_Khau is kept encrypted, as it is stored.
+                       PublicVariable.PubAccountCurrent.Mat_Khau = Bridetra.Lib.BridetraLibrary.EncryptString(Mat_Khau_Moi);
                        WindowCur.Close();
                     }
                     else

@@ -1134,7 +1134,7 @@ namespace Bridetra.ZalneVia.ViewModel
                 BridetraLibrary.GetResourceLanguage(p, Thread.CurrentThread.CurrentCulture.Name);
 
                 Title_Browser = "Danh mục đối tác: F2-Thêm, F3-Sửa, F4-Lọc, F5-Làm mới, F6-Gộp mã, F8-Xóa, Esc-Thoát";
-                EventLogModel.Instance.InsertData(this.ToString());
+                EventLogModel.Instance.InsertData("DoiTacViewCommand");
             });
 
             // Hàm mở window edit , quản trị thêm bản ghi

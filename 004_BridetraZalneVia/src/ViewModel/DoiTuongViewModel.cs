@@ -485,7 +485,7 @@ namespace Bridetra.ZalneVia.ViewModel
             {
                 // Saving proceeds only when GetExistsModel_ByCode returns true. On update the
                 // record's own Id is passed, and on add null is passed.
-                if (!NhanVienModel.Instance.GetExistsModel_ByCode(Ma_Doi_Tuong, null))
+                if (!DoiTuongModel.Instance.GetExistsModel_ByCode(Ma_Doi_Tuong, null))
                 {
                     MessageBox.Show(BridetraLibrary.GetStringFromCurrentResource("MSG_Notification_ExitsCode"), BridetraLibrary.GetStringFromCurrentResource("MSG_Title_Notification"), MessageBoxButton.OK, MessageBoxImage.Warning);
                     return false;
@@ -493,7 +493,7 @@ namespace Bridetra.ZalneVia.ViewModel
             }
             else if (WindowEditorCur.EnumDataAction == PublicVariable.BridetraEnumDataAction.DataUpdate)
             {
-                if (!NhanVienModel.Instance.GetExistsModel_ByCode(Ma_Doi_Tuong, SelectedItem.Id))
+                if (!DoiTuongModel.Instance.GetExistsModel_ByCode(Ma_Doi_Tuong, SelectedItem.Id))
                 {
                     MessageBox.Show(BridetraLibrary.GetStringFromCurrentResource("MSG_Notification_ExitsCode"), BridetraLibrary.GetStringFromCurrentResource("MSG_Title_Notification"), MessageBoxButton.OK, MessageBoxImage.Warning);
                     return false;

@@ -257,7 +257,7 @@ namespace Bridetra.ZalneVia.ViewModel
         private Account SaveData()
         {
             ItemAccount.Ten_Hien_Thi = Ten_Hien_Thi;
-            ItemAccount.Ten_Dang_Nhap = BridetraLibrary.EncryptString(Ten_Dang_Nhap);
+            ItemAccount.Ten_Dang_Nhap = BridetraLibrary.EncryptString(Ten_Dang_Nhap.ToLower());
             ItemAccount.Dia_Chi = Dia_Chi;
             ItemAccount.Email = Email;
             ItemAccount.Dien_Thoai = Dien_Thoai;
@@ -408,7 +408,7 @@ namespace Bridetra.ZalneVia.ViewModel
             _bCheckExistsAccount = false;
             _sMessageErro = "";
             // The login name is lowercased before encryption, so the check compares against a
-            // lowercased encrypted value, while SaveData stores the name encrypted as typed.
+            // lowercased encrypted value, as SaveData stores it.
             string pass = BridetraLibrary.EncryptString(Ten_Dang_Nhap.ToLower());
             // The account's own Id is passed so that its current login name and email do not count
             // as taken.

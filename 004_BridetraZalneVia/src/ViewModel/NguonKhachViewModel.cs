@@ -180,7 +180,7 @@ namespace Bridetra.ZalneVia.ViewModel
 
                 BridetraLibrary.GetResourceLanguage(p, System.Threading.Thread.CurrentThread.CurrentCulture.Name);
                 Title_Browser = "Danh mục nguồn khách: F2-Thêm, F3-Sửa, F4-Lọc, F5-Làm mới, F6-Gộp mã, F8-Xóa, Esc-Thoát";
-                EventLogModel.Instance.InsertData(this.ToString());
+                EventLogModel.Instance.InsertData("NguonKhachViewCommand");
             });
             #endregion
             #region AddCommand

@@ -1068,8 +1068,9 @@ namespace Bridetra.ZalneVia.ViewModel
                     Ten_Nhan_Vien = Ten_Nhan_Vien,
                     Ten_Nhan_Vien1 = Ten_Nhan_Vien1,
                     Nghe_Nghiep = Nghe_Nghiep,
-                    Id_Cvu = Id_Cvu,
-                    Id_Bphan = Id_Bphan,
+                    // Position and department come from the combo selections, as in the update.
+                    Id_Cvu = SelectedChucVu.Id,
+                    Id_Bphan = SelectedBoPhan.Id,
                     Gioi_Tinh = Gioi_Tinh,
                     Ngay_Sinh = Ngay_Sinh,
                     Noi_Sinh = Noi_Sinh,

@@ -811,12 +811,10 @@ namespace Bridetra.ZalneVia.ViewModel
                 itemCurrent.Email = Email;
                 itemCurrent.Dien_Thoai = Dien_Thoai;
                 itemCurrent.Ma_So_Thue = Ma_So_Thue;
-                // On update the currency and culture come from Ma_Tien_Te and Culture, which
-                // GetDataToVariable loaded from the selected row, not from the combo selections
-                // that insert uses.
-                itemCurrent.Ma_Tien_Te = Ma_Tien_Te;
+                // On update, as on insert, the currency and culture come from the combo selections.
+                itemCurrent.Ma_Tien_Te = SelectedTienTe.Ma_Tien_Te;
                 itemCurrent.Website = Website;
-                itemCurrent.Culture = Culture;
+                itemCurrent.Culture = SelectedLanguage.Culture;
                 itemCurrent.Ghi_Chu = Ghi_Chu;
                 itemCurrent.ModifiedBy = ModifiedBy;
                 if (CompanyModel.Instance.UpdateData(itemCurrent))

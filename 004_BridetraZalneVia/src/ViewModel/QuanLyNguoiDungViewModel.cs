@@ -766,7 +766,7 @@ namespace Bridetra.ZalneVia.ViewModel
             {
                 Account itemCurrent = List.Where(x => x.Id == SelectedItem.Id).SingleOrDefault();
                 itemCurrent.Ten_Hien_Thi = Ten_Hien_Thi;
-                itemCurrent.Ten_Dang_Nhap = BridetraLibrary.EncryptString(Ten_Dn_Decry);
+                itemCurrent.Ten_Dang_Nhap = BridetraLibrary.EncryptString(Ten_Dn_Decry.ToLower());
                 itemCurrent.Dia_Chi = Dia_Chi;
                 if (!AccountModel.Instance.CheckVerified_ById(itemCurrent.Id)) // Khi đã verified rồi thì không được update lại email
                 {
@@ -823,7 +823,7 @@ namespace Bridetra.ZalneVia.ViewModel
                             List.Add(itemSave);
                         }
                         WindowEditorCur.Close();
-                        int index = string.IsNullOrEmpty(Ten_Dn_Decry) ? 0 : List.IndexOf(List.Where(x => x.Ten_Dang_Nhap == BridetraLibrary.EncryptString(Ten_Dn_Decry)).FirstOrDefault());
+                        int index = string.IsNullOrEmpty(Ten_Dn_Decry) ? 0 : List.IndexOf(List.Where(x => x.Ten_Dang_Nhap == BridetraLibrary.EncryptString(Ten_Dn_Decry.ToLower())).FirstOrDefault());
                         BridetraLibrary.SelectFirstRowDataGrid(WindowBrowserCur.dtgMain, index);
                     }
                     WindowEditorCur.grdProBar.Visibility = Visibility.Collapsed;
@@ -1299,7 +1299,7 @@ namespace Bridetra.ZalneVia.ViewModel
                     }
                 }
                 ShowDataComboBox(WindowEditorCur);
-                BridetraControlsLib.SetFocusControl(WindowEditorCur.grdMainControls, "txtTen_Dang_Nhap");
+                BridetraControlsLib.SetFocusControl(WindowEditorCur.grdMainControls, "txtTen_Dn_Decry");
             });
 
             SaveCommand = new RelayCommand<Window>((p) =>
@@ -1420,7 +1420,7 @@ namespace Bridetra.ZalneVia.ViewModel
             }, (p) =>
             {
                 (p as DoiMatKhauWindow).Close();
-                bHuyGopMa = true;
+                bHuyDoiMatKhau = true;
             });
 
             MatKhauCuChangedCommand = new RelayCommand<PasswordBox>((p) =>

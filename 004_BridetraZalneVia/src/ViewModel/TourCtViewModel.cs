@@ -742,7 +742,7 @@ namespace Bridetra.ZalneVia.ViewModel
                 // In new mode no id is passed, so the existence check covers every record; in edit
                 // mode the tour's own id is passed. When the call returns false, the
                 // duplicate-code message is shown.
-                if (!NhanVienModel.Instance.GetExistsModel_ByCode(Code_Doan, null))
+                if (!TourModel.Instance.GetExistsModel_ByCode(Code_Doan, null))
                 {
                     MessageBox.Show(
                         BridetraLibrary.GetStringFromCurrentResource("MSG_Notification_ExitsCode"),
@@ -754,7 +754,7 @@ namespace Bridetra.ZalneVia.ViewModel
             }
             else if (WindowEditorCur.EnumDataAction == PublicVariable.BridetraEnumDataAction.editMode)
             {
-                if (!NhanVienModel.Instance.GetExistsModel_ByCode(Code_Doan, ItemTour.Id))
+                if (!TourModel.Instance.GetExistsModel_ByCode(Code_Doan, ItemTour.Id))
                 {
                     MessageBox.Show(
                         BridetraLibrary.GetStringFromCurrentResource("MSG_Notification_ExitsCode"),

@@ -37,8 +37,10 @@ namespace Bridetra.Solution
             switch (itemSanPham.Id)
             {
                 case "ZALNEVIA":
+                    mainWindow = new Bridetra.ZalneVia.MainCrmWindow();
                     break;
                 case "DRARETIA":
+                    mainWindow = new Bridetra.DrareTia.MainWindow();
                     break;
             }
 

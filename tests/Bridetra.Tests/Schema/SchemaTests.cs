@@ -97,8 +97,8 @@ namespace Bridetra.Tests.Schema
         /// <summary>
         /// Follows each SQL text that returns rows (an EXEC or a SELECT) to the first DataRow reader
         /// the code builds after it, before the next such text, and checks every column that
-        /// reader takes: against the result columns of the procedure, or against the tables and
-        /// aliases the SELECT names.
+        /// reader takes against the columns the procedure or the SELECT returns (by name or alias;
+        /// a * returns every column of its tables).
         /// </summary>
         [Fact]
         public void Every_column_a_reader_takes_is_returned()
@@ -137,7 +137,7 @@ namespace Bridetra.Tests.Schema
 
         /// <summary>
         /// The start-up copies each seeded setting onto the PublicVariable property its Key_Command
-        /// names, and the main window binds each seeded menu row to the command its Key_Command
+        /// names, and the main windows bind each seeded menu row to the command its Key_Command
         /// names; a name that does not exist breaks the start-up loop or leaves the item dead. The
         /// category groups the code asks for by name must have rows.
         /// </summary>
@@ -153,10 +153,10 @@ namespace Bridetra.Tests.Schema
                 foreach (Match m in Regex.Matches(file.Text, @"PhanLoaiModel\.Instance\.\w+\((?:[^;""]*,\s*)?""(\w+)""\s*\)"))
                     if (!groups.Contains(m.Groups[1].Value))
                         missing.Add($"{file.Path}: no Gdm_Phan_Loai row of group {m.Groups[1].Value}");
-            string mainCrm = Code.Value.Single(f => f.Path.EndsWith("ViewModel/MainCrmViewModel.cs")).Text;
+            string mainWindows = string.Join("", Code.Value.Where(f => Regex.IsMatch(f.Path, @"ViewModel/Main(Crm)?ViewModel\.cs$")).Select(f => f.Text));
             foreach (string key in Db.Value.Seeded("Ght_Menu", "Key_Command").Where(k => k != ""))
-                if (!Regex.IsMatch(mainCrm, @"\bICommand\s+" + key + @"\b"))
-                    missing.Add("Ght_Menu: no MainCrmViewModel command " + key);
+                if (!Regex.IsMatch(mainWindows, @"\bICommand\s+" + key + @"\b"))
+                    missing.Add("Ght_Menu: no main window command " + key);
             NoneMissing(missing);
         }
 
