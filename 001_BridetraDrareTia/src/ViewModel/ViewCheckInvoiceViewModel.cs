@@ -287,11 +287,11 @@ namespace Bridetra.DrareTia.ViewModel
                         }
                         else if (!SelectedItem.IsKtra_Thue)
                         {
-                            HieuLuc_Cks = "Chưa kiểm tra với dữ liệu trên hoadondientu.gdv.gov";
-                            Subject_Cks = "Chưa kiểm tra với dữ liệu trên hoadondientu.gdv.gov";
-                            Ncc_Cks = "Chưa kiểm tra với dữ liệu trên hoadondientu.gdv.gov";
-                            Serial_Cks = "Chưa kiểm tra với dữ liệu trên hoadondientu.gdv.gov";
-                            Title_HlKy = "Hiệu lực của ngày ký: Chưa kiểm tra được với dữ liệu trên hoadondientu.gdv.gov";
+                            HieuLuc_Cks = "Chưa kiểm tra với dữ liệu trên hoadondientu.gdt.gov.vn";
+                            Subject_Cks = "Chưa kiểm tra với dữ liệu trên hoadondientu.gdt.gov.vn";
+                            Ncc_Cks = "Chưa kiểm tra với dữ liệu trên hoadondientu.gdt.gov.vn";
+                            Serial_Cks = "Chưa kiểm tra với dữ liệu trên hoadondientu.gdt.gov.vn";
+                            Title_HlKy = "Hiệu lực của ngày ký: Chưa kiểm tra được với dữ liệu trên hoadondientu.gdt.gov.vn";
                             HlKy_ImgSour = bmpVerifyDis;
                             NgayCapMa_ImgSour = bmpVerifyDis;
                         }
@@ -326,7 +326,7 @@ namespace Bridetra.DrareTia.ViewModel
                             Title_NgayCapKy = "Ngày cấp mã trống - Không kiểm tra được ngày ký và ngày cấp mã";
                         }
                         else {
-                            Title_NgayCapKy = "Ngày cấp mã và ngày ký: Chưa kiểm tra được với dữ liệu trên hoadondientu.gdv.gov";
+                            Title_NgayCapKy = "Ngày cấp mã và ngày ký: Chưa kiểm tra được với dữ liệu trên hoadondientu.gdt.gov.vn";
                         }
                     }
                     // Exact text match on the processing status. In this state the invoice has no
