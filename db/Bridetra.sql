@@ -1477,6 +1477,7 @@ INSERT dbo.Ght_Menu (IdKey, Id, Id_Parent_Menu, Id_Parent_Panel, Key_Command, Ti
     (29, N'CHUC_VU', N'MNU_DANHMUC', N'PNL_DANHMUC', N'ChucVuViewCommand', N'Chức vụ', 1, 1, 0, 0, 1, 0, 0, 1, 1, 1, 1, 29, 29),
     (30, N'DAU_VIEC', N'MNU_DANHMUC', N'PNL_DANHMUC', N'DauViecViewCommand', N'Đầu việc', 1, 1, 0, 0, 1, 0, 0, 1, 1, 1, 1, 30, 30),
     (31, N'TIEN_TE', N'MNU_DANHMUC', N'PNL_DANHMUC', N'TienTeViewCommand', N'Tiền tệ', 1, 1, 0, 0, 1, 0, 0, 1, 1, 1, 1, 31, 31),
+    (32, N'BAO_CAO_DANH_MUC', N'MNU_DANHMUC', N'PNL_DANHMUC', N'BaoCaoViewCommand', N'Báo cáo danh mục', 1, 1, 0, 0, 0, 1, 0, 1, 1, 1, 1, 32, 32),
     (41, N'QUAN_LY_NGUOI_DUNG', N'MNU_HETHONG', N'PNL_HETHONG', N'QuanLyNguoiDungViewCommand', N'Quản lý người dùng', 1, 1, 0, 0, 0, 0, 1, 1, 1, 1, 0, 41, 41),
     (42, N'DANH_SACH_CONG_TY', N'MNU_HETHONG', N'PNL_HETHONG', N'DanhSachCongTyViewCommand', N'Danh sách công ty', 1, 1, 0, 0, 0, 0, 1, 1, 1, 1, 0, 42, 42),
     (43, N'THIET_LAP_HE_THONG', N'MNU_HETHONG', N'PNL_HETHONG', N'ThietLapHeThongViewCommand', N'Thiết lập hệ thống', 1, 1, 0, 0, 0, 0, 1, 1, 1, 1, 0, 43, 43),

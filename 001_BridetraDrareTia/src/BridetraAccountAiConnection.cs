@@ -134,19 +134,15 @@ namespace Bridetra.DrareTia
 
         #region Trình duyệt
         /// <summary>
-        /// A visible browser on the profile folder (created when missing). A Chrome or Edge
-        /// installed on the machine is used; without one, PuppeteerSharp's own Chrome is fetched.
+        /// A visible browser on the profile folder (created when missing), with the Chrome installed
+        /// on the machine (ProfileBrowserManager.GetChromePath: the ChromePath setting, else a usual
+        /// install place).
         /// </summary>
         private static async Task<IBrowser> LaunchBrowserAsync(string profilePath)
         {
             string userDataDir = Path.GetFullPath(profilePath);
             Directory.CreateDirectory(userDataDir);
-            string executablePath = FindLocalBrowser();
-            if (string.IsNullOrEmpty(executablePath))
-            {
-                BrowserFetcher fetcher = new BrowserFetcher();
-                executablePath = (await fetcher.DownloadAsync()).GetExecutablePath();
-            }
+            string executablePath = ProfileBrowserManager.GetChromePath();
             return await Puppeteer.LaunchAsync(new LaunchOptions
             {
                 Headless = false,
@@ -155,29 +151,6 @@ namespace Bridetra.DrareTia
                 DefaultViewport = null,
                 Args = new[] { "--no-first-run", "--no-default-browser-check", "--start-maximized" }
             });
-        }
-
-        private static string FindLocalBrowser()
-        {
-            string[] roots =
-            {
-                Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles),
-                Environment.GetFolderPath(Environment.SpecialFolder.ProgramFilesX86),
-                Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData)
-            };
-            string[] relatives =
-            {
-                Path.Combine("Google", "Chrome", "Application", "chrome.exe"),
-                Path.Combine("Microsoft", "Edge", "Application", "msedge.exe")
-            };
-            foreach (string root in roots.Where(r => !string.IsNullOrEmpty(r)))
-                foreach (string rel in relatives)
-                {
-                    string full = Path.Combine(root, rel);
-                    if (File.Exists(full))
-                        return full;
-                }
-            return "";
         }
 
         /// <summary>

@@ -860,11 +860,11 @@ namespace Bridetra.DrareTia
          */
         public static bool CheckDisabledFunction(object mainWindow, Bridetra.ZalneVia.DTO.Menu menuItem)
         {
-            // Returns true only when the menu item is outside the current plan. In that case the
-            // upgrade dialog has already been shown. The inner check is always true on first
-            // entry.
+            // Returns true only when the menu item is outside the current plan or closed by an
+            // expired licence. In that case the upgrade dialog has already been shown. The inner
+            // check is always true on first entry.
             var bIsShowMsg = false;
-            if (CheckLimitedFunction(menuItem))
+            if (CheckLimitedFunction(menuItem) || CheckExpirationDateFunction(menuItem))
             {
                 if (!bIsShowMsg)
                 {

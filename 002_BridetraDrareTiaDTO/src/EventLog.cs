@@ -64,16 +64,15 @@ namespace Bridetra.DrareTia.DTO
         /// </summary>
         public EventLog(System.Data.DataRow row)
         {
-            // IdKey, idKey_Company, RowId and LastWriteBy all go through short.Parse. A row id of
-            // 40000 throws OverflowException, and a NULL in any of them throws FormatException.
-            this.IdKey = short.Parse(row["IdKey"].ToString());
-            this.IdKey_Company = short.Parse(row["idKey_Company"].ToString());
+            // A NULL in IdKey, idKey_Company, RowId or LastWriteBy throws FormatException.
+            this.IdKey = int.Parse(row["IdKey"].ToString());
+            this.IdKey_Company = int.Parse(row["idKey_Company"].ToString());
             this.ColumnName = row["ColumnName"].ToString();
             this.TableName = row["TableName"].ToString();
-            this.RowId = short.Parse(row["RowId"].ToString());
+            this.RowId = int.Parse(row["RowId"].ToString());
             this.Command = row["Command"].ToString();
             this.LastValue = row["LastValue"].ToString();
-            this.LastWriteBy = short.Parse(row["LastWriteBy"].ToString());
+            this.LastWriteBy = int.Parse(row["LastWriteBy"].ToString());
             // The column must be a non-NULL DateTime; DBNull throws InvalidCastException.
             this.LastWriteAt = (DateTime)row["LastWriteAt"];
             // Text columns become an empty string when NULL, so these never come out null.

@@ -446,8 +446,8 @@ namespace Bridetra.DrareTia.ViewModel
         }
 
         /// <summary>
-        /// Inserts the company, links it to the account (as its owner) and to the product, and
-        /// makes it the current company. Null (after a message) when a step fails.
+        /// Inserts the company, links it to the account (as its owner) and to the product, makes it
+        /// the current company and seeds its default data. Null (after a message) when a step fails.
         /// </summary>
         private Company SaveCompany()
         {
@@ -467,6 +467,8 @@ namespace Bridetra.DrareTia.ViewModel
                 AccountSanPhamModel.Instance.InsertData(PublicVariable.PubAccountCurrent.Id, PublicVariable.PubSanPhamCurrent, 1, 0);
             PublicVariable.PubIdCompanyCurrent = idKeyNew;
             PublicVariable.PubCompanyCurrent = CompanyModel.Instance.GetListModel_ByIdKey(idKeyNew);
+            // The new company's currencies and settings are seeded from the templates, as ZalneVia does.
+            MainCrmModel.Instance.GetDataListDefault(idKeyNew, PublicVariable.PubAccountCurrent.IdKey, PublicVariable.PubCompanyCurrent);
             return item;
         }
 

@@ -221,7 +221,7 @@ namespace Bridetra.DrareTia.ViewModel
             {
                 List<Invoice> listExport = GetListSelected();
                 if (listExport.Count == 0) listExport = List.ToList();
-                ExportPmktWindow window = new ExportPmktWindow(new ObservableCollection<Invoice>(listExport), Loai_Hoa_Don == 1 ? "V" : "R", null);
+                ExportTypeWindow window = new ExportTypeWindow(new ObservableCollection<Invoice>(listExport), Loai_Hoa_Don == 1 ? "V" : "R");
                 window.Owner = BridetraLibrary.GetWindowParent(UcMain);
                 window.ShowInTaskbar = false;
                 window.ShowDialog();
@@ -251,7 +251,7 @@ namespace Bridetra.DrareTia.ViewModel
 
             HoaDonLienQuanMenuCommand = new RelayCommand<object>((p) => { return SelectedItem != null; }, (p) =>
             {
-                if (!DangNhapThue(null)) return;
+                if (!DangNhapThue(() => HoaDonLienQuanMenuCommand.Execute(null))) return;
                 HoaDonLienQuanWindow window = new HoaDonLienQuanWindow(new ObservableCollection<Invoice>() { SelectedItem });
                 window.Owner = BridetraLibrary.GetWindowParent(UcMain);
                 window.ShowInTaskbar = false;

@@ -647,7 +647,9 @@ namespace Bridetra.DrareTia.ViewModel
                         {
                             BridetraLibrary.CreateLogFile("SetStartFindTaxCode" + step.ToString() + ":" + sResult, "");
                             step++;
+                            // The retry fetches its own captcha and unlocks the form itself.
                             SetStartFindTaxCode();
+                            return;
                         }
                         if (sResult.Substring(0, 4).Equals("ERRO") && step >= 5)
                         {

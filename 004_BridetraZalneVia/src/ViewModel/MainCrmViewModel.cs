@@ -72,6 +72,7 @@ namespace Bridetra.ZalneVia.ViewModel
         public ICommand DauViecViewCommand { get; set; }
         public ICommand TourViewCommand { get; set; }
         public ICommand TourCtViewCommand { get; set; }
+        public ICommand BaoCaoViewCommand { get; set; }
         #endregion
 
         #region 3. Đối tượng
@@ -2112,6 +2113,16 @@ namespace Bridetra.ZalneVia.ViewModel
                 if (!ZalneViaLib.CheckDisabledFunction(WindowCur, TagToMenuItem(p)))
                 {
                     EventLogWindow qlcvw = new EventLogWindow();
+                    qlcvw.Show();
+                }
+
+            });
+            this.BaoCaoViewCommand = new RelayCommand<object>((p) => { return true; }, (p) =>
+            {
+                if (!ZalneViaLib.CheckDisabledFunction(WindowCur, TagToMenuItem(p)))
+                {
+                    // Group 1 (Ght_ReportGroup.Stt_Nhom) holds the catalogue reports of the lists.
+                    Bridetra.Report.ListReportWindow qlcvw = new Bridetra.Report.ListReportWindow(1);
                     qlcvw.Show();
                 }
 

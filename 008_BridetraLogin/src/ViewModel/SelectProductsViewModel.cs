@@ -178,9 +178,21 @@ namespace Bridetra.Login.ViewModel
         /// <summary>
         /// The product's own records (connection, expiry) are read by its main window from
         /// PubSanPhamCurrent; the product choice stays open but hidden (x:Name "selectProducts").
+        /// A product the account has no link to yet is linked first (no paid days), since the
+        /// main windows read that link.
         /// </summary>
         private void AccessProduct(SanPham itemSanPham)
         {
+            try
+            {
+                if (!AccountSanPhamModel.Instance.CheckExitsData(GetIdAccountFinal(), itemSanPham.Id))
+                    AccountSanPhamModel.Instance.InsertData(GetIdAccountFinal(), itemSanPham, 1, 0);
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show("void AccessProduct()\n" + ex.ToString());
+                return;
+            }
             PublicVariable.PubSanPhamCurrent = itemSanPham;
             WindowCur.Hide();
             AccessProductEvent?.Invoke(itemSanPham, new EventArgs());
