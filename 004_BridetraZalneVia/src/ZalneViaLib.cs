@@ -885,9 +885,9 @@ namespace Bridetra.ZalneVia
             bool enabled = false;      
             try 
             {
-                // The plan limit is checked first. If it blocks, the rights check below is
-                // skipped, so the user sees at most one message.
-                if(CheckLimitedFunction(menuItem) && ! enabled) 
+                // The plan limit (or an item closed by an expired licence) is checked first. If it
+                // blocks, the rights check below is skipped, so the user sees at most one message.
+                if((CheckLimitedFunction(menuItem) || CheckExpirationDateFunction(menuItem)) && ! enabled) 
                 {
                     enabled = true;
                     // This shows the modal upgrade notice and returns only after the user closes

@@ -420,7 +420,7 @@ namespace Bridetra.DrareTia.ViewModel
                 }
                 catch
                 {
-                    wsSheet1.Cell("AW" + row.ToString()).Value = item.ThTien * item.Ty_Gia;
+                    wsSheet1.Cell("AW" + row.ToString()).Value = item.ThTien * item.Ty_Gia - item.Tien_Ckkm * item.Ty_Gia;
                     wsSheet1.Cell("AW" + row.ToString()).Style.NumberFormat.Format = "#.##0";
                     wsSheet1.Cell("AW" + row.ToString()).DataType = XLDataType.Number;
                 }

@@ -23,7 +23,7 @@ namespace Bridetra.DrareTia.ViewModel
 
 			worksheet.Cell("A" + row).Value = "Mã khách \n(ma_kh)";
 			worksheet.Cell("B" + row).Value = "Người mua hàng \n(ong_ba)";
-			worksheet.Cell("C" + row).Value = "Quyển sổ \n(ma_qs";
+			worksheet.Cell("C" + row).Value = "Quyển sổ \n(ma_qs)";
 			worksheet.Cell("D" + row).Value = "Số seri \n(so_seri)";
 			worksheet.Cell("E" + row).Value = "Số chứng từ \n(so_ct)";
 			worksheet.Cell("F" + row).Value = "Ngày c.từ \n(ngay_ct)";

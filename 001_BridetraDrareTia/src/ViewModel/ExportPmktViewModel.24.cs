@@ -427,7 +427,7 @@ namespace Bridetra.DrareTia.ViewModel
                 wb_Ffin.Cell("AE" + row).DataType = XLDataType.Text;
                 wb_Ffin.Cell("AF" + row).Value = "'";
                 wb_Ffin.Cell("AF" + row).DataType = XLDataType.Text;
-                // The first branch writes Tien_Thue; the catch branch writes Tien_Tthue instead.
+                // Both branches write Tien_Thue; only the number format differs.
                 try
                 {
                     wb_Ffin.Cell("AG" + row).Value = item.Tien_Thue;
@@ -436,7 +436,7 @@ namespace Bridetra.DrareTia.ViewModel
                 }
                 catch
                 {
-                    wb_Ffin.Cell("AG" + row).Value = item.Tien_Tthue;
+                    wb_Ffin.Cell("AG" + row).Value = item.Tien_Thue;
                     wb_Ffin.Cell("AG" + row).Style.NumberFormat.Format = "#.##0,00";
                     wb_Ffin.Cell("AG" + row).DataType = XLDataType.Number;
                 }

@@ -68,7 +68,7 @@ namespace Bridetra.DrareTia.ViewModel
 			iXLWorksheet.Cell("AG" + num2).Value = "TK chiết khấu";
 			iXLWorksheet.Cell("AH" + num2).Value = "Giá tính thuế XK";
 			iXLWorksheet.Cell("AI" + num2).Value = "% thuế XK";
-			iXLWorksheet.Cell("AJ" + num2).Value = "% thuế XK";
+			iXLWorksheet.Cell("AJ" + num2).Value = "Tiền thuế XK";
 			iXLWorksheet.Cell("AK" + num2).Value = "TK thuế XK";
 			iXLWorksheet.Cell("AL" + num2).Value = "% thuế GTGT";
 			iXLWorksheet.Cell("AM" + num2).Value = "Tiền thuế GTGT";

@@ -592,7 +592,10 @@ namespace Bridetra.DrareTia.ViewModel
         {
             bool isReload = false;
             HoaDonThieuWindow window = new HoaDonThieuWindow(new ObservableCollection<Invoice>(_ListAll), listNotExists, BridetraHttpToThue.PubBridetraTaxHttpClient, tuNgay, denNgay, strWarning);
-            (window.Viewmodel as HoaDonThieuViewModel).FinishDownloadEvent += (s, e) => { isReload = true; };
+            // The dialog's own commands never close it: its view model hands the save and the
+            // exit to the caller through these events.
+            (window.Viewmodel as HoaDonThieuViewModel).FinishDownloadEvent += (s, e) => { isReload = true; window.Close(); };
+            (window.Viewmodel as HoaDonThieuViewModel).CloseDownloadEvent += (s, e) => { window.Close(); };
             window.Owner = BridetraLibrary.GetWindowParent(UcMain);
             window.ShowInTaskbar = false;
             window.ShowDialog();

@@ -422,7 +422,7 @@ namespace Bridetra.ZalneVia.ViewModel
                 SelectedPhanLoai = PhanLoaiModel.Instance.GetItemModel_ById(SelectedItem.Id_Loai_Dviec, "LOAI_DAU_VIEC");
             }
 
-            ZalneViaLib.ShowDataComboBox(f.grdMainControls, SelectedPhanLoai, ListPhanLoai, PublicVariable.BridetraEnumListName.LOAI_DVIEC, false, true);
+            ZalneViaLib.ShowDataComboBox(f.grdMainControls, SelectedPhanLoai, ListPhanLoai, PublicVariable.BridetraEnumListName.LOAI_DVIEC, false, false);
         }
 
 

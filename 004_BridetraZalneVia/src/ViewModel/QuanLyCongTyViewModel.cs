@@ -594,7 +594,7 @@ namespace Bridetra.ZalneVia.ViewModel
             {
                 SelectedLanguage = LanguageModel.Instance.GetListModel_ByCulture(SelectedItem.Culture);
             }
-            ZalneViaLib.ShowDataComboBox(f.grdMainControls, SelectedLanguage, ListLanguage, PublicVariable.BridetraEnumListName.HeThongNgoaiNgu);
+            ZalneViaLib.ShowDataComboBox(f.grdMainControls, SelectedLanguage, ListLanguage, PublicVariable.BridetraEnumListName.HeThongNgoaiNgu, true, false);
 
         }
 

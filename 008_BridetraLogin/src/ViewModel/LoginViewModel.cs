@@ -231,10 +231,16 @@ namespace Bridetra.Login.ViewModel
             {
                 AccessProductEvent?.Invoke(s, e);
             };
-            // Closing the product choice (by the user, or by a product window logging out) brings
-            // the log-in back.
+            // Closing the product choice by the user brings the log-in back. A product window that
+            // closes it while it stays shown (a company change closes every other window; log-out
+            // shows the log-in itself) leaves the log-in hidden.
             selectProductsWindow.Closed += (s, e) =>
             {
+                foreach (Window window in Application.Current.Windows)
+                {
+                    if (window != s && window.IsVisible)
+                        return;
+                }
                 if (!isClosedLogin)
                 {
                     WindowCur.Show();
