@@ -9,10 +9,6 @@ namespace Bridetra.DrareTia.DTO
     /// </summary>
     public class AccountCompany : Bridetra.BaseViewModel.BaseViewModel
     {
-        public AccountCompany()
-        {
-        }
-
         /// <summary>
         /// Builds a link from a query row joined with the company (Company_Name) and the account
         /// (Account_Name). The int columns must be non-NULL.

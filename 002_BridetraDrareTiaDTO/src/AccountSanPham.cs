@@ -9,10 +9,6 @@ namespace Bridetra.DrareTia.DTO
     /// </summary>
     public class AccountSanPham : Bridetra.BaseViewModel.BaseViewModel
     {
-        public AccountSanPham()
-        {
-        }
-
         /// <summary>
         /// Builds a subscription from a query row. So_Ngay_Hhan, So_Ngay_Sdung and EndDate must be non-
         /// NULL; NULL text becomes "".

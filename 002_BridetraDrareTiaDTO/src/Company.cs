@@ -187,13 +187,5 @@ namespace Bridetra.DrareTia.DTO
             get { return isFinished; }
             set { isFinished = value; OnPropertyChanged("IsFinished"); }
         }
-
-        /// <summary>
-        /// Company pickers show the company name.
-        /// </summary>
-        public override string ToString()
-        {
-            return Ten_Cong_Ty;
-        }
     }
 }

@@ -8,10 +8,6 @@ namespace Bridetra.DrareTia.DTO
     /// </summary>
     public class InvoiceNTNNJson : Bridetra.BaseViewModel.BaseViewModel
     {
-        public InvoiceNTNNJson()
-        {
-        }
-
         /// <summary>
         /// Builds the record from a query row; a NULL Json becomes "".
         /// </summary>

@@ -150,13 +150,5 @@ namespace Bridetra.DrareTia.DTO
             get { return modifiedBy; }
             set { modifiedBy = value; OnPropertyChanged("ModifiedBy"); }
         }
-
-        /// <summary>
-        /// Shows the display name of the login.
-        /// </summary>
-        public override string ToString()
-        {
-            return Ten_Hien_Thi;
-        }
     }
 }

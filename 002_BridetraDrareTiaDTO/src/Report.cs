@@ -9,10 +9,6 @@ namespace Bridetra.DrareTia.DTO
     /// </summary>
     public class Report : Bridetra.BaseViewModel.BaseViewModel
     {
-        public Report()
-        {
-        }
-
         /// <summary>
         /// Builds a report entry from a query row. IdKey must be non-NULL.
         /// </summary>

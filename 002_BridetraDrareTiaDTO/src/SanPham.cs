@@ -84,13 +84,5 @@ namespace Bridetra.DrareTia.DTO
             get { return isDefault; }
             set { isDefault = value; OnPropertyChanged("IsDefault"); }
         }
-
-        /// <summary>
-        /// Shows the product name.
-        /// </summary>
-        public override string ToString()
-        {
-            return Ten_San_Pham;
-        }
     }
 }

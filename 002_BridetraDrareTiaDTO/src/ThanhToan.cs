@@ -9,10 +9,6 @@ namespace Bridetra.DrareTia.DTO
     /// </summary>
     public class ThanhToan : Bridetra.BaseViewModel.BaseViewModel
     {
-        public ThanhToan()
-        {
-        }
-
         /// <summary>
         /// Builds a payment from a query row. Every column read here must be non-NULL.
         /// </summary>

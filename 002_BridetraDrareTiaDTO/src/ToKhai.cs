@@ -5,10 +5,6 @@ namespace Bridetra.DrareTia.DTO
     /// </summary>
     public class ToKhai : Bridetra.BaseViewModel.BaseViewModel
     {
-        public ToKhai()
-        {
-        }
-
         private bool isSelected;
 
         public bool IsSelected

@@ -40,14 +40,14 @@ namespace Bridetra.Lib
         /// <summary>
         /// Log folder beside the program; one file per day unless the caller names one.
         /// </summary>
-        public static string PathFolderLog = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Log");
+        private static readonly string PathFolderLog = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Log");
 
         /// <summary>
         /// The language string tables, a ResourceDictionary per culture (keys MSG_Title_Notification,
         /// MSG_Erro_AddNew, ...). A culture without its own table uses the default one.
         /// </summary>
-        public const string StrUriLanguageCulture = "pack://application:,,,/Bridetra.Resource;component/Language/StringResources.{0}.xaml";
-        public const string StrUriLanguageDefault = "pack://application:,,,/Bridetra.Resource;component/Language/StringResources.xaml";
+        private const string StrUriLanguageCulture = "pack://application:,,,/Bridetra.Resource;component/Language/StringResources.{0}.xaml";
+        private const string StrUriLanguageDefault = "pack://application:,,,/Bridetra.Resource;component/Language/StringResources.xaml";
 
         // Key material of the stored credentials. The same input always gives the same stored
         // form, because accounts are looked up by the encrypted user name.

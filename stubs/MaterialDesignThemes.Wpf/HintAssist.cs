@@ -17,9 +17,7 @@ namespace MaterialDesignThemes.Wpf
         private static readonly DependencyProperty HintAdornerProperty = DependencyProperty.RegisterAttached(
             "HintAdorner", typeof(HintAdorner), typeof(HintAssist), new PropertyMetadata(null));
 
-        public static object GetHint(DependencyObject element) => element.GetValue(HintProperty);
-
-        public static void SetHint(DependencyObject element, object value) => element.SetValue(HintProperty, value);
+        private static object GetHint(DependencyObject element) => element.GetValue(HintProperty);
 
         private static void OnHintChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {

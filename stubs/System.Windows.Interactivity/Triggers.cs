@@ -57,13 +57,6 @@ namespace System.Windows.Interactivity
         private EventInfo hookedEvent;
         private Delegate handler;
 
-        public EventTrigger() { }
-
-        public EventTrigger(string eventName)
-        {
-            EventName = eventName;
-        }
-
         public string EventName { get; set; }
 
         protected override void OnAttached()

@@ -1,7 +1,6 @@
 // Stands in for iTextSharp's text extraction (iTextSharp.text.pdf.PdfReader and
 // iTextSharp.text.pdf.parser.PdfTextExtractor), which is not served here. Only the members that
 // Bridetra.Lib.ExtraPdfInvoice calls are given; the PDF is read by PdfPig (UglyToad.PdfPig).
-using System;
 using UglyToad.PdfPig;
 
 namespace iTextSharp.text.pdf
@@ -9,7 +8,7 @@ namespace iTextSharp.text.pdf
     /// <summary>
     /// Opens a PDF file for reading; pages are numbered from 1, as in iTextSharp.
     /// </summary>
-    public class PdfReader : IDisposable
+    public class PdfReader
     {
         internal PdfDocument Document { get; private set; }
 
@@ -30,11 +29,6 @@ namespace iTextSharp.text.pdf
                 Document.Dispose();
                 Document = null;
             }
-        }
-
-        public void Dispose()
-        {
-            Close();
         }
     }
 }
