@@ -108,8 +108,8 @@ namespace Bridetra.DrareTia.DTO
         /// </summary>
         public EscapeCompany(DataRow row)
         {
-            // The key parses through short, so values above 32767 or an empty cell throw.
-            this.IdKey = short.Parse(row["idKey"].ToString());
+            // An empty key cell throws.
+            this.IdKey = int.Parse(row["idKey"].ToString());
             this.Ma_Cqt = row["ma_Cqt"].ToString();
             this.Ten_Cqt = row["ten_Cqt"].ToString();
             this.Ma_So_Thue =row["ma_So_Thue"].ToString();

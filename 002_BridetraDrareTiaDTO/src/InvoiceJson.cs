@@ -107,10 +107,9 @@ namespace Bridetra.DrareTia.DTO
         /// </summary>
         public InvoiceJson(DataRow row)
         {
-            // Both keys parse through short, so values above 32767 or an empty cell throw even
-            // though the properties are int.
-            this.IdKey =  short.Parse(row["idKey"].ToString());
-            this.IdKey_Company = short.Parse(row["idKey_Company"].ToString());
+            // An empty key cell throws.
+            this.IdKey =  int.Parse(row["idKey"].ToString());
+            this.IdKey_Company = int.Parse(row["idKey_Company"].ToString());
 
             // The bool and DateTime casts throw on a database null, so these columns must always
             // be filled for a row to load.

@@ -59,7 +59,7 @@ namespace Bridetra.DrareTia.DTO
             this.Ma_Nhom_Phan_Loai = row["ma_Nhom_Phan_Loai"].ToString();
             this.Ghi_Chu = row["ghi_Chu"].ToString();
             // A direct unboxing cast: the column must be a non-NULL 32-bit int. A short or long
-            // column throws InvalidCastException here, unlike the short.Parse route used in the
+            // column throws InvalidCastException here, unlike the int.Parse route used in the
             // other classes.
             this.CreatedBy = (int)row["createdBy"];
 

@@ -177,9 +177,8 @@ namespace Bridetra.DrareTia.DTO
         /// </summary>
         public TaxCus(DataRow row)
         {
-            // Parsing through short caps the key at 32767 even though the property is int; a
-            // larger stored value, or an empty or null cell, throws instead of loading.
-            this.IdKey = short.Parse(row["idKey"].ToString());
+            // An empty or null key cell throws instead of loading.
+            this.IdKey = int.Parse(row["idKey"].ToString());
             this.Id = row["id"].ToString();
             // ToString turns a database null into an empty string, so these text properties come
             // back empty rather than null for blank cells.
@@ -191,12 +190,12 @@ namespace Bridetra.DrareTia.DTO
             this.Ghi_Chu = row["ghi_Chu"].ToString();
             // Unlike modifiedBy, createdBy has no empty check, so a null cell here makes the parse
             // throw.
-            this.CreatedBy = short.Parse(row["createdBy"].ToString());
+            this.CreatedBy = int.Parse(row["createdBy"].ToString());
             // A null modifiedBy becomes an empty string after ToString; skipping the parse leaves
             // ModifiedBy at 0 for rows never edited.
             if (!string.IsNullOrEmpty(row["modifiedBy"].ToString()))
             {
-                this.ModifiedBy = short.Parse(row["modifiedBy"].ToString());
+                this.ModifiedBy = int.Parse(row["modifiedBy"].ToString());
 
             }
             // Direct casts need the cell to hold a real bool and DateTime; a database null arrives

@@ -57,15 +57,14 @@ namespace Bridetra.DrareTia.DTO
             this.Ma_Tien_Te = row["ma_Tien_Te"].ToString();
             this.Ten_Tien_Te = row["ten_Tien_Te"].ToString();
             this.Ghi_Chu = row["ghi_Chu"].ToString();
-            // short.Parse limits idKey_Company and createdBy to -32768..32767, and NULL throws
-            // FormatException.
-            this.IdKey_Company = short.Parse(row["idKey_Company"].ToString());
-            this.CreatedBy = short.Parse(row["createdBy"].ToString());
+            // A NULL idKey_Company or createdBy throws FormatException.
+            this.IdKey_Company = int.Parse(row["idKey_Company"].ToString());
+            this.CreatedBy = int.Parse(row["createdBy"].ToString());
 
             // A NULL modifiedBy leaves ModifiedBy at 0.
             if (!string.IsNullOrEmpty(row["modifiedBy"].ToString()))
             {
-                this.ModifiedBy = short.Parse(row["modifiedBy"].ToString());
+                this.ModifiedBy = int.Parse(row["modifiedBy"].ToString());
             }
 
             // The rate makes a round trip through text. Both ToString and Convert.ToDecimal use

@@ -117,8 +117,8 @@ namespace Bridetra.DrareTia.DTO
         /// </summary>
         public TvanList(DataRow row)
         {
-            // short.Parse limits the key to 32767 and throws on an empty or null cell.
-            this.IdKey = short.Parse(row["idKey"].ToString());
+            // An empty or null key cell throws.
+            this.IdKey = int.Parse(row["idKey"].ToString());
             this.Tvan_Code =row["Tvan_Code"].ToString();
             this.Name =row["Name"].ToString();
             this.Tvan_Mst =row["Tvan_Mst"].ToString();
@@ -129,8 +129,8 @@ namespace Bridetra.DrareTia.DTO
             // Neither createdBy nor modifiedBy is checked for empty here, so a provider row with a
             // null modifiedBy fails to load, unlike the same column in the customer and
             // flagged-company records.
-            this.CreatedBy = short.Parse(row["createdBy"].ToString());
-            this.ModifiedBy = short.Parse(row["modifiedBy"].ToString());
+            this.CreatedBy = int.Parse(row["createdBy"].ToString());
+            this.ModifiedBy = int.Parse(row["modifiedBy"].ToString());
             // Throws on a database null, since only a real bool can be unboxed.
             this.IsActive = (bool)row["isActive"];
 

@@ -797,26 +797,24 @@ namespace Bridetra.ZalneVia.DTO
         }
 
         /// <summary>
-        /// Numeric columns here are read as text and parsed as short, not unboxed. This accepts any
-        /// integer column type, but only values in -32768..32767. Larger ones throw
-        /// OverflowException.
+        /// Numeric columns here are read as text and parsed, not unboxed. This accepts any
+        /// integer column type.
         /// </summary>
         public Role(DataRow row)
         {
-            // The int key goes through short.Parse, so the column may have any integer type, but
-            // values above 32767 throw.
-            IdKey = short.Parse(row["idKey"].ToString());
+            // The int key goes through int.Parse, so the column may have any integer type.
+            IdKey = int.Parse(row["idKey"].ToString());
             Id = row["id"].ToString();
             Ten_Role = row["ten_Role"].ToString();
             Ghi_Chu = row["ghi_Chu"].ToString();
             // createdBy must be present. An empty string from DBNull throws FormatException,
             // unlike modifiedBy below.
-            CreatedBy = short.Parse(row["createdBy"].ToString());
+            CreatedBy = int.Parse(row["createdBy"].ToString());
             // Skipping the parse on an empty string is what lets a DBNull modifiedBy through.
             // ModifiedBy stays 0 in that case.
             if (!string.IsNullOrEmpty(row["modifiedBy"].ToString()))
             {
-                ModifiedBy = short.Parse(row["modifiedBy"].ToString());
+                ModifiedBy = int.Parse(row["modifiedBy"].ToString());
             }
             IsActive = (bool)row["isActive"];
         }
@@ -960,9 +958,8 @@ namespace Bridetra.ZalneVia.DTO
             // The unboxing cast needs the column to hold exactly an Int32. A short, a long or
             // DBNull throws InvalidCastException.
             IdKey = (int)row["idKey"];
-            // short.Parse caps the company key at -32768..32767 even though the property is int. A
-            // larger key throws OverflowException, and DBNull ("") throws FormatException.
-            IdKey_Company = short.Parse(row["idKey_Company"].ToString());
+            // DBNull ("") throws FormatException.
+            IdKey_Company = int.Parse(row["idKey_Company"].ToString());
             Ma_Tien_Te = row["ma_Tien_Te"].ToString();
             Ten_Tien_Te = row["ten_Tien_Te"].ToString();
             // Ty_Gia goes through a string and back. DBNull turns into "" and makes
@@ -973,13 +970,12 @@ namespace Bridetra.ZalneVia.DTO
             Id_Loai2 = row["id_Loai2"].ToString();
             Id_Loai3 = row["id_Loai3"].ToString();
             Ghi_Chu = row["ghi_Chu"].ToString();
-            // Parsed as short, so creator ids outside the short range throw OverflowException.
-            CreatedBy = short.Parse(row["createdBy"].ToString());
+            CreatedBy = int.Parse(row["createdBy"].ToString());
             // A DBNull modifiedBy turns into "" here, so the parse is skipped and ModifiedBy keeps
             // its default of 0. Zero therefore also means "never modified".
             if (!string.IsNullOrEmpty(row["modifiedBy"].ToString()))
             {
-                ModifiedBy = short.Parse(row["modifiedBy"].ToString());
+                ModifiedBy = int.Parse(row["modifiedBy"].ToString());
             }
             IsActive = (bool)row["isActive"];
         }
@@ -1363,22 +1359,17 @@ namespace Bridetra.ZalneVia.DTO
 
         /// <summary>
         /// Every column named below must exist in the row, or the indexer throws ArgumentException.
-        /// IdKey, IdKey_Company and Key_Order are parsed as short. A value above 32767, or DBNull
-        /// (which reads as ""), throws.
+        /// IdKey, IdKey_Company and Key_Order are parsed as int. DBNull (which reads as "") throws.
         /// </summary>
         public VariableList(DataRow row)
         {
-            // The int property holds what short.Parse returns, so any key read from a row fits in
-            // 16 bits.
-            IdKey = short.Parse(row["idKey"].ToString());
+            IdKey = int.Parse(row["idKey"].ToString());
             Id = row["id"].ToString();
             Id_Parent = row["id_Parent"].ToString();
-            IdKey_Company = short.Parse(row["idKey_Company"].ToString());
+            IdKey_Company = int.Parse(row["idKey_Company"].ToString());
             Key_Command = row["key_Command"].ToString();
             ObjValue = row["objValue"].ToString();
-            // Key_Order loaded from a row is limited to the short range, while a value assigned in
-            // code can be any int.
-            Key_Order = short.Parse(row["key_Order"].ToString());
+            Key_Order = int.Parse(row["key_Order"].ToString());
             Title = row["title"].ToString();
             Description = row["description"].ToString();
             // The bool casts require a real bit column value. DBNull throws InvalidCastException
