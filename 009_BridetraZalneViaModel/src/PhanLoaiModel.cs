@@ -67,7 +67,7 @@ namespace Bridetra.ZalneVia.Model
         public PhanLoai GetItemModel_ById(string id, string ma_Nhom)
         {
             PhanLoai model = new PhanLoai();
-            string query = string.Format("EXEC USP_GetListPhanLoai @Ma_Nhom = '{0}', @Id = '{1}', @CultureName = '{2}'", SqlText(ma_Nhom), SqlText(id), SqlText(PublicVariable.PubCultureForLanguageDefault));
+            string query = string.Format("EXEC USP_GetListPhanLoai @Ma_Nhom = '{0}', @Id = '{1}'", SqlText(ma_Nhom), SqlText(id));
             // Logs the exact query text before it runs.
             BridetraLibrary.CreateLogFile(query);
             var data = DataProvider.Instance.ExecuteQuery(query);
@@ -77,14 +77,6 @@ namespace Bridetra.ZalneVia.Model
             }
             return model;
 
-        }
-
-        /// <summary>
-        /// The name the invoice product uses for GetItemModel_ById.
-        /// </summary>
-        public PhanLoai GetListModel_ById(string id, string ma_Nhom)
-        {
-            return GetItemModel_ById(id, ma_Nhom);
         }
 
     }

@@ -125,12 +125,12 @@ namespace Bridetra.ZalneVia.Model
                 // the other is formatted from null into the date parameter.
                 if (tuNgay == null && denNgay == null)
                 {
-                    query = string.Format("EXEC USP_GetListTourCt @IdKey_Company = {0} , @id_Dtuong = N'{1}' , @id_Nvien_Dhanh = N'{2}' , @Code_Doan = N'{3}'",
+                    query = string.Format("EXEC USP_GetListTourCt @IdKey_Company = {0} , @id_Dtuong = N'{1}' , @id_Nvien_Dhanh = N'{2}' , @code_Doan = N'{3}'",
                         PublicVariable.PubIdCompanyCurrent, EscapeSql(id_Dtuong), EscapeSql(id_Nvien_Dhanh), EscapeSql(code_Doan));
                 }
                 else
                 {
-                    query = string.Format("EXEC USP_GetListTourCt @IdKey_Company = {0} , @Tu_Ngay = N'{1}' , @Den_Ngay = N'{2}' , @id_Dtuong = N'{3}' , @id_Nvien_Dhanh = N'{4}' , @Code_Doan = N'{5}'",
+                    query = string.Format("EXEC USP_GetListTourCt @IdKey_Company = {0} , @Tu_Ngay = N'{1}' , @Den_Ngay = N'{2}' , @id_Dtuong = N'{3}' , @id_Nvien_Dhanh = N'{4}' , @code_Doan = N'{5}'",
                         PublicVariable.PubIdCompanyCurrent, string.Format(PublicVariable.PubStrDateTimeFormatToSave, tuNgay),
                         string.Format(PublicVariable.PubStrDateTimeFormatToSave, denNgay), EscapeSql(id_Dtuong), EscapeSql(id_Nvien_Dhanh), EscapeSql(code_Doan));
                 }

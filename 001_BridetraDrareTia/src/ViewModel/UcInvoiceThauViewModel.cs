@@ -1260,7 +1260,7 @@ namespace Bridetra.DrareTia.ViewModel
 
                 if (Loai_Thoi_Gian != 0)
                 {
-                    SelectedThoiGian = PhanLoaiModel.Instance.GetListModel_ById(Loai_Thoi_Gian.ToString(), "LOAI_THOIGIAN_LOC");
+                    SelectedThoiGian = PhanLoaiModel.Instance.GetItemModel_ById(Loai_Thoi_Gian.ToString(), "LOAI_THOIGIAN_LOC");
                 }
 
                 ListNick = new ObservableCollection<Nick>(NickModel.Instance.GetListModel().ToList());
