@@ -1,13 +1,11 @@
-using System;
-using System.Net;
 using System.Net.Http;
 using System.Windows.Media;
 
 namespace Bridetra.DrareTia
 {
     /// <summary>
-    /// One session with a tax site (hoadondientu.gdt.gov.vn or tracuunnt.gdt.gov.vn): the cookies of
-    /// the session, the key of the captcha last fetched (CKey), its image, and the token given by
+    /// One session with a tax site (hoadondientu.gdt.gov.vn or tracuunnt.gdt.gov.vn), whose cookies
+    /// its handler keeps: the key of the captcha last fetched (CKey), its image, and the token given by
     /// the log-in (TokenKey), sent as a Bearer header on every later call.
     /// </summary>
     public class BridetraHttpClient : HttpClient
@@ -15,11 +13,9 @@ namespace Bridetra.DrareTia
         private string _TokenKey = "";
         private string _CKey = "";
         private ImageSource _ImgCaptchaSource;
-        private CookieContainer _Cookies;
 
         public BridetraHttpClient(HttpClientHandler handler) : base(handler)
         {
-            _Cookies = handler.CookieContainer;
         }
 
         public string TokenKey
@@ -33,6 +29,5 @@ namespace Bridetra.DrareTia
         }
         public string CKey { get => _CKey; set => _CKey = value ?? ""; }
         public ImageSource ImgCaptchaSource { get => _ImgCaptchaSource; set => _ImgCaptchaSource = value; }
-        public CookieContainer Cookies { get => _Cookies; }
     }
 }

@@ -16,8 +16,6 @@ namespace Bridetra.DrareTia
     /// </summary>
     public class ProfileBrowser
     {
-        public string ProfileId { get; set; }
-        public string UserDataDir { get; set; }
         public bool Headless { get; set; }
         public IBrowser Browser { get; set; }
     }
@@ -151,8 +149,6 @@ namespace Bridetra.DrareTia
 
                 item = new ProfileBrowser
                 {
-                    ProfileId = profileId,
-                    UserDataDir = userDataDir,
                     Headless = headless,
                     Browser = browser
                 };

@@ -163,7 +163,8 @@ namespace Bridetra.DrareTia.ViewModel
                 string sKetQua;
                 if (result.StartsWith("ERRO"))
                 {
-                    sKetQua = BridetraHttpToThue.GetMessageFromJson(result.Length > 7 ? result.Substring(7) : "", "Không tìm thấy hóa đơn!");
+                    // "ERRO: text" is the client's own message; "ERRO - json" is the portal's reply.
+                    sKetQua = result.StartsWith("ERRO:") ? result.Substring(5).Trim() : BridetraHttpToThue.GetMessageFromJson(result.Length > 7 ? result.Substring(7) : "", "Không tìm thấy hóa đơn!");
                 }
                 else
                 {

@@ -717,12 +717,7 @@ namespace Bridetra.DrareTia.ViewModel
 
         private static string GetFileEml(string idEmail)
         {
-            string name = idEmail ?? "";
-            foreach (char c in Path.GetInvalidFileNameChars())
-            {
-                name = name.Replace(c, '_');
-            }
-            return Path.Combine(FolderEmail, name + ".eml");
+            return Path.Combine(FolderEmail, GetSafeName(idEmail) + ".eml");
         }
 
         /// <summary>
