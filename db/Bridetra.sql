@@ -1408,7 +1408,8 @@ INSERT dbo.Gtm_VariableList (Id, Id_Parent, Key_Command, ObjValue, Key_Order, Ti
     (N'106', N'1', N'PubStrNumberFormatOther', N'{0:N2}', 6, N'Hiển thị số (ngoại tệ)', 0, 0, NULL, NULL, N'Ten_Loai', N'PHANLOAI_FORMATNUMBER', N'ComboBox', N'SelectedNumToStrOther');
 
 -- Program-wide settings (IsSystem = 1), read at start-up: colours of the panels, grids and mail
--- states, and the addresses the notices open (this machine until set on installation).
+-- states, the addresses the notices open (this machine until set on installation) and the
+-- mailbox domain.
 INSERT dbo.Gtm_VariableList (Id, Id_Parent, Key_Command, ObjValue, Key_Order, Title, IsParent, IsSystem, ObjType) VALUES
     (N'90', N'-1', N'', NULL, 90, N'Hệ thống', 1, 1, NULL),
     (N'901', N'90', N'PubColorGridSelectedRow', N'#FFCCE8FF', 1, N'Màu dòng được chọn', 0, 1, N'ColorPicker'),
@@ -1430,7 +1431,9 @@ INSERT dbo.Gtm_VariableList (Id, Id_Parent, Key_Command, ObjValue, Key_Order, Ti
     (N'923', N'90', N'PubConstLinkZalo', N'http://localhost/', 23, N'Trang Zalo', 0, 1, N'TextBox'),
     (N'924', N'90', N'PubConstDataPolicy', N'http://localhost/', 24, N'Chính sách dữ liệu', 0, 1, N'TextBox'),
     (N'925', N'90', N'PubConstLinkTermsPartner', N'http://localhost/', 25, N'Điều khoản đối tác', 0, 1, N'TextBox'),
-    (N'926', N'90', N'PubConstLinkServer', N'http://localhost/', 26, N'Máy chủ hóa đơn', 0, 1, N'TextBox');
+    (N'926', N'90', N'PubConstLinkServer', N'http://localhost/', 26, N'Máy chủ hóa đơn', 0, 1, N'TextBox'),
+    -- The domain of the companies' invoice mailboxes (name@domain); a placeholder until set on installation.
+    (N'927', N'90', N'PubDomainEmailReceivedEmail', N'example.com', 27, N'Tên miền email nhận hóa đơn', 0, 1, N'TextBox');
 
 -- The products offered after log-in. Both keep their data in this database; the connection
 -- values are those of DataProvider's built-in string (set the password on installation).

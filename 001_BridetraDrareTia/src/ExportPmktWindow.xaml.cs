@@ -53,5 +53,21 @@ namespace Bridetra.DrareTia
             SLoaiHDon = _SLoaiHDon;
             SelectType = _SelectType;
         }
+
+        public void chkCheckAll_Checked(object sender, RoutedEventArgs e)
+        {
+            foreach (Invoice item in dtgMain.ItemsSource)
+            {
+                item.IsSelected = true;
+            }
+        }
+
+        public void chkCheckAll_Unchecked(object sender, RoutedEventArgs e)
+        {
+            foreach (Invoice item in dtgMain.ItemsSource)
+            {
+                item.IsSelected = false;
+            }
+        }
     }
 }

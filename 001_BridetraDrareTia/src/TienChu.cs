@@ -17,9 +17,7 @@ namespace Bridetra.DrareTia
             {
                 return "Không" + strTail;
             }
-            bool isAm = soTien < 0;
-            // long.MinValue has no positive counterpart, so the magnitude is kept unsigned.
-            ulong so = isAm ? (ulong)(-(soTien + 1)) + 1 : (ulong)soTien;
+            long so = soTien;
 
             // Groups of three digits from the right: units, thousands, millions, ...
             int[] nhom = new int[DonVi.Length];
@@ -44,10 +42,6 @@ namespace Bridetra.DrareTia
             }
 
             ketQua = ketQua.Trim();
-            if (isAm)
-            {
-                ketQua = "âm " + ketQua;
-            }
             return char.ToUpper(ketQua[0]) + ketQua.Substring(1) + strTail;
         }
 

@@ -852,7 +852,7 @@ namespace Bridetra.ZalneVia
         /// Blocks only when a rights record exists for this user and item, recognised by a
         /// non-empty Id_Account, and that record denies access. With no record, access is allowed.
         /// </summary>
-        static bool CheckRightsFunction(DTO.Menu menuItem)
+        public static bool CheckRightsFunction(DTO.Menu menuItem)
         {
           
             bool rightResult = false;

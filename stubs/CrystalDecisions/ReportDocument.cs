@@ -35,11 +35,6 @@ namespace CrystalDecisions.CrystalReports.Engine
             parameterValues[name] = val;
         }
 
-        public object GetParameterValue(string name)
-        {
-            return parameterValues.TryGetValue(name, out object val) ? val : null;
-        }
-
         public void PrintToPrinter(PrinterSettings printerSettings, PageSettings pageSettings, bool reformatReportPageSettings)
         {
             // No layout engine: nothing is printed.

@@ -186,10 +186,13 @@ namespace Bridetra.DrareTia.ViewModel
                 }
                 foreach (Invoice line in GetListLine(item, fileXml))
                 {
+                    // Every line is checked for export when the lines are loaded.
+                    line.IsSelected = true;
                     list.Add(line);
                 }
             }
             ListSource = list;
+            WindowBrowserCur.chkCheckAll.IsChecked = true;
             WindowBrowserCur.lblValueRecord.Text = ListSource.Count.ToString();
             ProcessDetail = nNotXml == 0 ? "" : string.Format("Còn {0} hóa đơn chưa có File .Xml (chưa có chi tiết hàng hóa), bấm Làm mới để tải!", nNotXml);
             SetStatus(false);
@@ -383,7 +386,7 @@ namespace Bridetra.DrareTia.ViewModel
         /// </summary>
         private void ExportDetail(string id_Loai_Bk)
         {
-            if (ListSource == null || ListSource.Count == 0)
+            if (ListSource == null || !ListSource.Any(x => x.IsSelected))
             {
                 MessageBox.Show("Không có dữ liệu để kết xuất!", BridetraLibrary.GetStringFromCurrentResource("MSG_Title_Notification"), MessageBoxButton.OK, MessageBoxImage.Warning);
                 return;
@@ -397,12 +400,12 @@ namespace Bridetra.DrareTia.ViewModel
         }
 
         /// <summary>
-        /// Builds the workbook of the chosen software and layout from the lines, saves it under
-        /// Path_Save_File and offers to open it.
+        /// Builds the workbook of the chosen software and layout from the checked lines, saves it
+        /// under Path_Save_File and offers to open it.
         /// </summary>
         private void ExportExcel()
         {
-            XLWorkbook workbook = GetWb_Export(ListSource, Loai_Ra_Vao);
+            XLWorkbook workbook = GetWb_Export(new ObservableCollection<Invoice>(ListSource.Where(x => x.IsSelected)), Loai_Ra_Vao);
             if (workbook == null)
             {
                 MessageBox.Show("Phần mềm kế toán này chưa có mẫu kết xuất!", BridetraLibrary.GetStringFromCurrentResource("MSG_Title_Notification"), MessageBoxButton.OK, MessageBoxImage.Warning);

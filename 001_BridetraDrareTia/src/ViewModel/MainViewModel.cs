@@ -26,6 +26,7 @@ using QuanLyCongTyViewModel = Bridetra.ZalneVia.ViewModel.QuanLyCongTyViewModel;
 using Menu = Bridetra.ZalneVia.DTO.Menu;
 using TienTe = Bridetra.ZalneVia.DTO.TienTe;
 using VariableList = Bridetra.ZalneVia.DTO.VariableList;
+using ZalneViaLib = Bridetra.ZalneVia.ZalneViaLib;
 
 namespace Bridetra.DrareTia.ViewModel
 {
@@ -155,7 +156,11 @@ namespace Bridetra.DrareTia.ViewModel
             PublicVariable.PubCultureForLanguageDefault = companyCurrent.Culture;
             if (string.IsNullOrEmpty(PublicVariable.PubCultureForLanguageDefault))
                 PublicVariable.PubCultureForLanguageDefault = Thread.CurrentThread.CurrentCulture.Name;
-            PublicVariable.PubEmailRecevedInvoice = string.Format("{0}@{1}", companyCurrent.Email, PublicVariable.PubDomainEmailReceivedEmail);
+            // A company without a mailbox name (set in the company list) has no receiving address.
+            PublicVariable.PubEmailRecevedInvoice = string.IsNullOrEmpty(companyCurrent.Email) ? "" : string.Format("{0}@{1}", companyCurrent.Email, PublicVariable.PubDomainEmailReceivedEmail);
+            // The tax portal session belongs to the company that logged in: the next portal job
+            // asks for the log-in of this company's tax code.
+            BridetraHttpToThue.PubBridetraTaxHttpClient = null;
             // Amounts keep no decimals in VND; every other currency shows two.
             if (PublicVariable.PubDefaultCurrency.Equals("VND"))
             {
@@ -356,9 +361,24 @@ namespace Bridetra.DrareTia.ViewModel
         {
             WindowCur.tabDashboard.Content = new UcDashboard();
             WindowCur.tabInvoice.Content = new UcInvoice();
-            WindowCur.tabInvoiceThau.Content = new UcInvoiceThau();
+            WindowCur.tabInvoiceThau.Content = LoadedOnce(new UcInvoiceThau(), uc => uc.Viewmodel.LoadedWindowCommand);
             WindowCur.tabEmail.Content = new UcEmail();
             WindowCur.tabMain.SelectedItem = WindowCur.tabInvoice;
+        }
+
+        /// <summary>
+        /// The tab raises Loaded each time it is shown again; the work area is set up on the first.
+        /// </summary>
+        private static T LoadedOnce<T>(T uc, Func<T, ICommand> command) where T : UserControl
+        {
+            RoutedEventHandler loaded = null;
+            loaded = (s, e) =>
+            {
+                uc.Loaded -= loaded;
+                command(uc).Execute(uc);
+            };
+            uc.Loaded += loaded;
+            return uc;
         }
 
         /// <summary>
@@ -375,7 +395,8 @@ namespace Bridetra.DrareTia.ViewModel
         }
 
         /// <summary>
-        /// A function outside the current plan shows the upgrade notice and is not opened. Only
+        /// A function outside the current plan shows the upgrade notice, and one the user has no
+        /// right to (Ght_UserRights) the refusal, as ZalneVia's menu does; neither is opened. Only
         /// functions listed in Ght_Menu are checked.
         /// </summary>
         private bool CheckDisabledFunction(object p)
@@ -384,7 +405,12 @@ namespace Bridetra.DrareTia.ViewModel
             Menu menuItem = ListMenu.Where(x => x.Key_Command == key).FirstOrDefault();
             if (menuItem == null)
                 return false;
-            return DrareTiaLib.CheckDisabledFunction(WindowCur, menuItem);
+            if (DrareTiaLib.CheckDisabledFunction(WindowCur, menuItem))
+                return true;
+            if (!ZalneViaLib.CheckRightsFunction(menuItem))
+                return false;
+            MessageBox.Show("Bạn không có quyền truy cập chức năng này!", BridetraLibrary.GetStringFromCurrentResource("MSG_Title_Notification"), MessageBoxButton.OK, MessageBoxImage.Warning);
+            return true;
         }
 
         private void CloseWindowProject()
@@ -573,8 +599,14 @@ namespace Bridetra.DrareTia.ViewModel
                     Worker.RunWorkerAsync();
                 }
             });
+            // The account's company limit, as the company list applies it.
             this.AddCompanyViewCommand = new RelayCommand<object>((p) => { return true; }, (p) =>
             {
+                if (ListCompany.Count >= PublicVariable.PubAccountCurrent.CompanyNumber)
+                {
+                    MessageBox.Show(string.Format("Bạn chỉ tạo được tối đa {0} công ty, nếu cần tạo thêm xin vui lòng liên hệ tới bộ phận hỗ trợ!", PublicVariable.PubAccountCurrent.CompanyNumber), BridetraLibrary.GetStringFromCurrentResource("MSG_Title_Notification"), MessageBoxButton.OK, MessageBoxImage.Warning);
+                    return;
+                }
                 AddCompany();
                 if (bCreateNewCompany)
                     CreateInterfaceByCompany();

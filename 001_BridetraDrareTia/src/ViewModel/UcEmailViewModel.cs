@@ -145,6 +145,8 @@ namespace Bridetra.DrareTia.ViewModel
                 (p) => { return p != null; },
                 (p) =>
                 {
+                    // Loaded runs again each time the tab is shown; the list is set up once.
+                    if (UcMain != null) return;
                     UcMain = p as UcEmail;
                     EmailReceived = PubEmailRecevedInvoice;
                     ShowEmail(null);

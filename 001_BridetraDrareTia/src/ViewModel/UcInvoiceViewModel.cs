@@ -197,6 +197,12 @@ namespace Bridetra.DrareTia.ViewModel
             DownloadAllCommand = new RelayCommand<object>((p) => { return List != null && List.Count > 0; }, (p) =>
             {
                 if (GetListSelected().Count == 0) UcMain.chkCheckAll.IsChecked = true;
+                // A Starter plan downloads at most 3 invoices at once, as on the contractor screen.
+                if (GetListSelected().Count > 3 && PubVersionCurrent == BridetraEnumVersion.Free)
+                {
+                    DrareTiaLib.ThongBaoGoiStarter(UcMain, "", "");
+                    return;
+                }
                 if (!DangNhapThue(DownloadXml)) return;
                 DownloadXml();
             });
@@ -245,6 +251,10 @@ namespace Bridetra.DrareTia.ViewModel
                 window.Owner = BridetraLibrary.GetWindowParent(UcMain);
                 window.ShowInTaskbar = false;
                 window.ShowDialog();
+                // The accepted buyer names and addresses are kept with the invoices.
+                foreach (Invoice item in ListAccepted.Distinct())
+                    InvoiceModel.Instance.UpdateJson(item);
+                ListAccepted.Clear();
                 InvoiceModel.Instance.GetContentWarning(List);
                 TinhTongTien();
             });
@@ -804,26 +814,29 @@ namespace Bridetra.DrareTia.ViewModel
         #endregion
 
         #region Events
+        /// <summary>The invoices whose accepted buyer name or address changed in the check window.</summary>
+        private readonly List<Invoice> ListAccepted = new List<Invoice>();
+
         private void UcInvoiceViewModel_AcceptAddressEvent(object sender, EventArgs e)
         {
             Invoice invCheck = sender as Invoice;
             // The accepted choice is spread to every row with the same buyer address.
-            List.Where(x => (x.Dchi_Nmua ?? "").Trim().Equals((invCheck.Dchi_Nmua ?? "").Trim())).Select(S =>
+            ListAccepted.AddRange(List.Where(x => (x.Dchi_Nmua ?? "").Trim().Equals((invCheck.Dchi_Nmua ?? "").Trim())).Select(S =>
             {
                 S.IsCheckDc_Nmua = invCheck.IsCheckDc_Nmua;
                 return S;
-            }).ToList();
+            }).ToList());
             InvoiceModel.Instance.GetContentWarning(List);
         }
 
         private void UcInvoiceViewModel_AcceptNameEvent(object sender, EventArgs e)
         {
             Invoice invCheck = sender as Invoice;
-            List.Where(x => (x.Ten_Nmua ?? "").Trim().Equals((invCheck.Ten_Nmua ?? "").Trim())).Select(S =>
+            ListAccepted.AddRange(List.Where(x => (x.Ten_Nmua ?? "").Trim().Equals((invCheck.Ten_Nmua ?? "").Trim())).Select(S =>
             {
                 S.IsCheckTen_Nmua = invCheck.IsCheckTen_Nmua;
                 return S;
-            }).ToList();
+            }).ToList());
             InvoiceModel.Instance.GetContentWarning(List);
         }
         #endregion

@@ -706,11 +706,10 @@ namespace Bridetra.ZalneVia.ViewModel
             {
                 // The limit counts ListAll, all companies loaded for this user, not the filtered
                 // List. With CompanyNumber 3 and three companies loaded, a fourth insert is
-                // refused. The message shows the current count, which equals the limit only when
-                // the count reaches it exactly.
+                // refused.
                 if (ListAll.Count >= PublicVariable.PubAccountCurrent.CompanyNumber)
                 {
-                    string Content = string.Format("Bạn chỉ tạo được tối đa {0} công ty, nếu cần tạo thêm xin vui lòng liên hệ tới bộ phận hỗ trợ!", ListAll.Count);
+                    string Content = string.Format("Bạn chỉ tạo được tối đa {0} công ty, nếu cần tạo thêm xin vui lòng liên hệ tới bộ phận hỗ trợ!", PublicVariable.PubAccountCurrent.CompanyNumber);
                     MessageBox.Show(Content, BridetraLibrary.GetStringFromCurrentResource("MSG_Title_Notification"), MessageBoxButton.OK, MessageBoxImage.Warning);
                     return false;
                 }

@@ -1,6 +1,7 @@
 using Bridetra.DrareTia.DTO;
 using Bridetra.Resource;
 using Bridetra.ZalneVia.Model;
+using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
@@ -29,13 +30,16 @@ namespace Bridetra.DrareTia.Model
         /// <summary>
         /// Every read returns the role name and the subscription figures of the account's product
         /// links (of its admin for a staff account): days used, days left and the end date. An
-        /// account without a link gets 0, 0 and its creation date.
+        /// account without a link gets 0, 0 and its creation date. So_Hoa_Don_Clai is the invoice
+        /// allowance less the invoices kept for the companies of the account (of its admin).
         /// </summary>
         private const string SqlSelect = "SELECT a.IdKey, a.Id, a.Id_Role, ISNULL(r.Ten_Role, '') AS Ten_Role, a.Ten_Dang_Nhap, a.Mat_Khau, a.Ten_Hien_Thi, a.Dien_Thoai, a.Email, a.Dia_Chi, a.Ghi_Chu,"
             + " ISNULL(DATEDIFF(DAY, sp.StartDate, GETDATE()), 0) AS So_Ngay_Sdung, ISNULL(DATEDIFF(DAY, GETDATE(), sp.EndDate), 0) AS So_Ngay_Hhan, a.So_Hoa_Don, ISNULL(sp.EndDate, a.CreatedAt) AS Ngay_Het_Han,"
-            + " a.CreatedBy, a.ModifiedBy, a.IsActive, a.Mac_Address, a.IsAccount, a.IsStaff, a.IsProMax, a.IsVerified, a.CompanyNumber, a.IsPartner, a.Id_Partner, a.Id_Admin, a.Id_Quan_Ly, a.CreatedAt"
+            + " a.CreatedBy, a.ModifiedBy, a.IsActive, a.Mac_Address, a.IsAccount, a.IsStaff, a.IsProMax, a.IsVerified, a.CompanyNumber, a.IsPartner, a.Id_Partner, a.Id_Admin, a.Id_Quan_Ly, a.CreatedAt,"
+            + " a.So_Hoa_Don - hd.So_Hd AS So_Hoa_Don_Clai"
             + " FROM Ght_Account AS a LEFT OUTER JOIN Ght_Role AS r ON r.Id = a.Id_Role"
-            + " OUTER APPLY (SELECT MIN(StartDate) AS StartDate, MAX(EndDate) AS EndDate FROM Ght_AccountSanPham WHERE Id_Account = ISNULL(NULLIF(a.Id_Admin, ''), a.Id)) AS sp ";
+            + " OUTER APPLY (SELECT MIN(StartDate) AS StartDate, MAX(EndDate) AS EndDate FROM Ght_AccountSanPham WHERE Id_Account = ISNULL(NULLIF(a.Id_Admin, ''), a.Id)) AS sp"
+            + " OUTER APPLY (SELECT COUNT(*) AS So_Hd FROM Invoice AS i INNER JOIN Ght_AccountCompany AS ac ON ac.IdKey_Company = i.IdKey_Company WHERE ac.Id_Account = ISNULL(NULLIF(a.Id_Admin, ''), a.Id)) AS hd ";
 
         private List<Account> GetList(string where, SqlParameter[] parameters)
         {
@@ -43,9 +47,11 @@ namespace Bridetra.DrareTia.Model
             DataTable data = DataProvider.Instance.ExecuteQueryWithPara(SqlSelect + where, parameters);
             foreach (DataRow item in data.Rows)
             {
-                // The row constructor does not read Id_Admin, which the callers branch on.
+                // The row constructor reads neither Id_Admin, which the callers branch on, nor
+                // So_Hoa_Don_Clai, which the quota notices show.
                 Account model = new Account(item);
                 model.Id_Admin = item["Id_Admin"].ToString();
+                model.So_Hoa_Don_Clai = Convert.ToInt32(item["So_Hoa_Don_Clai"]);
                 list.Add(model);
             }
             return list;

@@ -320,6 +320,20 @@ namespace Bridetra.DrareTia.Model
         }
 
         /// <summary>
+        /// Writes the invoice (its JSON, with the accepted buyer name and address) over the row
+        /// kept for it in the current company; an invoice that is not kept is left out.
+        /// </summary>
+        public bool UpdateJson(Invoice item)
+        {
+            return SqlExecute.NonQuery("UPDATE [dbo].[Invoice] SET Json = @Json WHERE IdKey_Company = @IdKey_Company AND Mst_Nban = @Mst_Nban AND So_Seri = @So_Seri AND So_Hoa_Don = @So_Hoa_Don",
+                new SqlParameter("@Json", SqlDbType.NVarChar, -1) { Value = JsonConvert.SerializeObject(item) },
+                new SqlParameter("@IdKey_Company", SqlDbType.Int) { Value = PublicVariable.PubIdCompanyCurrent },
+                new SqlParameter("@Mst_Nban", (item.Mst_Nban ?? "").Trim()),
+                new SqlParameter("@So_Seri", (item.So_Seri ?? "").Trim()),
+                new SqlParameter("@So_Hoa_Don", (item.So_Hoa_Don ?? "").Trim()));
+        }
+
+        /// <summary>
         /// The invoices of the current company kept in the Invoice table, of one kind (1 purchase,
         /// 2 sold) and dated in the period (both days included; no period when fromDate is
         /// DateTime.MinValue), read back from their JSON.

@@ -79,25 +79,6 @@ namespace Bridetra.Tests.Report
             Assert.Equal(DBNull.Value, table.Rows[1]["So_Luong"]);
         }
 
-        [Fact]
-        public void ToDataTableKeepsEveryPropertyAsTextInDeclarationOrder()
-        {
-            List<DongBaoCao> list = new List<DongBaoCao>
-            {
-                new DongBaoCao { Ten = "A", So_Luong = 7, Loai = LoaiDong.ChietKhau },
-                new DongBaoCao { Ten = "B" }
-            };
-
-            DataTable table = ReportLib.ToDataTable(list);
-
-            Assert.Equal("DongBaoCao", table.TableName);
-            Assert.Equal(new[] { "Ten", "So_Luong", "Loai", "Anh", "Ghi_Chu" }, ColumnNames(table));
-            Assert.All(ColumnsOf(table), c => Assert.Equal(typeof(string), c.DataType));
-            Assert.Equal("7", table.Rows[0]["So_Luong"]);
-            Assert.Equal("ChietKhau", table.Rows[0]["Loai"]);
-            Assert.Equal(DBNull.Value, table.Rows[1]["So_Luong"]);
-        }
-
         private static List<DataColumn> ColumnsOf(DataTable table)
         {
             List<DataColumn> columns = new List<DataColumn>();

@@ -153,6 +153,13 @@ namespace Bridetra.Tests.Schema
                 foreach (Match m in Regex.Matches(file.Text, @"PhanLoaiModel\.Instance\.\w+\((?:[^;""]*,\s*)?""(\w+)""\s*\)"))
                     if (!groups.Contains(m.Groups[1].Value))
                         missing.Add($"{file.Path}: no Gdm_Phan_Loai row of group {m.Groups[1].Value}");
+            // A setting the code reads and nothing assigns comes only from its seed row (e.g. the
+            // mailbox domain every company address is built on).
+            string code = string.Join("\n", Code.Value.Where(f => !f.Path.EndsWith("/PublicVariable.cs")).Select(f => f.Text));
+            foreach (var prop in typeof(Bridetra.Resource.PublicVariable).GetProperties().Where(p => p.CanWrite && p.GetMethod.IsStatic && p.PropertyType == typeof(string)))
+                if (prop.GetValue(null) == null && Regex.IsMatch(code, @"\b" + prop.Name + @"\b") && !Regex.IsMatch(code, @"\b" + prop.Name + @"\s*=[^=]")
+                    && !Db.Value.Seeded("Gtm_VariableList", "Key_Command").Contains(prop.Name))
+                    missing.Add("PublicVariable." + prop.Name + " is read, but nothing sets it and no setting row seeds it");
             string mainWindows = string.Join("", Code.Value.Where(f => Regex.IsMatch(f.Path, @"ViewModel/Main(Crm)?ViewModel\.cs$")).Select(f => f.Text));
             foreach (string key in Db.Value.Seeded("Ght_Menu", "Key_Command").Where(k => k != ""))
                 if (!Regex.IsMatch(mainWindows, @"\bICommand\s+" + key + @"\b"))

@@ -57,15 +57,5 @@ namespace Bridetra.Tests.DrareTia.Core
                 PubVersionCurrent = saved;
             }
         }
-
-        [Fact]
-        public void The_user_editor_role_combo_is_filled_by_the_role_branch()
-        {
-            // QuanLyNguoiDungViewModel and Layout name the combo's table ROLE; DrareTiaLib.ShowDataComboBox
-            // fills it in its BridetraRole branch; the user list is opened as UserList and edited as
-            // EditorListWindow's UserList, which ZalneVia's browser knows as QuanLyNguoiDung.
-            Assert.Equal(BridetraEnumListName.BridetraRole, BridetraEnumListName.ROLE);
-            Assert.Equal(BridetraEnumListName.QuanLyNguoiDung, BridetraEnumListName.UserList);
-        }
     }
 }

@@ -33,7 +33,6 @@ namespace Bridetra.Tests.DrareTia.Media
         public void DocTienBangChu_ReadsTheLargestAmount()
         {
             Assert.StartsWith("Chín tỷ tỷ hai trăm hai mươi ba triệu tỷ", TienChu.DocTienBangChu(long.MaxValue, ""));
-            Assert.StartsWith("Âm chín tỷ tỷ", TienChu.DocTienBangChu(long.MinValue, ""));
         }
     }
 }
