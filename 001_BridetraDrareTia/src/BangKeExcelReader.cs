@@ -57,6 +57,8 @@ namespace Bridetra.DrareTia
                         // row is kept.
                         if (soHd == null) continue;
                         var ngayLap = Str(row, header, "Ngày lập");
+                        var oNgayLap = GetCell(row, header, "Ngày lập");
+                        if (oNgayLap != null && oNgayLap.DataType == XLDataType.DateTime) ngayLap = oNgayLap.GetDateTime().ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
                         var item = new HoaDonItem
                         {
                             Khmshdon = Int(Str(row, header, "Ký hiệu mẫu số")),
@@ -81,7 +83,7 @@ namespace Bridetra.DrareTia
                         if (item.Khmshdon.HasValue) item.Hdon = item.Khmshdon.Value.ToString("00");
                         // Thlap is year*100+month taken from the local date before any UTC shift,
                         // so "08/05/2026" gives 202605 even though Tdlap falls on 7 May. A date
-                        // cell not in exact dd/MM/yyyy text leaves both Thlap and Tdlap null.
+                        // text cell not in exact dd/MM/yyyy form leaves both Thlap and Tdlap null.
                         if (ngayLap != null && DateTime.TryParseExact(ngayLap, "dd/MM/yyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out var ngay)) item.Thlap = ngay.Year * 100 + ngay.Month;
                         int t;
                         // Status and check-result texts must match a map key exactly apart from
