@@ -59,15 +59,15 @@ namespace Bridetra.DrareTia.ViewModel
             ws.Columns(start).Width = 2;
 
             // Only lines whose tax rate text starts with "8" after trimming are kept, and null or
-            // empty rates are skipped. Lines are grouped by item name, so the same name at
-            // different rates or exchange rates becomes one row with summed amounts and the
-            // largest rate and exchange rate.
+            // empty rates are skipped. Lines are grouped by item name and exchange rate, so the
+            // same name at different tax rates becomes one row with summed amounts and the
+            // largest tax rate, while different exchange rates stay on separate rows.
             foreach (var g in ListData.Where(a => !string.IsNullOrEmpty(a.TSuat) && a.TSuat.Trim().Substring(0, 1).Equals("8"))
-                .GroupBy(a => a.THHDVu)
+                .GroupBy(a => new { a.THHDVu, a.Ty_Gia })
                 .Select(g => new
                 {
                     TSuat = g.Max(x => x.TSuat),
-                    THHDVu = g.Key,
+                    THHDVu = g.Key.THHDVu,
                     ThTien = g.Sum(x => x.ThTien),
                     Tien_Thue = g.Sum(x => x.Tien_Thue),
                     tygia = g.Max(x => x.Ty_Gia)
@@ -85,10 +85,10 @@ namespace Bridetra.DrareTia.ViewModel
 
                 ws.Cell("C" + Row).Style.Alignment.WrapText = true;
 
-                // The summed value is rounded to whole units before the exchange rate is applied,
-                // and a rate of 1 or less counts as 1. For example, 100.4 at a rate of 25000
-                // becomes 100 × 25000 = 2,500,000.
-                ws.Cell("D" + Row).Value = Math.Round(g.ThTien, 0) * (g.tygia > 1 ? g.tygia : 1);
+                // The summed value is converted at the exchange rate and then rounded to whole
+                // units, and a rate of 1 or less counts as 1. For example, 100.4 at a rate of 25000
+                // becomes 100.4 × 25000 = 2,510,000.
+                ws.Cell("D" + Row).Value = Math.Round(g.ThTien * (g.tygia > 1 ? g.tygia : 1), 0);
                 ws.Cell("D" + Row).DataType = XLDataType.Number;
                 try
                 {
@@ -99,7 +99,7 @@ namespace Bridetra.DrareTia.ViewModel
                     ws.Cell("D" + Row).Style.NumberFormat.Format = "#.##0";
                 }
 
-                // Unlike column D, the tax is not rounded before the exchange rate is applied, so
+                // Unlike column D, the tax is not rounded after the exchange rate is applied, so
                 // the cell can hold fractions that only the number format hides.
                 ws.Cell("E" + Row).Value = g.Tien_Thue * (g.tygia > 1 ? g.tygia : 1);
                 ws.Cell("E" + Row).DataType = XLDataType.Number;
