@@ -485,39 +485,46 @@ namespace Bridetra.DrareTia.ViewModel
             {
                 // The loop reads List and each IsSelected from the background thread while the
                 // grid is disabled, so the selection cannot change during the save.
-                foreach (var item in List.Where(x => x.IsSelected))
+                try
                 {
-                    string idEmail = Guid.NewGuid().ToString();
-                    Email email = new Email
+                    foreach (var item in List.Where(x => x.IsSelected))
                     {
-                        Id_Email = idEmail,
-                        IdKey_Company = PublicVariable.PubIdCompanyCurrent,
-                        DateReceived = DateTime.Now,
-                        Subject = "Add manual",
-                        IsActive = true,
-                        IsChecked = true,
-                        IsCheck_Nmua = true,
-                        IsDownload = true,
-                        IsDuplicate = false,
-                        IsIdentify = true,
-                        IsToInvoice = true,
-                        IsManual = true,
-                        XmlFileName = "",
-                        PdfFileName = "",
-                        XmlFileBase64 = "",
-                        PdfFileBase64 = ""
-                    };
+                        string idEmail = Guid.NewGuid().ToString();
+                        Email email = new Email
+                        {
+                            Id_Email = idEmail,
+                            IdKey_Company = PublicVariable.PubIdCompanyCurrent,
+                            DateReceived = DateTime.Now,
+                            Subject = "Add manual",
+                            IsActive = true,
+                            IsChecked = true,
+                            IsCheck_Nmua = true,
+                            IsDownload = true,
+                            IsDuplicate = false,
+                            IsIdentify = true,
+                            IsToInvoice = true,
+                            IsManual = true,
+                            XmlFileName = "",
+                            PdfFileName = "",
+                            XmlFileBase64 = "",
+                            PdfFileBase64 = ""
+                        };
 
-                    item.Id_Email = idEmail;
-                    item.IsKtra_Thue = true;
-                    // An email record is written, and the invoice queued for removal, only when
-                    // the save returns 1 or less; other results leave the invoice in the list.
-                    int result = InvoiceModel.Instance.SaveInvoiceAndCustomer(idEmail, item, null, 3);
-                    if (result <= 1)
-                    {
-                        EmailModel.Instance.InsertUpdateData(PublicVariable.PubAccountCurrent.IsProMax, email);
-                        LstInvDownload.Add(item);
+                        item.Id_Email = idEmail;
+                        item.IsKtra_Thue = true;
+                        // An email record is written, and the invoice queued for removal, only when
+                        // the save returns 1 or less; other results leave the invoice in the list.
+                        int result = InvoiceModel.Instance.SaveInvoiceAndCustomer(idEmail, item, null, 3);
+                        if (result <= 1)
+                        {
+                            EmailModel.Instance.InsertUpdateData(PublicVariable.PubAccountCurrent.IsProMax, email);
+                            LstInvDownload.Add(item);
+                        }
                     }
+                }
+                catch (Exception ex)
+                {
+                    WindowCur.Dispatcher.Invoke(() => MessageBox.Show(ex.ToString()));
                 }
 
                 WindowCur.Dispatcher.Invoke(() =>
