@@ -145,6 +145,7 @@ namespace Bridetra.DrareTia.ViewModel
                         Worker = new BackgroundWorker();
                         Worker.WorkerReportsProgress = true;
                         Worker.WorkerSupportsCancellation = true;
+                        _idEmailSet.Clear();
                         Worker.DoWork += Worker_DoWork;
                         Worker.ProgressChanged += Worker_ProgressChanged;
                         Worker.RunWorkerCompleted += Worker_RunWorkerCompleted;
@@ -361,8 +362,9 @@ namespace Bridetra.DrareTia.ViewModel
                     {
                         // The first stored nick of the chosen type becomes current and is
                         // remembered per type in the settings file. If no nick of that type
-                        // exists, the SelectedNick access on the next line throws.
+                        // exists, nothing more is set.
                         SelectedNick = ListNick.Where(x => x.Type_Nick == short.Parse(_selectedLoaiHd.Id)).FirstOrDefault();
+                        if (SelectedNick == null) return;
                         string Key_Nick = SelectedNick.Key_Nick;
                         string Ten_Hien_Thi = SelectedNick.Ten_Hien_Thi;
                         Id_Nick = SelectedNick.Id;
@@ -997,10 +999,9 @@ namespace Bridetra.DrareTia.ViewModel
                 var transactionId = transactionObj?.ToString();
                 if (string.IsNullOrEmpty(transactionId)) continue;
 
-                // The set lives for the whole view model and is never cleared, so a transaction
-                // already seen in an earlier search in this session is skipped on later searches.
-                // The set also dedupes rows across progress batches.
-                if (!_idEmailSet.Add(transactionId)) continue;
+                // The set is cleared when a new search starts, and a transaction is remembered
+                // only once its row is kept. The set also dedupes rows across progress batches.
+                if (_idEmailSet.Contains(transactionId)) continue;
 
                 var paymentStatus = exportInvoice.ContainsKey("paymentStatus") ? exportInvoice["paymentStatus"]?.ToString() : "";
                 var paymentMethod = exportInvoice.ContainsKey("paymentMethod") ? exportInvoice["paymentMethod"]?.ToString() : "";
@@ -1020,11 +1021,14 @@ namespace Bridetra.DrareTia.ViewModel
 
                 string[] formats = { "d 'Tháng' M, yyyy", "d 'Tháng' MM, yyyy", "d 'Tháng' M yyyy", "d 'Tháng' MM yyyy" };
                 // The date must match one of these Vietnamese month formats exactly, with no time
-                // part. Any other text throws, and the throw escapes this handler.
-                DateTime invoiceDate = DateTime.ParseExact(dateStr, formats, new CultureInfo("vi-VN"), DateTimeStyles.None);
+                // part. A row with any other date text is skipped.
+                DateTime invoiceDate;
+                if (!DateTime.TryParseExact(dateStr, formats, new CultureInfo("vi-VN"), DateTimeStyles.None, out invoiceDate)) continue;
                 // Every non-digit is stripped, so separators and currency marks vanish: "1.234.567
-                // ₫" becomes 1234567. An amount with no digits makes the conversion throw.
-                long amount = Convert.ToInt64(System.Text.RegularExpressions.Regex.Replace(amountStr, @"[^\d]", ""));
+                // ₫" becomes 1234567. A row whose amount has no digits is skipped.
+                long amount;
+                if (!long.TryParse(System.Text.RegularExpressions.Regex.Replace(amountStr ?? "", @"[^\d]", ""), out amount)) continue;
+                _idEmailSet.Add(transactionId);
                 Invoice invNewRow = new Invoice();
                 invNewRow.Ma_Tte = "VND";
                 invNewRow.Ty_Gia = 1;
@@ -1137,7 +1141,7 @@ namespace Bridetra.DrareTia.ViewModel
                     return;
                 }
             }
-            if (e.Result.ToString().Contains("Error 2"))
+            if (e.Result.ToString().Contains("Error 2") || e.Result.ToString().Contains("Error 3"))
             {
                 MessageBox.Show(e.Result.ToString(), BridetraLibrary.GetStringFromCurrentResource("MSG_Title_Notification"), MessageBoxButton.OK, MessageBoxImage.Exclamation);
             }
@@ -1843,6 +1847,16 @@ namespace Bridetra.DrareTia.ViewModel
         {
             ProcessDetail = "Hoàn tất tải hóa đơn";
 
+            if (e.Error != null)
+            {
+                BridetraLibrary.CreateLogFile("Có lỗi trong quá trình tải File!\n" + e.Error.ToString());
+                MessageBox.Show("Không thể tải được File!", BridetraLibrary.GetStringFromCurrentResource("MSG_Title_Notification"), MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                SetStatus(false);
+                UcMain.chkCheckAll.IsChecked = false;
+                this.folderDefaultSave = "";
+                return;
+            }
+
             MyFileDownload myDownload = (MyFileDownload)e.Result;
 
             int count = List.Where(x => x.IsSelected).ToList().Count;
@@ -1973,7 +1987,14 @@ namespace Bridetra.DrareTia.ViewModel
                         if (!File.Exists(fileNamePdfTemp) && !string.IsNullOrEmpty(item.Ghi_Chu))
                         {
                             ProcessDetail = string.Format("Đang lấy chi tiết hóa đơn kết xuất ({0}), còn lại {1} hóa đơn...", fileNamePdfTemp, nTotal);
-                            fileNamePdfTemp = DownloadPdfFromUrl(subFolderTemp, item);
+                            try
+                            {
+                                fileNamePdfTemp = DownloadPdfFromUrl(subFolderTemp, item);
+                            }
+                            catch (Exception ex)
+                            {
+                                BridetraLibrary.CreateLogFile(ex.ToString());
+                            }
                         }
                         if (File.Exists(fileNamePdfTemp))
                         {
@@ -2196,8 +2217,8 @@ namespace Bridetra.DrareTia.ViewModel
                             _ItemCurr.Ngay_Hoa_Don.ToString("yyyy-MM-dd"),
                             _ItemCurr.Ten_Nban,
                             _ItemCurr.Mst_Nban,
-                            _ItemCurr.Ten_Nmua,
-                            _ItemCurr.Mst_Nmua,
+                            System.Security.SecurityElement.Escape(_ItemCurr.Ten_Nmua),
+                            System.Security.SecurityElement.Escape(_ItemCurr.Mst_Nmua),
                             Thue_Suat,
                             _ItemCurr.Tong_Tien,
                             _ItemCurr.Tong_Tien,
@@ -2212,9 +2233,9 @@ namespace Bridetra.DrareTia.ViewModel
                             _ItemCurr.Ma_Tte,
                             _ItemCurr.Ty_Gia,
                             _ItemCurr.Dchi_Nban,
-                            _ItemCurr.Dchi_Nmua,
+                            System.Security.SecurityElement.Escape(_ItemCurr.Dchi_Nmua),
                             Tuy_Chon,
-                            _ItemCurr.THHDVu,
+                            System.Security.SecurityElement.Escape(_ItemCurr.THHDVu),
                             DVTinh,
                             SLuong,
                             DGia
@@ -2396,6 +2417,13 @@ namespace Bridetra.DrareTia.ViewModel
 
         private void WorkerPrint_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                BridetraLibrary.CreateLogFile("Có lỗi trong quá trình tải File!\n" + e.Error.ToString());
+                MessageBox.Show("Không thể tải được File!", BridetraLibrary.GetStringFromCurrentResource("MSG_Title_Notification"), MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                SetStatus(false);
+                return;
+            }
             Dictionary<string, string> dicParams = (Dictionary<string, string>)e.Result;
             string PrinterName = dicParams["PrinterName"];
             string TypePrint = dicParams["TypePrint"];
