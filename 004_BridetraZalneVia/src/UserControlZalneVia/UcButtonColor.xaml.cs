@@ -88,6 +88,15 @@ namespace Bridetra.ZalneVia.UserControlZalneVia
         }
         private void txtContent_TextChanged(object sender, TextChangedEventArgs e)
         {
+            try
+            {
+                btnColor.Background = new BrushConverter().ConvertFromString(txtContent.Text) as SolidColorBrush;
+                _TextPro = txtContent.Text;
+            }
+            catch (Exception)
+            {
+                // Text that is not yet a complete colour keeps the previous colour and background.
+            }
             if (this.contentChanged != null)
                 this.contentChanged(sender, new EventArgs());
         }
