@@ -437,9 +437,8 @@ namespace Bridetra.ZalneVia.ViewModel
         }
         /// <summary>
         /// The progress bar shows and the action buttons are disabled until the dispatcher callback
-        /// finishes, which blocks a second refresh, or an edit, over a half-loaded list. The
-        /// try/catch only covers starting the thread; an exception inside the worker is not caught
-        /// here.
+        /// finishes, which blocks a second refresh, or an edit, over a half-loaded list. A load
+        /// failure inside the worker is logged and the progress bar and buttons are reset.
         /// </summary>
         private void LoadDataBrowserByThread()
         {
@@ -449,7 +448,20 @@ namespace Bridetra.ZalneVia.ViewModel
                 WindowBrowserCur.grdActionButton.IsEnabled = false;
                 Thread t = new Thread(() =>
                 {
-                    LoadDataBrowser();
+                    try
+                    {
+                        LoadDataBrowser();
+                    }
+                    catch (Exception exLoad)
+                    {
+                        BridetraLibrary.CreateLogFile(exLoad.ToString());
+                        WindowBrowserCur.Dispatcher.Invoke(() =>
+                        {
+                            WindowBrowserCur.grdProBar.Visibility = Visibility.Collapsed;
+                            WindowBrowserCur.grdActionButton.IsEnabled = true;
+                        });
+                        return;
+                    }
 
                     WindowBrowserCur.Dispatcher.Invoke(() =>
                     {
