@@ -902,7 +902,7 @@ namespace Bridetra.ZalneVia.ViewModel
             {
                 SelectedNhanVien = null;
                 // Trim makes an ID made only of spaces count as no driver.
-                if (!string.IsNullOrEmpty(SelectedItem.Id_Lai_Xe.Trim()))
+                if (!string.IsNullOrEmpty(SelectedItem.Id_Lai_Xe?.Trim()))
                 {
                     SelectedNhanVien = NhanVienModel.Instance.GetItemModel_ById(SelectedItem.Id_Lai_Xe);
                 }
@@ -1335,7 +1335,7 @@ namespace Bridetra.ZalneVia.ViewModel
             // The property is read by name through reflection. The match is a case-insensitive
             // substring test, and it always runs over ListAll, never over the currently filtered
             // List.
-            return ListAll.Where(x => x.GetType().GetProperty(TargetProperty).GetValue(x, null).ToString().ToLower().Contains(Value.ToLower())).ToList();
+            return ListAll.Where(x => (x.GetType().GetProperty(TargetProperty).GetValue(x, null) ?? string.Empty).ToString().ToLower().Contains(Value.ToLower())).ToList();
         }
         private void FilterData()
         {
