@@ -104,9 +104,9 @@ namespace Bridetra.ZalneVia.ViewModel
                 string preValue = _Email;
                 _Email = value;
                 OnPropertyChanged("Email");
-                // Calls Equals on the new value, so assigning null throws. A change away from an
+                // Compares with string.Equals, so null values are allowed. A change away from an
                 // empty previous value does not re-evaluate IsEnabledVerify.
-                if (!_Email.Equals(preValue) && !string.IsNullOrEmpty(preValue))
+                if (!string.Equals(_Email, preValue) && !string.IsNullOrEmpty(preValue))
                 {
                     // Uses the required-field result rather than true, so clearing Email,
                     // Ten_Dang_Nhap or Ten_Hien_Thi disables saving.
@@ -123,10 +123,10 @@ namespace Bridetra.ZalneVia.ViewModel
                 string preValue = _Dien_Thoai;
                 _Dien_Thoai = value;
                 OnPropertyChanged("Dien_Thoai");
-                // Optional fields only ever turn saving on. Clearing one does not turn it off.
-                if (!_Dien_Thoai.Equals(preValue) && !isFirst)
+                // Optional fields enable saving only when the required fields are filled.
+                if (!string.Equals(_Dien_Thoai, preValue) && !isFirst)
                 {
-                    IsEnabledVerify = true;
+                    IsEnabledVerify = CheckValidateData();
                 }
             }
         }
@@ -139,9 +139,9 @@ namespace Bridetra.ZalneVia.ViewModel
                 string preValue = _Dia_Chi;
                 _Dia_Chi = value;
                 OnPropertyChanged("Dia_Chi");
-                if (!_Dia_Chi.Equals(preValue) && !isFirst)
+                if (!string.Equals(_Dia_Chi, preValue) && !isFirst)
                 {
-                    IsEnabledVerify = true;
+                    IsEnabledVerify = CheckValidateData();
                 }
             }
         }
@@ -179,9 +179,9 @@ namespace Bridetra.ZalneVia.ViewModel
                 string preValue = _Ghi_Chu;
                 _Ghi_Chu = value;
                 OnPropertyChanged("Ghi_Chu");
-                if (!_Ghi_Chu.Equals(preValue) && !isFirst)
+                if (!string.Equals(_Ghi_Chu, preValue) && !isFirst)
                 {
-                    IsEnabledVerify = true;
+                    IsEnabledVerify = CheckValidateData();
                 }
             }
         }
@@ -433,8 +433,14 @@ namespace Bridetra.ZalneVia.ViewModel
         private void Worker_CheckCreateAccount_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             // A non-empty _sMessageErro means a uniqueness check failed and nothing is saved. An
-            // exception in DoWork lands in e.Error, which is not checked here, so the save still
-            // goes ahead.
+            // exception in DoWork lands in e.Error, which is shown and also stops the save.
+            if (e.Error != null)
+            {
+                MessageBox.Show(e.Error.Message, BridetraLibrary.GetStringFromCurrentResource("MSG_Title_Notification"),
+                     MessageBoxButton.OK, MessageBoxImage.Error);
+                _bCheckExistsAccount = false;
+                return;
+            }
             if (!string.IsNullOrEmpty(_sMessageErro))
             {
                 MessageBox.Show(_sMessageErro, BridetraLibrary.GetStringFromCurrentResource("MSG_Title_Notification"),
