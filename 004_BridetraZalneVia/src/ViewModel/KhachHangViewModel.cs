@@ -125,7 +125,14 @@ namespace Bridetra.ZalneVia.ViewModel
             {
                 // Runs off the UI thread, so it may only fill ListAll. ListMaster is bound to the
                 // grid and is built from it inside the dispatcher call.
-                LoadDataBrowser();
+                try
+                {
+                    LoadDataBrowser();
+                }
+                catch (Exception)
+                {
+                    ListAll = new ObservableCollection<DoiTuong>();
+                }
                 WindowBrowserCur.Dispatcher.Invoke(() =>
                 {
                     // A copy of ListAll, so later changes to ListMaster do not touch the full
