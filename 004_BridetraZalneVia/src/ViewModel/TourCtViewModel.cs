@@ -80,6 +80,7 @@ namespace Bridetra.ZalneVia.ViewModel
         public string Window_Info { get => _Window_Info; set { _Window_Info = value; OnPropertyChanged(nameof(Window_Info)); } }
         bool bFirstLoad;
         string timeStamp = "";
+        string timeStampCode = "";
         #endregion 
         #region "Commands"
         public ICommand LoadedWindowCommand { get; set; }
@@ -573,6 +574,7 @@ namespace Bridetra.ZalneVia.ViewModel
                             // CheckSaveData compares it again before saving and refuses the save
                             // if it has changed.
                             timeStamp = DataProvider.Instance.GetTimestamp("Gps_Tour", "Code_Doan", this.Code_Doan);
+                            timeStampCode = this.Code_Doan;
                             Window_Info = "Chưa có dữ liệu chi tiết!";
                         }
                         else
@@ -692,7 +694,7 @@ namespace Bridetra.ZalneVia.ViewModel
             // Check timestamp
             if (WindowEditorCur.EnumDataAction == PublicVariable.BridetraEnumDataAction.editMode)
             {
-                var lcTimestamp = DataProvider.Instance.GetTimestamp("Gps_Tour", "Code_Doan", ItemTour.Code_Doan);
+                var lcTimestamp = DataProvider.Instance.GetTimestamp("Gps_Tour", "Code_Doan", timeStampCode);
                 // The save is refused when the stored timestamp differs from the one read at load
                 // time, meaning someone else changed this tour in the meantime.
                 if (!lcTimestamp.Equals(timeStamp))
@@ -882,8 +884,16 @@ namespace Bridetra.ZalneVia.ViewModel
                     if (string.IsNullOrEmpty(strSave))
                     {
                         // The window closes only on success. On failure the controls are
-                        // re-enabled and the error text returned by LuuDuLieu is not shown.
+                        // re-enabled and the error text returned by LuuDuLieu is shown.
                         WindowEditorCur.Close();
+                    }
+                    else
+                    {
+                        MessageBox.Show(
+                            strSave,
+                            BridetraLibrary.GetStringFromCurrentResource("MSG_Title_Notification"),
+                            MessageBoxButton.OK,
+                            MessageBoxImage.Error);
                     }
 
                     WindowEditorCur.grdProBar.Visibility = Visibility.Hidden;
