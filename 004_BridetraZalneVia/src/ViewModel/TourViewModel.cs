@@ -415,7 +415,7 @@ namespace Bridetra.ZalneVia.ViewModel
                 WindowBrowserCur.Dispatcher.Invoke(() =>
                 {
                     ShowDataComboBox();
-                    if (ListMaster.Count == 0)
+                    if (ListMaster == null || ListMaster.Count == 0)
                     {
                         Window_Info = "Chưa có bản ghi nào!";
                     }
