@@ -180,7 +180,7 @@ namespace Bridetra.ZalneVia.ViewModel
         /// </summary>
         private void Worker_DoWork(object sender, DoWorkEventArgs e)
         {
-            NapDuLieu();
+            e.Result = NapDuLieu();
         }
         /// <summary>
         /// Runs on the UI thread, so ListAccCom and the window controls can be set here. There is
@@ -190,6 +190,13 @@ namespace Bridetra.ZalneVia.ViewModel
         private void Worker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             ListAccCom = new ObservableCollection<UserRights>();
+            if ((e.Result as bool?) != true)
+            {
+                WindowCur.grdProBar.Visibility = Visibility.Hidden;
+                WindowCur.grdActionButton.IsEnabled = true;
+                WindowCur.grdMainControls.IsEnabled = true;
+                return;
+            }
             foreach (AccountCompany item in listAccComAdminTmp)
             {
                 bool bIsAccess = false;
