@@ -83,9 +83,9 @@ namespace Bridetra.Lib
             {
                 stringListNumberInvo = stringListNumberInvo.Substring(stringListNumberInvo.IndexOf(")") + 1);
             }
-            if (stringListNumberInvo.IndexOf(strNoteNumberInvo) > 0)
+            if (Regex.IsMatch(stringListNumberInvo, "^" + strNoteNumberInvo, RegexOptions.IgnoreCase))
             {
-                stringListNumberInvo = stringListNumberInvo.Substring(stringListNumberInvo.IndexOf(strNoteNumberInvo) + 1);
+                stringListNumberInvo = Regex.Replace(stringListNumberInvo, "^" + strNoteNumberInvo, "", RegexOptions.IgnoreCase);
             }
             // An empty value here means the number was printed on the line below its label, so the
             // label is looked up again with wrapping on.
@@ -245,9 +245,9 @@ namespace Bridetra.Lib
             {
                 stringListNumberInvo = stringListNumberInvo.Substring(stringListNumberInvo.IndexOf(")") + 1);
             }
-            if (stringListNumberInvo.IndexOf(strNoteNumberInvo) > 0)
+            if (stringListNumberInvo.StartsWith(strNoteNumberInvo, StringComparison.Ordinal))
             {
-                stringListNumberInvo = stringListNumberInvo.Substring(stringListNumberInvo.IndexOf(strNoteNumberInvo) + 1);
+                stringListNumberInvo = stringListNumberInvo.Substring(strNoteNumberInvo.Length);
             }
             return stringListNumberInvo.Replace(" ", "").Trim();
         }
