@@ -25,8 +25,8 @@ namespace Bridetra.Report
     public static class ReportLib1
     {
         /// <summary>
-        /// Holds the document opened by ViewInvoiceReport so Window_Closing can release it; a
-        /// second view overwrites it.
+        /// Holds the latest document opened by ViewInvoiceReport; each window releases its own
+        /// document on close.
         /// </summary>
         private static ReportDocument crystalReport;
         /// <summary>
@@ -253,11 +253,12 @@ namespace Bridetra.Report
                 g.Children.Add(t);                
                 windowTemp.Content = g;
                 windowTemp.Show();
-                // Closing the window releases the shared document held in crystalReport.
+                // Closing the window releases the document held in its Tag.
                 windowTemp.Closing += Window_Closing;
 
                 CrystalReportsViewer crystalReportsViewer = new CrystalReportsViewer();
                 crystalReport = GetReportsDocument(pathFileXml, lstInvocie, fileNameXml);
+                windowTemp.Tag = crystalReport;
                 crystalReportsViewer.ViewerCore.ReportSource = crystalReport;
                 crystalReportsViewer.ViewerCore.ToggleSidePanel = SAPBusinessObjects.WPF.Viewer.Constants.SidePanelKind.None;
                 crystalReportsViewer.ViewerCore.EnableRefresh = false;
@@ -273,8 +274,13 @@ namespace Bridetra.Report
         }
         private static void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
         {
-                crystalReport.Close();
-                crystalReport.Dispose();            
+                Window window = sender as Window;
+                ReportDocument document = window != null ? window.Tag as ReportDocument : null;
+                if (document != null)
+                {
+                    document.Close();
+                    document.Dispose();
+                }
         }
 
         /// <summary>
