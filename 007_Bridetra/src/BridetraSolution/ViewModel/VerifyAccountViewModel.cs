@@ -45,6 +45,11 @@ namespace Bridetra.BridetraSolution.ViewModel
         /// </summary>
         private string sMaSoXacThuc;
 
+        /// <summary>
+        /// This is the email address the live code was mailed to.
+        /// </summary>
+        private string sEmailXacThuc;
+
         DispatcherTimer dispatcherTimer;
 
         BackgroundWorker Worker = new BackgroundWorker();
@@ -124,7 +129,7 @@ namespace Bridetra.BridetraSolution.ViewModel
         {
             try
             {
-                if (Ma_So_Xac_Thuc.Equals(sMaSoXacThuc))
+                if (Ma_So_Xac_Thuc.Equals(sMaSoXacThuc) && string.Equals(Email, sEmailXacThuc))
                 {
                     // Read before SetVerify_ByIdKey changes the state. This way SetSoHoaDon_ById
                     // runs only when the account had not been verified before, which grants the
@@ -284,6 +289,7 @@ namespace Bridetra.BridetraSolution.ViewModel
                 nRandomNum = (int)(BitConverter.ToUInt32(arrBytes, 0) % 1000000);
             }
             sMaSoXacThuc = nRandomNum.ToString("000000");
+            sEmailXacThuc = Email;
 
             BridetraLibrary.BridetraSendEmail(Email,"Bridetra Invoice: Mã số xác thực Email tài khoản", 
                 string.Format("Mã số xác thực của bạn là: {0}",nRandomNum.ToString("000000")));
