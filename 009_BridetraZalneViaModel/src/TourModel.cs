@@ -300,11 +300,13 @@ namespace Bridetra.ZalneVia.Model
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Lib.BridetraLibrary.CreateLogFile(ex.ToString());
+                row = 0;
             }
             // Starts at 1, so the result stays true unless a write returned a count at or below
-            // zero. An exception during the loop also keeps whatever value was reached by then.
+            // zero. An exception during the loop is logged and makes the result false.
             return row > 0;
         }
 
