@@ -766,7 +766,16 @@ namespace Bridetra.DrareTia.ViewModel
             WindowBrowserCur.grdActionButton.IsEnabled = false;
             Thread thread = new Thread(() =>
             {
-                LoadDataBrowser();
+                try
+                {
+                    LoadDataBrowser();
+                }
+                catch (Exception ex)
+                {
+                    // A failed load is logged; the list keeps what it held, or starts empty.
+                    BridetraLibrary.CreateLogFile(ex.ToString());
+                    ListAll = ListAll ?? new ObservableCollection<Account>();
+                }
                 // The lists bound to the grid and the window controls must be changed on the UI
                 // thread, so this part is marshalled back through the Dispatcher.
                 WindowBrowserCur.Dispatcher.Invoke(new Action(() =>
@@ -974,7 +983,7 @@ namespace Bridetra.DrareTia.ViewModel
             // The field name comes from the column's binding path, so it must name a public
             // property of Account. The match is a case-insensitive substring match on the value's
             // ToString. For example, the value "an" matches "Lan" and "AN".
-            return ListAll.Where(x => x.GetType().GetProperty(TargetProperty).GetValue(x).ToString().ToLower().Contains(Value.ToLower())).ToList();
+            return ListAll.Where(x => (x.GetType().GetProperty(TargetProperty).GetValue(x) ?? "").ToString().ToLower().Contains(Value.ToLower())).ToList();
         }
         private void FilterData()
         {

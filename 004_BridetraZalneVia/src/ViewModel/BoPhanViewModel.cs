@@ -596,7 +596,16 @@ namespace Bridetra.ZalneVia.ViewModel
             // second load from starting meanwhile.
             new System.Threading.Thread(() =>
             {
-                LoadDataBrowser();
+                try
+                {
+                    LoadDataBrowser();
+                }
+                catch (Exception ex)
+                {
+                    // A failed load is logged; the list keeps what it held, or starts empty.
+                    BridetraLibrary.CreateLogFile(ex.ToString());
+                    ListAll = ListAll ?? new ObservableCollection<BoPhan>();
+                }
 
                 // Collections bound to the grid and the window controls must be touched on the UI
                 // thread, so everything after the database read is marshalled through the

@@ -498,7 +498,16 @@ namespace Bridetra.ZalneVia.ViewModel
             {
                 //Code và hàm thực thi bên trong Thread ở đây
                 //Hàm Load dữ liệu
-                LoadDataBrowser();
+                try
+                {
+                    LoadDataBrowser();
+                }
+                catch (Exception ex)
+                {
+                    // A failed load is logged; the list keeps what it held, or starts empty.
+                    BridetraLibrary.CreateLogFile(ex.ToString());
+                    ListAll = ListAll ?? new ObservableCollection<ChucVu>();
+                }
 
                 //Phải kích hoạt gán dữ liệu View bên dưới UI_Thread, Khai báo hàm hamLoadData_Thread ngay trong inline hoặc hàm khác
                 WindowBrowserCur.Dispatcher.Invoke(() =>

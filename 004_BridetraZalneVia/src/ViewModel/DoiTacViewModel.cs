@@ -691,7 +691,16 @@ namespace Bridetra.ZalneVia.ViewModel
             // Chuyển đổi sang đa luồng
             Thread thread = new Thread(() =>
             {
-                LoadDataBrowser();
+                try
+                {
+                    LoadDataBrowser();
+                }
+                catch (Exception ex)
+                {
+                    // A failed load is logged; the list keeps what it held, or starts empty.
+                    BridetraLibrary.CreateLogFile(ex.ToString());
+                    ListAll = ListAll ?? new ObservableCollection<DoiTac>();
+                }
 
                 WindowBrowserCur.Dispatcher.Invoke(() =>
                 {

@@ -398,7 +398,16 @@ namespace Bridetra.ZalneVia.ViewModel
 
             new Thread(() =>
             {
-                LoadDataBrowser();
+                try
+                {
+                    LoadDataBrowser();
+                }
+                catch (Exception ex)
+                {
+                    // A failed load is logged; the list keeps what it held, or starts empty.
+                    BridetraLibrary.CreateLogFile(ex.ToString());
+                    ListAll = ListAll ?? new ObservableCollection<DoiTuong>();
+                }
 
                 WindowBrowserCur.Dispatcher.Invoke(() =>
                 {

@@ -438,7 +438,7 @@ namespace Bridetra.ZalneVia.ViewModel
                 }
 
                 // Throws if no time option is selected. The catch below then logs it and
-                // ListAll1/ListAll2 keep their previous contents.
+                // ListAll1/ListAll2 keep their previous contents, or start empty.
                 bool bActByHour = SelectedThoiGian.IsDetailByHour;
 
                 ListAll = new ObservableCollection<EventLog>(EventLogModel.Instance.GetListModel(fromDateTime, toDateTime, bActByHour));
@@ -462,6 +462,8 @@ namespace Bridetra.ZalneVia.ViewModel
             catch (Exception ex)
             {
                 BridetraLibrary.CreateLogFile(ex.ToString());
+                ListAll1 = ListAll1 ?? new ObservableCollection<EventLog>();
+                ListAll2 = ListAll2 ?? new ObservableCollection<EventLog>();
             }
         }
         /// <summary>
@@ -477,7 +479,14 @@ namespace Bridetra.ZalneVia.ViewModel
             WindowBrowserCur.grdFilter.IsEnabled = false;
             new Thread(() =>
             {
-                LoadDataList();
+                try
+                {
+                    LoadDataList();
+                }
+                catch (Exception ex)
+                {
+                    BridetraLibrary.CreateLogFile(ex.ToString());
+                }
                 LoadDataBrowser();
                 WindowBrowserCur.Dispatcher.Invoke(() =>
                 {
@@ -524,19 +533,19 @@ namespace Bridetra.ZalneVia.ViewModel
         #region Lọc dữ liệu
         /// <summary>
         /// A case-insensitive "contains" match on the string form of the named property, taken from
-        /// the full list of the focused tab. A property that has no value on some row throws here.
+        /// the full list of the focused tab. A property with no value on a row matches as "".
         /// It returns null when neither grid has focus.
         /// </summary>
         System.Collections.Generic.List<EventLog> ExecuteDynamicQueryFilter(string TargetProperty, string Value)
         {
             if (grdFocus.Name.Equals("dtgMain1"))
             {
-                return ListAll1.Where(x => x.GetType().GetProperty(TargetProperty).GetValue(x, null)
+                return ListAll1.Where(x => (x.GetType().GetProperty(TargetProperty).GetValue(x, null) ?? "")
                         .ToString().ToLower().Contains(Value.ToLower())).ToList();
             }
             else if (grdFocus.Name.Equals("dtgMain2"))
             {
-                return ListAll2.Where(x => x.GetType().GetProperty(TargetProperty).GetValue(x, null)
+                return ListAll2.Where(x => (x.GetType().GetProperty(TargetProperty).GetValue(x, null) ?? "")
                         .ToString().ToLower().Contains(Value.ToLower())).ToList();
             }
             else

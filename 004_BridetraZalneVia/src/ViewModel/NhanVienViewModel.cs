@@ -944,7 +944,16 @@ namespace Bridetra.ZalneVia.ViewModel
             // the grid is marshalled through Dispatcher.Invoke.
             new Thread(() =>
             {
-                LoadDataBrowser();
+                try
+                {
+                    LoadDataBrowser();
+                }
+                catch (Exception ex)
+                {
+                    // A failed load is logged; the list keeps what it held, or starts empty.
+                    BridetraLibrary.CreateLogFile(ex.ToString());
+                    ListAll = ListAll ?? new ObservableCollection<NhanVien>();
+                }
                 WindowBrowserCur.Dispatcher.Invoke(
                     new Action(delegate
                     {

@@ -521,7 +521,16 @@ namespace Bridetra.ZalneVia.ViewModel
             {
                 Thread.CurrentThread.IsBackground = true;
 
-                LoadDataBrowser();
+                try
+                {
+                    LoadDataBrowser();
+                }
+                catch (Exception ex)
+                {
+                    // A failed load is logged; the list keeps what it held, or starts empty.
+                    BridetraLibrary.CreateLogFile(ex.ToString());
+                    ListAll = ListAll ?? new ObservableCollection<Company>();
+                }
                 WindowBrowserCur.Dispatcher.Invoke(new Action(delegate
                 {
                     /// Dùng để sort dữ liệu
@@ -923,10 +932,10 @@ namespace Bridetra.ZalneVia.ViewModel
         private List<Company> ExecuteDynamicQueryFilter(string TargetProperty, string Value)
         {
             // Matches by case-insensitive substring on the property named by the column binding
-            // path. It throws if the property is missing or its value is null. It always filters
+            // path; a null value matches as "". It throws if the property is missing. It always filters
             // ListAll, so only the newest clause applies even though ListClauseFilter keeps every
             // clause.
-            return ListAll.Where(x => x.GetType().GetProperty(TargetProperty).GetValue(x, null).ToString().ToLower().Contains(Value.ToLower())).ToList();
+            return ListAll.Where(x => (x.GetType().GetProperty(TargetProperty).GetValue(x, null) ?? "").ToString().ToLower().Contains(Value.ToLower())).ToList();
         }
 
         /// <summary>

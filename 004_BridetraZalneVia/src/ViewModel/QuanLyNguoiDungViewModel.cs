@@ -622,7 +622,16 @@ namespace Bridetra.ZalneVia.ViewModel
 
             Thread t = new Thread(delegate ()
             {
-                LoadDataBrowser();
+                try
+                {
+                    LoadDataBrowser();
+                }
+                catch (Exception ex)
+                {
+                    // A failed load is logged; the list keeps what it held, or starts empty.
+                    BridetraLibrary.CreateLogFile(ex.ToString());
+                    ListAll = ListAll ?? new ObservableCollection<Account>();
+                }
                 WindowBrowserCur.Dispatcher.Invoke(delegate ()
                 {
                     List = new ObservableCollection<Account>(ListAll);

@@ -530,8 +530,8 @@ namespace Bridetra.ZalneVia.ViewModel
             ListAll = new ObservableCollection<TienTe>(TienTeModel.Instance.GetListModel());
         }
         /// <summary>
-        /// Progress bar on and buttons off until the UI-thread callback restores them. If the load
-        /// throws, the exception is not caught on the worker thread, so they are never restored.
+        /// Progress bar on and buttons off until the UI-thread callback restores them. A load that
+        /// throws is logged, and the callback still restores them.
         /// </summary>
         private void LoadDataBrowserByThread()
         {
@@ -539,7 +539,16 @@ namespace Bridetra.ZalneVia.ViewModel
             WindowBrowserCur.grdActionButton.IsEnabled = false;
             Thread t = new Thread(() =>
             {
-                LoadDataBrowser();
+                try
+                {
+                    LoadDataBrowser();
+                }
+                catch (Exception ex)
+                {
+                    // A failed load is logged; the list keeps what it held, or starts empty.
+                    BridetraLibrary.CreateLogFile(ex.ToString());
+                    ListAll = ListAll ?? new ObservableCollection<TienTe>();
+                }
                 WindowBrowserCur.Dispatcher.Invoke(() =>
                 {
                     // Each reload shows the full list again, so any filter that was active no

@@ -634,7 +634,16 @@ namespace Bridetra.ZalneVia.ViewModel
 
             System.Threading.Thread trLoadDataBrowser = new System.Threading.Thread(() =>
             {
-                LoadDataBrowser();
+                try
+                {
+                    LoadDataBrowser();
+                }
+                catch (Exception ex)
+                {
+                    // A failed load is logged; the list keeps what it held, or starts empty.
+                    BridetraLibrary.CreateLogFile(ex.ToString());
+                    ListAll = ListAll ?? new ObservableCollection<TuyenDuong>();
+                }
 
                 WindowBrowserCur.Dispatcher.Invoke(new Action(() =>
                 {
