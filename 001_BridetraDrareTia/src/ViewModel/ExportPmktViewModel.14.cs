@@ -86,11 +86,11 @@ namespace Bridetra.DrareTia.ViewModel
 
             row++;
             // Only lines whose trimmed TSuat starts with "8" are kept, so "8%" and "8.0%" both
-            // qualify. Lines are then grouped by item name. For each group the amounts are summed,
-            // and the rate text and exchange rate are the largest in the group. MaxSuat is a
+            // qualify. Lines are then grouped by item name and exchange rate. For each group the
+            // amounts are summed, and the rate text is the largest in the group. MaxSuat is a
             // string maximum, not a numeric one.
-            foreach (var item in ListData.Where(a => !string.IsNullOrEmpty(a.TSuat) && a.TSuat.Trim().Substring(0, 1).Equals("8")).GroupBy(a => a.THHDVu)
-     .Select(g => new { MaxSuat = g.Max(x => x.TSuat), THHDVu = g.Key, Thtien = g.Sum(x => x.ThTien), tygia = g.Max(x => x.Ty_Gia) }).ToList())
+            foreach (var item in ListData.Where(a => !string.IsNullOrEmpty(a.TSuat) && a.TSuat.Trim().Substring(0, 1).Equals("8")).GroupBy(a => new { a.THHDVu, a.Ty_Gia })
+     .Select(g => new { MaxSuat = g.Max(x => x.TSuat), THHDVu = g.Key.THHDVu, Thtien = g.Sum(x => x.ThTien), tygia = g.Max(x => x.Ty_Gia) }).ToList())
             {
                 // The first data row is rowStart + 4, because the header spans three rows and the
                 // legend takes one more. Subtracting rowStart + 3 therefore numbers the rows from
@@ -299,8 +299,8 @@ namespace Bridetra.DrareTia.ViewModel
 
             // This uses the same filter and grouping as GetWb_Bridetra_Pl101. Here the row is
             // advanced at the top of each pass instead of the bottom.
-            foreach (var item in ListData.Where(a => !string.IsNullOrEmpty(a.TSuat) && a.TSuat.Trim().Substring(0, 1).Equals("8")).GroupBy(a => a.THHDVu)
-     .Select(g => new { MaxSuat = g.Max(x => x.TSuat), THHDVu = g.Key, Thtien = g.Sum(x => x.ThTien), tygia = g.Max(x => x.Ty_Gia) }).ToList())
+            foreach (var item in ListData.Where(a => !string.IsNullOrEmpty(a.TSuat) && a.TSuat.Trim().Substring(0, 1).Equals("8")).GroupBy(a => new { a.THHDVu, a.Ty_Gia })
+     .Select(g => new { MaxSuat = g.Max(x => x.TSuat), THHDVu = g.Key.THHDVu, Thtien = g.Sum(x => x.ThTien), tygia = g.Max(x => x.Ty_Gia) }).ToList())
             {
                 row++;
 
@@ -313,9 +313,9 @@ namespace Bridetra.DrareTia.ViewModel
                 wsheet_Bridetra_Pl142_Ra.Cell("C" + row).DataType = XLDataType.Text;
                 wsheet_Bridetra_Pl142_Ra.Cell("C" + row).Style.Alignment.WrapText = true;
 
-                // Here the amount is rounded to whole units before the exchange rate is applied.
-                // Column G below uses the unrounded sum, so G may not equal D × 2% exactly.
-                wsheet_Bridetra_Pl142_Ra.Cell("D" + row).Value = Math.Round(item.Thtien, 0) * (item.tygia > 1 ? item.tygia : 1);
+                // Here the amount is converted at the exchange rate and then rounded to whole
+                // units. Column G below is not rounded, so G may not equal D × 2% exactly.
+                wsheet_Bridetra_Pl142_Ra.Cell("D" + row).Value = Math.Round(item.Thtien * (item.tygia > 1 ? item.tygia : 1), 0);
                 wsheet_Bridetra_Pl142_Ra.Cell("D" + row).DataType = XLDataType.Number;
                 try
                 {
