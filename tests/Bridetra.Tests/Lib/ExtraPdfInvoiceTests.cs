@@ -100,6 +100,15 @@ namespace Bridetra.Tests.Lib
         }
 
         [Fact]
+        public void LabelsWithoutColonAreLeftOutOfTheValue()
+        {
+            string content = "Số hóa đơn 0000789\nMST 0101234567";
+
+            Assert.Equal("0000789", ExtraPdfInvoice.So_Hoa_Don(content));
+            Assert.Equal("0101234567", ExtraPdfInvoice.Mst_Nban(content));
+        }
+
+        [Fact]
         public void MissingFileGivesNoText()
         {
             Assert.Equal("", ExtraPdfInvoice.PdfToString(Path.Combine(Path.GetTempPath(), "bridetra_none_" + Guid.NewGuid().ToString("N") + ".pdf")));

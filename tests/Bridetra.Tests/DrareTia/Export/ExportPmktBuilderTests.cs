@@ -250,5 +250,23 @@ namespace Bridetra.Tests.DrareTia.Export
             Assert.Equal(10000000, ws.Cell("D" + row).GetDouble());
             Assert.Equal(200000, ws.Cell("G" + row).GetDouble());
         }
+
+        [Fact]
+        public void PurchaseAppendixKeepsEachExchangeRateAndRoundsAfterConverting()
+        {
+            var wb = Book("Bridetra_Invoice");
+            var usd = Line();
+            usd.ThTien = 100.4m;
+            var vnd = Line("0000124");
+            vnd.Ma_Tte = "VND";
+            vnd.Ty_Gia = 1;
+            vnd.ThTien = 1000000;
+            ExportPmktViewModel.GetWb_Bridetra_Pl142_Vao(out _, out _, out _, out _, wb, List(usd, vnd));
+
+            var ws = wb.Worksheet("Bridetra_Invoice");
+            var values = ws.Column("C").CellsUsed().Where(c => c.GetString() == "Dịch vụ tư vấn")
+                .Select(c => ws.Cell("D" + c.Address.RowNumber).GetDouble()).OrderBy(v => v).ToList();
+            Assert.Equal(new double[] { 1000000, 2510000 }, values);
+        }
     }
 }

@@ -78,8 +78,12 @@ namespace Bridetra.Tests.DrareTia.Portal
                 // The portal writes the date and the tax code as text.
                 object[] row1 = { 1, "1", "C24TAA", "123", "'08/05/2026", "'0101234567", "Công ty A", 1000000, 80000, 1080000, "VND", "Hóa đơn điều chỉnh", "Đã cấp mã hóa đơn" };
                 for (int i = 0; i < row1.Length; i++) ws.Cell(4, i + 1).Value = row1[i];
-                ws.Cell(5, 1).Value = "Tổng";
-                ws.Cell(5, 8).Value = 1000000;
+                // A sheet saved again in Excel holds the date as a date cell.
+                for (int i = 0; i < row1.Length; i++) ws.Cell(5, i + 1).Value = row1[i];
+                ws.Cell(5, 4).Value = "124";
+                ws.Cell(5, 5).Value = new DateTime(2026, 5, 9);
+                ws.Cell(6, 1).Value = "Tổng";
+                ws.Cell(6, 8).Value = 1000000;
                 wb.SaveAs(path);
             }
             try
@@ -87,7 +91,9 @@ namespace Bridetra.Tests.DrareTia.Portal
                 string json = BangKeExcelReader.DocExcelHoaDonRaJson(path);
                 List<Invoice> list = BridetraHttpToThue.JsonToListInvoice(json, 1);
 
-                Invoice inv = Assert.Single(list);
+                Assert.Equal(2, list.Count);
+                Assert.Equal(new DateTime(2026, 5, 9), list[1].Ngay_Hoa_Don);
+                Invoice inv = list[0];
                 Assert.Equal("1", inv.Mau_So);
                 Assert.Equal("C24TAA", inv.So_Seri);
                 Assert.Equal("123", inv.So_Hoa_Don);
