@@ -5,7 +5,7 @@ using static Bridetra.Resource.PublicVariable;
 namespace Bridetra.ZalneVia
 {
     /// <summary>
-    /// Interaction logic for EdittourWindow.xaml
+    /// Interaction logic for EditTourWindow.xaml
     /// </summary>
     #region Window Edit
     public partial class EditTourWindow : Window
