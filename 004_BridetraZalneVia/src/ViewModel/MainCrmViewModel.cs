@@ -2094,8 +2094,8 @@ namespace Bridetra.ZalneVia.ViewModel
                 // item. TagToMenuItem needs the button or menu item as the command parameter.
                 if (!ZalneViaLib.CheckDisabledFunction(WindowCur, TagToMenuItem(p)))
                 {
-                    TourWindow qlcvw = new TourWindow();
-                    qlcvw.Show();
+                    TourWindow tourWindow = new TourWindow();
+                    tourWindow.Show();
                 }
 
             });
@@ -2103,8 +2103,8 @@ namespace Bridetra.ZalneVia.ViewModel
             {
                 if (!ZalneViaLib.CheckDisabledFunction(WindowCur, TagToMenuItem(p)))
                 {
-                    KhachHangWindow qlcvw = new KhachHangWindow();
-                    qlcvw.Show();
+                    KhachHangWindow khachHangWindow = new KhachHangWindow();
+                    khachHangWindow.Show();
                 }
 
             });
@@ -2112,8 +2112,8 @@ namespace Bridetra.ZalneVia.ViewModel
             {
                 if (!ZalneViaLib.CheckDisabledFunction(WindowCur, TagToMenuItem(p)))
                 {
-                    EventLogWindow qlcvw = new EventLogWindow();
-                    qlcvw.Show();
+                    EventLogWindow eventLogWindow = new EventLogWindow();
+                    eventLogWindow.Show();
                 }
 
             });
@@ -2122,8 +2122,8 @@ namespace Bridetra.ZalneVia.ViewModel
                 if (!ZalneViaLib.CheckDisabledFunction(WindowCur, TagToMenuItem(p)))
                 {
                     // Group 1 (Ght_ReportGroup.Stt_Nhom) holds the catalogue reports of the lists.
-                    Bridetra.Report.ListReportWindow qlcvw = new Bridetra.Report.ListReportWindow(1);
-                    qlcvw.Show();
+                    Bridetra.Report.ListReportWindow listReportWindow = new Bridetra.Report.ListReportWindow(1);
+                    listReportWindow.Show();
                 }
 
             });
@@ -2132,13 +2132,13 @@ namespace Bridetra.ZalneVia.ViewModel
             {
                 if (!ZalneViaLib.CheckDisabledFunction(WindowCur, TagToMenuItem(p)))
                 {
-                    BrowserListWindow qlcvw = new BrowserListWindow(PublicVariable.BridetraEnumListName.bienDong, PublicVariable.BridetraEnumBrowserListType.General);
+                    BrowserListWindow tienTeWindow = new BrowserListWindow(PublicVariable.BridetraEnumListName.bienDong, PublicVariable.BridetraEnumBrowserListType.General);
                     // CheckShowSingleListWindow decides whether this list is already shown; the
                     // new window is opened only when it returns false.
-                    if (!ZalneViaLib.CheckShowSingleListWindow(qlcvw))
+                    if (!ZalneViaLib.CheckShowSingleListWindow(tienTeWindow))
                     {
-                        qlcvw.IsMergerCode = false;
-                        qlcvw.Show();
+                        tienTeWindow.IsMergerCode = false;
+                        tienTeWindow.Show();
                     }
                 }
             });
@@ -2158,10 +2158,10 @@ namespace Bridetra.ZalneVia.ViewModel
             {
                 if (!ZalneViaLib.CheckDisabledFunction(WindowCur, TagToMenuItem(p)))
                 {
-                    BrowserListWindow qlnkw = new BrowserListWindow(PublicVariable.BridetraEnumListName.dauViec, PublicVariable.BridetraEnumBrowserListType.General);
-                    if (!ZalneViaLib.CheckShowSingleListWindow(qlnkw))
+                    BrowserListWindow dauViecWindow = new BrowserListWindow(PublicVariable.BridetraEnumListName.dauViec, PublicVariable.BridetraEnumBrowserListType.General);
+                    if (!ZalneViaLib.CheckShowSingleListWindow(dauViecWindow))
                     {
-                        qlnkw.Show();
+                        dauViecWindow.Show();
                     }
                 }
             });
@@ -2169,8 +2169,8 @@ namespace Bridetra.ZalneVia.ViewModel
             {
                 if (!ZalneViaLib.CheckDisabledFunction(WindowCur, TagToMenuItem(p)))
                 {
-                    SystemSettingWindow dmkhachhang = new SystemSettingWindow();
-                    dmkhachhang.Show();
+                    SystemSettingWindow systemSettingWindow = new SystemSettingWindow();
+                    systemSettingWindow.Show();
                 }
             });
             /***********QuanLyNguoiDungViewCommand************/
