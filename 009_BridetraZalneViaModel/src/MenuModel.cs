@@ -35,8 +35,7 @@ namespace Bridetra.ZalneVia.Model
         {
             List<Menu> menuList = new List<Menu>();
 
-            string sSql = "";
-            sSql = string.Format("SELECT * FROM Ght_Menu WHERE IsPanel = 1 AND IsParent = 0 ORDER BY Stt_Sap_Xep");
+            string sSql = "SELECT * FROM Ght_Menu WHERE IsPanel = 1 AND IsParent = 0 ORDER BY Stt_Sap_Xep";
 
             DataTable dt = DataProvider.Instance.ExecuteQuery(sSql);
 
@@ -57,8 +56,7 @@ namespace Bridetra.ZalneVia.Model
         {
             List<Menu> menuList = new List<Menu>();
 
-            string sSql = "";
-            sSql = string.Format("SELECT * FROM Ght_Menu WHERE IsPanel = 1 AND IsParent = 1 ORDER BY Stt_Sap_Xep");
+            string sSql = "SELECT * FROM Ght_Menu WHERE IsPanel = 1 AND IsParent = 1 ORDER BY Stt_Sap_Xep";
 
             DataTable dt = DataProvider.Instance.ExecuteQuery(sSql);
 
@@ -79,8 +77,7 @@ namespace Bridetra.ZalneVia.Model
         {
             List<Menu> menuList = new List<Menu>();
 
-            string sSql = "";
-            sSql = string.Format("SELECT * FROM Ght_Menu WHERE IsMenu = 1 AND IsParent = 1 ORDER BY Stt_Sap_Xep_Menu");
+            string sSql = "SELECT * FROM Ght_Menu WHERE IsMenu = 1 AND IsParent = 1 ORDER BY Stt_Sap_Xep_Menu";
 
             DataTable dt = DataProvider.Instance.ExecuteQuery(sSql);
 
@@ -99,8 +96,7 @@ namespace Bridetra.ZalneVia.Model
         {
             List<Menu> menuList = new List<Menu>();
 
-            string sSql = "";
-            sSql = string.Format("SELECT * FROM Ght_Menu WHERE IsMenu = 1 AND IsParent = 0 ORDER BY Stt_Sap_Xep_Menu");
+            string sSql = "SELECT * FROM Ght_Menu WHERE IsMenu = 1 AND IsParent = 0 ORDER BY Stt_Sap_Xep_Menu";
 
             DataTable dt = DataProvider.Instance.ExecuteQuery(sSql);
 

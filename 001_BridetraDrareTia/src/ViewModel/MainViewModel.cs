@@ -484,7 +484,7 @@ namespace Bridetra.DrareTia.ViewModel
                 return null;
             }
             int idKeyNew = CompanyModel.Instance.GetIdKey_ById(item.Id);
-            if (!AccountCompanyModel.Instance.InsertData(PublicVariable.PubAccountCurrent.Id, idKeyNew, 1, 0))
+            if (!AccountCompanyModel.Instance.InsertData(PublicVariable.PubAccountCurrent.Id, idKeyNew, (int)PublicVariable.BridetraEnumRole.MeterRole, 0))
             {
                 MessageBox.Show("Tạo tài khoản không thành công!", BridetraLibrary.GetStringFromCurrentResource("MSG_Title_Notification"), MessageBoxButton.OK, MessageBoxImage.Error);
                 return null;

@@ -710,7 +710,6 @@ namespace Bridetra.ZalneVia.ViewModel
                     Grid grd = new Grid();
                     // 2.Row Content: dynamic
                     ColumnDefinition colDefine = new ColumnDefinition();
-                    colDefine = new ColumnDefinition();
                     colDefine.Width = new GridLength(0, GridUnitType.Auto);
                     grd.ColumnDefinitions.Add(colDefine);
                     grd.HorizontalAlignment = System.Windows.HorizontalAlignment.Stretch;
@@ -1429,7 +1428,7 @@ namespace Bridetra.ZalneVia.ViewModel
             if (CompanyModel.Instance.InsertData(itemSave))
             {
                 int idKeyTamNew = CompanyModel.Instance.GetIdKey_ById(itemSave.Id);
-                if (!AccountCompanyModel.Instance.InsertData(PublicVariable.PubAccountCurrent.Id, idKeyTamNew, 1, 0))
+                if (!AccountCompanyModel.Instance.InsertData(PublicVariable.PubAccountCurrent.Id, idKeyTamNew, (int)PublicVariable.BridetraEnumRole.MeterRole, 0))
                 {
                     MessageBox.Show("Tạo tài khoản không thành công!", BridetraLibrary.GetStringFromCurrentResource("MSG_Title_Notification"), MessageBoxButton.OK, MessageBoxImage.Error);
                     return null;
@@ -1673,7 +1672,6 @@ namespace Bridetra.ZalneVia.ViewModel
             Grid grd = new Grid();
             // 2.Row Content: dynamic
             ColumnDefinition colDefine = new ColumnDefinition();
-            colDefine = new ColumnDefinition();
             colDefine.Width = new GridLength(0, GridUnitType.Auto);
             grd.ColumnDefinitions.Add(colDefine);
             grd.HorizontalAlignment = HorizontalAlignment.Stretch;

@@ -793,7 +793,7 @@ namespace Bridetra.ZalneVia.ViewModel
                     itemInsert.IdKey = id_key;
                     // If linking the account fails, null is returned, but the company row is
                     // already inserted and is not added to ListAll.
-                    if (!AccountCompanyModel.Instance.InsertData(PublicVariable.PubAccountCurrent.Id, id_key, Convert.ToInt32(((int)PublicVariable.BridetraEnumRole.MeterRole)), 0))
+                    if (!AccountCompanyModel.Instance.InsertData(PublicVariable.PubAccountCurrent.Id, id_key, (int)PublicVariable.BridetraEnumRole.MeterRole, 0))
                         return null;
 
                     /// Đẩy dữ liệu mặc định vào

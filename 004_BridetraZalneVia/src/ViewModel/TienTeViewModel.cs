@@ -870,8 +870,7 @@ namespace Bridetra.ZalneVia.ViewModel
         {
             // A dotted binding path or a path that is not a property makes GetProperty return null
             // and throws. Example: Value "us" matches the code "USD".
-            var query = ListAll.Where(x => (x.GetType().GetProperty(TargetProperty).GetValue(x, null) ?? "").ToString().ToLower().Contains(Value.ToLower())).ToList();
-            return query;
+            return ListAll.Where(x => (x.GetType().GetProperty(TargetProperty).GetValue(x, null) ?? "").ToString().ToLower().Contains(Value.ToLower())).ToList();
         }
         /// <summary>
         /// Builds the field list from the grid's text columns, opens the filter dialog and applies

@@ -958,9 +958,7 @@ namespace Bridetra.ZalneVia.ViewModel
             // values count as empty strings. The match is a case-insensitive substring test; for
             // example, "hn" matches "Tuyến HN 1". It always searches ListAll, so each accepted
             // filter is applied to the full list, not to the previous result.
-            var query = ListAll.Where(x => (x.GetType().GetProperty(TargetProperty).GetValue(x, null) ?? "").ToString().ToLower().Contains(Value.ToLower())).ToList();
-
-            return query;
+            return ListAll.Where(x => (x.GetType().GetProperty(TargetProperty).GetValue(x, null) ?? "").ToString().ToLower().Contains(Value.ToLower())).ToList();
         }
 
         private void FilterData()
