@@ -2,7 +2,7 @@
     Bridetra Solution - database script (SQL Server, T-SQL)
 
     Creates, in the one database that both products name (ZalneVia, the catalogue of the built-in
-    connection string in 009_BridetraZalneViaModel/src/DataProvider.cs), every table, view and stored
+    connection string in Bridetra.ZalneVia.Model/DataProvider.cs), every table, view and stored
     procedure the code calls, and the seed rows the code depends on.
 
     Run it once, on an instance whose ZalneVia database (if any) holds none of these objects, and
@@ -445,7 +445,7 @@ GROUP BY IdKey_Company, Code_Doan;
 GO
 
 /* ============================================================================================
-   3. Catalogues printed by the list reports (006 Rep_BaoCaoDanhMuc_Vm)
+   3. Catalogues printed by the list reports (Bridetra.Report Rep_BaoCaoDanhMuc_Vm)
    ============================================================================================ */
 
 CREATE TABLE dbo.Gdm_Khu_Vuc (
@@ -625,7 +625,7 @@ CREATE TABLE dbo.Ght_Faq (
 GO
 
 /* ============================================================================================
-   5. Report catalogue (006)
+   5. Report catalogue (Bridetra.Report)
    ============================================================================================ */
 
 CREATE TABLE dbo.Ght_ReportGroup (

@@ -8,7 +8,7 @@ using Xunit;
 namespace Bridetra.Tests.Report
 {
     /// <summary>
-    /// The report library turns a list into the report's data table (005 ReportLib.cs). Building
+    /// The report library turns a list into the report's data table (Bridetra.Lib/ReportLib.cs). Building
     /// the invoice document itself is not run here: GetReportsDocument names MessageBox, so it needs
     /// the WPF assemblies at run time.
     /// </summary>

@@ -28,7 +28,7 @@ namespace Bridetra.Solution
         /// <summary>
         /// Opens the main window of the chosen product (Ght_SanPham.Id). Each product joins its
         /// main window here once its project is referenced by this one: ZALNEVIA opens
-        /// MainCrmWindow (004), DRARETIA opens MainWindow (001). A product without a main window
+        /// MainCrmWindow (Bridetra.ZalneVia), DRARETIA opens MainWindow (Bridetra.DrareTia). A product without a main window
         /// shows the product choice again.
         /// </summary>
         private void OpenMainWindowProduct(SanPham itemSanPham)
