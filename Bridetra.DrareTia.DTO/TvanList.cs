@@ -126,11 +126,11 @@ namespace Bridetra.DrareTia.DTO
             this.Ex_Link =row["Ex_Link"].ToString();
             this.Ex_Link1 =row["Ex_Link1"].ToString();
             this.Ghi_Chu = row["ghi_Chu"].ToString();
-            // Neither createdBy nor modifiedBy is checked for empty here, so a provider row with a
-            // null modifiedBy fails to load, unlike the same column in the customer and
+            // A null modifiedBy (a row never edited) leaves ModifiedBy at 0, as in the customer and
             // flagged-company records.
             this.CreatedBy = int.Parse(row["createdBy"].ToString());
-            this.ModifiedBy = int.Parse(row["modifiedBy"].ToString());
+            if (!string.IsNullOrEmpty(row["modifiedBy"].ToString()))
+                this.ModifiedBy = int.Parse(row["modifiedBy"].ToString());
             // Throws on a database null, since only a real bool can be unboxed.
             this.IsActive = (bool)row["isActive"];
 

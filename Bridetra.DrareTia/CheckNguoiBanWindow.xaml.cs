@@ -42,8 +42,7 @@ namespace Bridetra.DrareTia
 
         private void checkNguoiBanWindow_Closing(object sender, System.ComponentModel.CancelEventArgs e)
         {
-            // Whatever CanCloseWindow returns becomes Cancel, so true keeps the window open.
-            e.Cancel = Viewmodel.CanCloseWindow();
+            e.Cancel = !Viewmodel.CanCloseWindow();
         }
     }
 }

@@ -23,11 +23,11 @@ namespace Bridetra.ZalneVia.Model
 
         #region Connection..
 
-        private string _ConnectionSTR = "Data Source=(local)\\BRIDETRA; Initial Catalog=ZalneVia; user id=zalnevia; password=<password>;Integrated Security=false;";
+        private string _ConnectionSTR = "Data Source=(local)\\BRIDETRA; Initial Catalog=ZalneVia; user id=zalnevia; password=" + BridetraLibrary.DecryptString(BridetraLibrary.ReadValueFromXmlFile("sql_password")) + ";Integrated Security=false;";
 
         /// <summary>
         /// A non-empty PublicVariable.PubConnectionSTRSql takes precedence over the built-in
-        /// default.
+        /// default, whose password is the machine's setting sql_password.
         /// </summary>
         public string ConnectionSTR
         {

@@ -76,8 +76,8 @@ namespace Bridetra.DrareTia.ViewModel
         }
 
         /// <summary>
-        /// True while the check runs: the window then stays open (CheckNguoiBanWindow cancels its
-        /// closing with this value).
+        /// False while the check runs: the window then stays open (CheckNguoiBanWindow cancels its
+        /// closing).
         /// </summary>
         public bool CanCloseWindow()
         {
@@ -85,7 +85,7 @@ namespace Bridetra.DrareTia.ViewModel
             {
                 MessageBox.Show("Đang kiểm tra người bán, hãy dừng trước khi đóng!", BridetraLibrary.GetStringFromCurrentResource("MSG_Title_Notification"), MessageBoxButton.OK, MessageBoxImage.Exclamation);
             }
-            return IsRunning;
+            return !IsRunning;
         }
 
         /// <summary>

@@ -265,7 +265,7 @@ namespace Bridetra.DrareTia.ViewModel
                                         // The trailing ToList forces the Select to run; without it
                                         // no line would be updated. If one name matches several
                                         // lines, nAccept counts each line.
-                                        ListSource.Where(S => S.Ten_Nban.ToLower().Trim().Equals(tenDt.ToLower())).Select(S =>
+                                        ListSource.Where(S => (S.Ten_Nban ?? "").ToLower().Trim().Equals(tenDt.ToLower())).Select(S =>
                                         {
                                             nAccept += 1;
                                             S.MNCCap = maDt;
@@ -274,7 +274,7 @@ namespace Bridetra.DrareTia.ViewModel
                                     }
                                     else
                                     {
-                                        ListSource.Where(S => S.Ten_Nmua.ToLower().Trim().Equals(tenDt.ToLower())).Select(S =>
+                                        ListSource.Where(S => (S.Ten_Nmua ?? "").ToLower().Trim().Equals(tenDt.ToLower())).Select(S =>
                                         {
                                             nAccept += 1;
                                             S.MKHang = maDt;

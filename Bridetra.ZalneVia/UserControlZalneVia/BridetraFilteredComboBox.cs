@@ -302,11 +302,17 @@ namespace Bridetra.ZalneVia.UserControlZalneVia
             CollectionViewSource.GetDefaultView(ItemsSource).Refresh();
         }
         /// <summary>
-        /// The filter is attached to the default view of the new source and removed from the old
-        /// one, so a shared collection view does not keep this control's filter.
+        /// A plain collection is replaced by a view of this control's own, so that other controls
+        /// over the same collection keep their own filter. The filter is attached to the new view
+        /// and removed from the old one.
         /// </summary>
         protected override void OnItemsSourceChanged(IEnumerable oldValue, IEnumerable newValue)
         {
+            if (newValue != null && !(newValue is ICollectionView))
+            {
+                SetCurrentValue(ItemsSourceProperty, new CollectionViewSource { Source = newValue }.View);
+                return;
+            }
             if (newValue != null)
             {
                 ICollectionView defaultView = CollectionViewSource.GetDefaultView(newValue);

@@ -834,7 +834,8 @@ namespace Bridetra.ZalneVia.ViewModel
                     ListAll.Add(itemCurrent);
 
                     /// Cập nhật tên công ty trên tiêu đề header
-                    PublicVariable.PubCompanyCurrent = itemCurrent;
+                    if (itemCurrent.IdKey == PublicVariable.PubIdCompanyCurrent)
+                        PublicVariable.PubCompanyCurrent = itemCurrent;
                     return itemCurrent;
                 }
                 else

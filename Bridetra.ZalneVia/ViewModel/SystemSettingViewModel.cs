@@ -507,8 +507,9 @@ namespace Bridetra.ZalneVia.ViewModel
             WindowBrowserCur.grdProBar.Visibility = Visibility.Visible;
             WindowBrowserCur.grdActionButton.IsEnabled = false;
             // The old buttons are removed before reloading, because the worker adds one button per
-            // group again.
+            // group again. No group is open until the first new button is clicked.
             WindowBrowserCur.stpTreeMain.Children.Clear();
+            buttonCurrent = null;
 
             _worker = new BackgroundWorker();
             _worker.WorkerReportsProgress = true;
@@ -579,8 +580,9 @@ namespace Bridetra.ZalneVia.ViewModel
                 button.Content = AddContentButton(item, false);
                 WindowBrowserCur.stpTreeMain.Children.Add(button);
 
-                // The counter reported in DoWork starts at 0, so percentage 0 is the first group.
-                if (isFirstRun && e.ProgressPercentage == 0)
+                // The counter reported in DoWork starts at 0, so percentage 0 is the first group
+                // of this load, which Worker_RunWorkerCompleted opens.
+                if (e.ProgressPercentage == 0)
                 {
                     btnMainFirst = button;
                     isFirstRun = false;
