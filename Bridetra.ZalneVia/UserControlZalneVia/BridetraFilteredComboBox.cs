@@ -164,6 +164,8 @@ namespace Bridetra.ZalneVia.UserControlZalneVia
         public BridetraFilteredComboBox()
         {
             IsDropDownOpenUC = new UserChange<bool>(v => IsDropDownOpen = v);
+            // The selection does not follow the current item of the control's own view.
+            IsSynchronizedWithCurrentItem = false;
             DropDownOpened += FilteredComboBox_DropDownOpened;
             DropDownClosed += BridetraFilteredComboBox_DropDownClosed;
             LostFocus += (s, e) =>
