@@ -245,9 +245,9 @@ namespace Bridetra.Lib
         public static void ViewInvoiceReport(string pathFileXml,
             List<Bridetra.DrareTia.DTO.Invoice> lstInvocie, string fileNameXml)
         {
+            Window window = new Window();
             try
             {
-                Window window = new Window();
                 Grid grGird = new Grid();
                 grGird.HorizontalAlignment = System.Windows.HorizontalAlignment.Stretch;
                 grGird.VerticalAlignment = System.Windows.VerticalAlignment.Stretch;
@@ -278,7 +278,9 @@ namespace Bridetra.Lib
             }
             catch (Exception ex)
             {
-               
+                BridetraLibrary.CreateLogFile(ex.ToString());
+                window.Close();
+                MessageBox.Show(string.Format("Không thể mở File hóa đơn ({0})!", fileNameXml), BridetraLibrary.GetStringFromCurrentResource("MSG_Title_Notification"), MessageBoxButton.OK, MessageBoxImage.Exclamation);
             }
         }
 
@@ -306,7 +308,12 @@ namespace Bridetra.Lib
                 crystalReport.Close();
                 crystalReport.Dispose();
             }
-            catch (Exception ex) { }
+            catch (Exception ex)
+            {
+                // Logged here; the caller counts the invoice as failed.
+                BridetraLibrary.CreateLogFile(ex.ToString());
+                throw;
+            }
         }
 
         public static void ExportXmlToPdfReport(string pathFileXml, List<Bridetra.DrareTia.DTO.Invoice> lstInvocie,
@@ -327,7 +334,12 @@ namespace Bridetra.Lib
                 crystalReport.Close();
                 crystalReport.Dispose();
             }
-            catch (Exception ex) { }
+            catch (Exception ex)
+            {
+                // Logged here; the caller counts the invoice as failed.
+                BridetraLibrary.CreateLogFile(ex.ToString());
+                throw;
+            }
         }
         #endregion Methods
     }

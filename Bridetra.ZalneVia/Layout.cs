@@ -283,7 +283,7 @@ namespace Bridetra.ZalneVia
                 // The manager picker is added only when the selected user has an Id_Admin value.
                 // When it is skipped, row 8 is never created, and the note field asks for row 9
                 // with only rows 0 to 7 defined plus its own.
-                if (!string.IsNullOrEmpty(((QuanLyNguoiDungViewModel)w.Viewmodel).SelectedItem.Id_Admin))
+                if (!string.IsNullOrEmpty(((QuanLyNguoiDungViewModel)w.Viewmodel).SelectedItem?.Id_Admin))
                 {
                     // Reuses vis and isReadOnly as last set for Ten_Role, so hiding or locking the
                     // role field does the same to the manager picker.

@@ -2444,7 +2444,15 @@ namespace Bridetra.DrareTia.ViewModel
                 ProcessDetail = string.Format("Đang in {0}", item);
                 if (Path.GetExtension(item).ToLower().Equals(".xml"))
                 {
-                    BridetraHttpToThue.OpenXmlFile(item, "", IsPrint, PrinterName, null, IsExportPdf, FolderExportPdf);
+                    try
+                    {
+                        BridetraHttpToThue.OpenXmlFile(item, "", IsPrint, PrinterName, null, IsExportPdf, FolderExportPdf);
+                    }
+                    catch (Exception e1)
+                    {
+                        BridetraLibrary.CreateLogFile(e1.ToString() + "/n" + item);
+                        TotalFilePrint--;
+                    }
                 }
                 else
                 {
@@ -2455,6 +2463,7 @@ namespace Bridetra.DrareTia.ViewModel
                     catch (Exception e1)
                     {
                         BridetraLibrary.CreateLogFile(e1.ToString() + "/n" + item);
+                        TotalFilePrint--;
                     }
                 }
             }

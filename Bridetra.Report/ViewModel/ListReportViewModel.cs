@@ -250,11 +250,14 @@ namespace Bridetra.Report.ViewModel
                     ItemReportByCom.Ten_Nguoi_Ky3 = Ten_Nguoi_Ky3;
                     ItemReportByCom.IsFavorite = IsFavorite;
 
-                    ReportByComModel.Instance.InsertUpdateData(ItemReportByCom);
+                    if (!ReportByComModel.Instance.InsertUpdateData(ItemReportByCom))
+                        System.Windows.MessageBox.Show("Không thể lưu được dữ liệu!", BridetraLibrary.GetStringFromCurrentResource("MSG_Title_Notification"), MessageBoxButton.OK, MessageBoxImage.Error);
                 }
             }
             catch (Exception ex)
             {
+                BridetraLibrary.CreateLogFile(ex.ToString());
+                System.Windows.MessageBox.Show("Không thể lưu được dữ liệu!", BridetraLibrary.GetStringFromCurrentResource("MSG_Title_Notification"), MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
 

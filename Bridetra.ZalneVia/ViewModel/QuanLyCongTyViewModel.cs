@@ -472,12 +472,12 @@ namespace Bridetra.ZalneVia.ViewModel
                 bHuyLoc = false;
             });
 
-            ResetDefaultCommand = new RelayCommand<Window>((p) => { return true; }, (p) =>
+            ResetDefaultCommand = new RelayCommand<Window>((p) => { return SelectedItem != null; }, (p) =>
             {
                 SetDefaultCompany(false);
             });
 
-            SetDefaultCommand = new RelayCommand<Window>((p) => { return true; }, (p) =>
+            SetDefaultCommand = new RelayCommand<Window>((p) => { return SelectedItem != null; }, (p) =>
             {
                 SetDefaultCompany(true);
             });

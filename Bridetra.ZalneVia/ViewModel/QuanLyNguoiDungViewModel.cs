@@ -714,7 +714,8 @@ namespace Bridetra.ZalneVia.ViewModel
                 }
             }
 
-            if (!string.IsNullOrEmpty(SelectedItem.Id_Admin))
+            // A new account always gets an Id_Admin (SaveData), so it can never take the Admin role.
+            if (WindowEditorCur.EnumDataAction == BridetraEnumDataAction.InsertData || !string.IsNullOrEmpty(SelectedItem.Id_Admin))
             {
                 if (SelectedRole.Id == 1.ToString())
                 {
@@ -1297,7 +1298,7 @@ namespace Bridetra.ZalneVia.ViewModel
                 // Thực hiện các bước:
                 // - Bỏ người dùng chỉ định khỏi list: the list takes every account other than the selected one
                 ListNguoiQuanLy = new ObservableCollection<Account>();
-                if (!string.IsNullOrEmpty(SelectedItem.Id_Admin))
+                if (!string.IsNullOrEmpty(SelectedItem?.Id_Admin))
                 {
                     foreach (var item in ListNguoiQuanLyAll)
                     {

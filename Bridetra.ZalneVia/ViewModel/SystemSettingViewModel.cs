@@ -638,8 +638,8 @@ namespace Bridetra.ZalneVia.ViewModel
 
         bool SaveData()
         {
-            // ValueChanged is cleared before the update and does not depend on its result. After a
-            // failed update, Save stays disabled until another edit is made.
+            // ValueChanged is cleared before the update. A failed update sets it again in
+            // SaveDataByThread, so the edits can still be saved.
             ValueChanged = false;
             return VariableListModel.Instance.UpdateData(List);
         }
@@ -671,8 +671,13 @@ namespace Bridetra.ZalneVia.ViewModel
                             property.SetValue(Bridetra.Resource.PublicVariable.Instance, Convert.ChangeType(item.ObjValue, property.PropertyType), null);
                         }
                     }
+                    else
+                    {
+                        ValueChanged = true;
+                        MessageBox.Show("Không thể lưu được dữ liệu!", Bridetra.Lib.BridetraLibrary.GetStringFromCurrentResource("MSG_Title_Notification"), MessageBoxButton.OK, MessageBoxImage.Error);
+                    }
 
-                    if (isClose)
+                    if (isClose && itemSave)
                         WindowBrowserCur.Close();
 
                     WindowBrowserCur.grdProBar.Visibility = Visibility.Collapsed;
